@@ -1,0 +1,11 @@
+namespace Torvitec.Communication.Media
+{
+    /// <summary>
+    /// The gender decides whether a transport connects out or listens.
+    /// </summary>
+    public enum UmsGenderType
+    {
+        Client,
+        Server
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Torvitec.Communication.Media
+{
+    /// <summary>
+    /// This carries no data; the event itself signals that the connection opened.
+    /// </summary>
+    public class UmsMediaOpenedEventArgs : EventArgs
+    {
+    }
+}

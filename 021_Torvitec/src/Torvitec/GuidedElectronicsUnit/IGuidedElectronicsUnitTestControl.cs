@@ -1,0 +1,20 @@
+using ZennoVex.Logging.FunctionCalls.Common;
+using ZennoVex.Logging.FunctionCalls.Messages;
+using ZennoVex.Logging.FunctionCalls.Producer;
+using Syrario.Instruments.Logging.Client.Common;
+using ZennoVex.Nimbus;
+using ZennoVex.Nimbus.Messaging;
+
+namespace Torvitec.GuidedElectronicsUnit
+{
+    /// <summary>
+    /// Test-sequencing hook on the unit.
+    /// </summary>
+    public interface IGuidedElectronicsUnitTestControl
+    {
+        /// <summary>
+        /// The count is a ushort, so one call can wait for 0 to 65535 messages.
+        /// </summary>
+        void WaitForMsg(ushort count);
+    }
+}

@@ -1,0 +1,21 @@
+namespace TestExec
+{
+    /// <summary>
+    /// Administrator is 0, so default(AccessLevels) is Administrator.
+    /// </summary>
+    public enum AccessLevels
+    {
+        Administrator,
+        Operator
+    }
+    /// <summary>
+    /// Without a modifier this interface is internal and visible only inside its assembly.
+    /// </summary>
+    interface ITestExecutive
+    {
+        PowerMonitorService.Socket GetSocketStatus(PowerMonitorService.Socket data);
+        void Start();
+        void Pause();
+        void Stop();
+    }
+}
