@@ -302,6 +302,15 @@ namespace Torvitec.Framework
             {
                 _dictionary.Add(microsecondName, microseconds);
             }
+
+            // Note nanosecond is .000000001 times lower in base units, division
+            string[] nanosecondNames = new string[] { "nanosecond", "nsec", "nsec.", "Nanosecond", "nanoseconds", "nsecs", "nsecs.", "Nanoseconds" };
+            Unit nanoseconds = new Unit("nanosecond", nanosecondNames, UnitType.Time, .000000001);
+
+            foreach (string nanosecondName in nanosecondNames)
+            {
+                _dictionary.Add(nanosecondName, nanoseconds);
+            }
             #endregion
         }
 
@@ -606,6 +615,19 @@ namespace Torvitec.Framework
             }
 
             return unit;
+        }
+
+        /// <summary>
+        /// Does the unit exist? Matches as LookupUnit does, exact first, then lower case; a null
+        /// name gives false.
+        /// </summary>
+        public bool Contains(string unit)
+        {
+            if (unit == null)
+            {
+                return false;
+            }
+            return _dictionary.ContainsKey(unit) || _dictionary.ContainsKey(unit.ToLowerInvariant());
         }
 
         /// <summary>

@@ -16,8 +16,7 @@ namespace Torvitec.Framework
 public static class  UnitStrings
 {
     /// <summary>
-    /// The key for the dimensionless unit. Null names and unknown names resolve to it in
-    /// LookupUnit.
+    /// The key for the dimensionless unit. LookupUnit throws for null and unknown names.
     /// </summary>
     public const string Empty         = "";
     
@@ -80,10 +79,7 @@ public static class  UnitStrings
     public const string uvolt         = "microvolt";
 
 
-    /// <summary>
-    /// Lookups must use this exact spelling, "gigahom"; the constant is what the dictionary stores.
-    /// </summary>
-    public const string gigaohm       = "gigahom";
+    public const string gigaohm       = "gigaohm";
     public const string megaohm       = "megaohm";
     public const string kohm          = "kiloohm";
     public const string ohm           = "ohm";

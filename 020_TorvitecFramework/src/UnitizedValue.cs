@@ -59,8 +59,7 @@ public class  UnitizedValue
 
 
     /// <summary>
-    /// An unknown unit name does not throw; LookupUnit turns it into a dimensionless unit with that
-    /// name.
+    /// An unknown unit name throws ArgumentException from LookupUnit.
     /// </summary>
     public UnitizedValue (Double value, String units)
     {
@@ -142,8 +141,7 @@ public class  UnitizedValue
 
     public Double  GetValueAs (String units)
     {
-        // An unknown name becomes a dimensionless unit, so the conversion factor comes from that
-        // unit rather than from an exception.
+        // An unknown name throws ArgumentException from LookupUnit.
         return Value * CurrentUnits.GetConversionFactor (UnitDictionary.Default.LookupUnit (units));
     }
 
@@ -426,14 +424,14 @@ public class  UnitizedValue
              &&
             (UnitType.Empty != uvRight.CurrentUnits.DimensionType))
         {
-            // At least one side must be dimensionless. The result takes the left operand's base
-            // unit, so 3 * (2 m) gives 6 in the empty base unit.
+            // At least one side must be dimensionless. The result takes the base unit of the side
+            // that has a unit, so 3 * (2 m) gives 6 meter.
             throw new ArgumentException (UnitDictionary.IllegalMathOperator (uvLeft.CurrentUnits, uvRight.CurrentUnits, "*"));
         }
 
         double newValue = uvLeft.BaseUnitValue * uvRight.BaseUnitValue;
 
-        return new UnitizedValue (newValue, uvLeft.CurrentUnits.BaseUnit);
+        return new UnitizedValue (newValue, (UnitType.Empty == uvLeft.CurrentUnits.DimensionType ? uvRight : uvLeft).CurrentUnits.BaseUnit);
     }
 
 
