@@ -197,7 +197,7 @@ namespace Log4NetAppenders
                 nlog.Fatal(msg);
             if (log4NetLevel == Level.Error)
                 nlog.Error(msg);
-            if (log4NetLevel == Level.Warn || log4NetLevel == Level.Notice || log4NetLevel == Level.Fine)
+            if (log4NetLevel == Level.Warn || log4NetLevel == Level.Notice)
                 nlog.Warn(msg);
             if (log4NetLevel == Level.Debug)
                 nlog.Debug(msg);

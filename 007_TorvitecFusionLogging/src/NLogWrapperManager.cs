@@ -7,6 +7,7 @@ using NLog;
 using NLog.Config;
 using NLog.Targets;
 using Torvitec.Logging;
+using ILogger = Torvitec.Logging.ILogger;
 
 namespace Torvitec.Fusion.Logging
 {
@@ -20,9 +21,9 @@ namespace Torvitec.Fusion.Logging
             // error.
             LoggingRule rule = new LoggingRule(namePattern, LogLevel.FromOrdinal((int)minLevel), LogManager.Configuration.FindTargetByName(target));
 
-            // Rules added to the live configuration are not applied to existing loggers until NLog
-            // reconfigures, and this method always reports true.
+            // This method always reports true.
             LogManager.Configuration.LoggingRules.Add(rule);
+            LogManager.ReconfigExistingLoggers();
 
             return true;
         }
@@ -35,6 +36,7 @@ namespace Torvitec.Fusion.Logging
             rule.Final = final;
 
             LogManager.Configuration.LoggingRules.Add(rule);
+            LogManager.ReconfigExistingLoggers();
 
             return true;
         }
@@ -51,6 +53,7 @@ namespace Torvitec.Fusion.Logging
             }
 
             LogManager.Configuration.LoggingRules.Add(rule);
+            LogManager.ReconfigExistingLoggers();
 
             return true;
         }
@@ -66,6 +69,7 @@ namespace Torvitec.Fusion.Logging
             rule.Final = final;
 
             LogManager.Configuration.LoggingRules.Add(rule);
+            LogManager.ReconfigExistingLoggers();
 
             return true;
         }
@@ -84,6 +88,7 @@ namespace Torvitec.Fusion.Logging
             if (targetList.Count > 0)
             {
                 LogManager.Configuration.AddTarget(name, targetList[0]);
+                LogManager.ReconfigExistingLoggers();
                 addTargetSucceeded = true;
             }
             return addTargetSucceeded;
@@ -103,6 +108,7 @@ namespace Torvitec.Fusion.Logging
             {
                 LogManager.Configuration.AddTarget(target.Name, target);
             }
+            LogManager.ReconfigExistingLoggers();
             return addTargetsSucceeded;
         }
 

@@ -68,10 +68,8 @@ namespace TSWrapper.LogLib
 			{
 				return 0;
 			}
-			// Fine is grouped with the warning levels here, not with the finer trace levels.
 			if (level == log4net.Core.Level.Warn ||
-				level == log4net.Core.Level.Notice ||
-				level == log4net.Core.Level.Fine)
+				level == log4net.Core.Level.Notice)
 			{
 				return 1;
 			}
