@@ -21,8 +21,9 @@ namespace Libraries
                 case "units": return Units(args);
                 case "log": return LogLines(args);
                 case "settings": return Settings(args);
+                case "appenders": return Appenders(args);
                 default:
-                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER");
+                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE");
                     return 2;
             }
         }
