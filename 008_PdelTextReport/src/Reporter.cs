@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using NationalInstruments.TestStand.Interop.API;
+using TextReport;
 
 namespace PdelTextReport
 {
@@ -87,7 +88,7 @@ namespace PdelTextReport
                     newReportStart.Add(i);
             }
 
-            pdelFiles.Count = newReportStart.Count;
+            pdelFiles.Count = ResultListItems.Count;
             pdelFiles.NewReportIndices = newReportStart.ToArray();
 
             return pdelFiles;
@@ -573,7 +574,7 @@ namespace PdelTextReport
 
                             // The first lookup with an empty code only serves the IsAFullTest
                             // split; this second lookup uses the real code to detect a repeat.
-                            resultListItem = CheckIfFullTestOrDuplicatePcode(result, pCode);
+                            resultListItem = GetCurrentDictionary(pCode);
 
                             // Add throws on a duplicate key, so the item is added only when the
                             // returned group lacks the code.
@@ -641,7 +642,7 @@ namespace PdelTextReport
                                     // repeated code within one multi-measurement step moves it and
                                     // later ones to a new group. Add here never sees a duplicate
                                     // key, since the lookup just opened a group without that code.
-                                    resultListItem = CheckIfFullTestOrDuplicatePcode(result, pCode);
+                                    resultListItem = GetCurrentDictionary(pCode);
                                     resultListItem.Add(pCode, new ResultListItem
                                     {
                                         Code = pCode,
