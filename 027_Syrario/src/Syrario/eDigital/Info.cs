@@ -1,5 +1,4 @@
 using Syrario.Instruments.eDigital.PlugIn;
-using InstrException = Syrario.Instruments.eDigital.PlugIn.Exceptions;
 
 namespace Syrario.eDigital
 {

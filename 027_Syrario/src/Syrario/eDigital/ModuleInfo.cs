@@ -1,6 +1,5 @@
 using System;
 using Syrario.Instruments.eDigital.PlugIn;
-using InstrException = Syrario.Instruments.eDigital.PlugIn.Exceptions;
 
 namespace Syrario.eDigital
 {

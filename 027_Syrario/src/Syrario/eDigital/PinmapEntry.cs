@@ -1,6 +1,5 @@
 using System;
 using Ivi.Driver;
-using Ivi.Driver.CloneUtilities;
 using Hw = Syrario.Instruments.eDigital.PlugIn;
 
 namespace Syrario.eDigital

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Ivi.Driver;
-using Ivi.Driver.CloneUtilities;
 using Hw = Syrario.Instruments.eDigital.PlugIn;
 
 namespace Syrario.eDigital

@@ -4,7 +4,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.IO;
 using Ivi.Driver;
-using Ivi.Driver.CloneUtilities;
 using Hw = Syrario.Instruments.eDigital.PlugIn;
 
 namespace Syrario.eDigital

@@ -1,5 +1,4 @@
 using Ivi.Driver;
-using Ivi.Driver.CloneUtilities;
 using Hw = Syrario.Instruments.eDigital.PlugIn;
 
 namespace Syrario.eDigital
@@ -38,6 +37,16 @@ namespace Syrario.eDigital
 		public void Deserialize(string filename)
 		{
 			_parent._instrument.Deserialize(filename);
+		}
+
+		public void LoadResetState(string filename)
+		{
+			_parent._instrument.LoadResetState(filename);
+		}
+
+		public void LoadDisableState(string filename)
+		{
+			_parent._instrument.LoadDisableState(filename);
 		}
 		#endregion
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Ivi.Driver;
-using Ivi.Driver.CloneUtilities;
 using Hw = Syrario.Instruments.eDigital.PlugIn;
 
 namespace Syrario.eDigital
@@ -67,6 +66,24 @@ namespace Syrario.eDigital
 
 			_parent._instrument.Static.SetChannelOpcode((Hw.PinOpcode)opcode, hwChannelList);
 
+			return this;
+		}
+
+		public IStaticPattern SetGroupOpcode(GroupOpcode opcode, int pinmapIndex, params byte[] value)
+		{
+			_parent.SetGroupOpcodeHelper(_parent._instrument.Static.SetChannelOpcode, opcode, pinmapIndex, value);
+			return this;
+		}
+
+		public IStaticPattern SetGroupOpcode(GroupOpcode opcode, int pinmapIndex, uint value)
+		{
+			_parent.SetGroupOpcodeHelper(_parent._instrument.Static.SetChannelOpcode, opcode, pinmapIndex, value);
+			return this;
+		}
+
+		public IStaticPattern SetGroupOpcode(GroupOpcode opcode, int pinmapIndex, ulong value)
+		{
+			_parent.SetGroupOpcodeHelper(_parent._instrument.Static.SetChannelOpcode, opcode, pinmapIndex, value);
 			return this;
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using Ivi.Driver;
-using Ivi.Driver.CloneUtilities;
 using Hw = Syrario.Instruments.eDigital.PlugIn;
 
 namespace Syrario.eDigital
@@ -108,7 +107,7 @@ namespace Syrario.eDigital
 		{
 			get
 			{
-				return _parent._instrument.Alignment.Status;
+				return (AlignmentStatus)_parent._instrument.Alignment.Status;
 			}
 		}
 

@@ -1,5 +1,4 @@
 using Ivi.Driver;
-using Syrario.eDigital.PlugIn;
 
 namespace Syrario.eDigital
 {

@@ -776,7 +776,7 @@ namespace Syrario.eDigital
 	/// <summary>
 	/// Root interface of the driver.
 	/// </summary>
-	public interface IeDigital
+	public interface IeDigital : IIviDriver
 	{
 		IPinmap Pinmap { get; }
 
@@ -809,6 +809,13 @@ namespace Syrario.eDigital
 	public interface IeDigitalDebugSignal : IIviRepeatedCapabilityIdentification
 	{
 		DebugSignalSource Source { get; set; }
+	}
+
+	/// <summary>
+	/// The channels, by name.
+	/// </summary>
+	public interface IChannelCollection : IIviRepeatedCapabilityCollection<IChannel>, IEnumerable<IChannel>, IEnumerable
+	{
 	}
 
 	/// <summary>

@@ -14,7 +14,7 @@ namespace Syrario.eDigital {
   /// Synchronizer.LockObject and checks disposal first.
   /// </summary>
   [DriverClass(DefaultImplementation = typeof(eDigital))]
-  public sealed class eDigital: Driver, IeDigital {
+  public sealed class eDigital: Driver, IeDigital, IIviDriverIdentity, IIviDriverOperation, IIviDriverUtility, IPinmap, ISetup, IStatic, IStaticPattern, IStaticReadback, IInfo, IPin, IAlarm, IInstrument, IDynamic, IDynamicPattern, IDynamicPatternControl, IDynamicPatternModifiers, IDynamicReadback, IDynamicExecution, ITiming, ITimingAlignment, ITrigger {
 
     // Public Interface
 
@@ -199,6 +199,12 @@ namespace Syrario.eDigital {
       // When no pinmap option was given, the pinmap stays as PinmapImpl was constructed.
       if (!string.IsNullOrEmpty(_pinmapFilename)) {
          _pinmap.Load(_pinmapFilename);
+      }
+      if (!string.IsNullOrEmpty(_resetStateFilename)) {
+         _setup.LoadResetState(_resetStateFilename);
+      }
+      if (!string.IsNullOrEmpty(_disableStateFilename)) {
+         _setup.LoadDisableState(_disableStateFilename);
       }
     }
 

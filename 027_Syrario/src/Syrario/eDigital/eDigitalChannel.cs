@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using ZennoVex.Nimbus;
-using InstrExceptions = Syrario.Instruments.eDigital.PlugIn.Exceptions;
 
 namespace Syrario.eDigital
 {

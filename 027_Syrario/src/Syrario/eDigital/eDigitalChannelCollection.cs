@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ZennoVex.Nimbus;
-using InstrExceptions = Syrario.Instruments.eDigital.PlugIn.Exceptions;
 
 namespace Syrario.eDigital
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Ivi.Driver;
 using ZennoVex.Nimbus;
-using InstrExceptions = Syrario.Instruments.eDigital.PlugIn.Exceptions;
 
 namespace Syrario.eDigital
 {

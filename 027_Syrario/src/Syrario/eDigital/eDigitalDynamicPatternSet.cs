@@ -510,6 +510,24 @@ namespace Syrario.eDigital
             return this;
         }
 
+        public IDynamicPattern SetGroupOpcode(GroupOpcode opcode, int pinmapIndex, params byte[] value)
+        {
+            this._parent.SetGroupOpcodeHelper(this._parent._instrument.Dynamic.SetChannelOpcode, opcode, pinmapIndex, value);
+            return this;
+        }
+
+        public IDynamicPattern SetGroupOpcode(GroupOpcode opcode, int pinmapIndex, uint value)
+        {
+            this._parent.SetGroupOpcodeHelper(this._parent._instrument.Dynamic.SetChannelOpcode, opcode, pinmapIndex, value);
+            return this;
+        }
+
+        public IDynamicPattern SetGroupOpcode(GroupOpcode opcode, int pinmapIndex, ulong value)
+        {
+            this._parent.SetGroupOpcodeHelper(this._parent._instrument.Dynamic.SetChannelOpcode, opcode, pinmapIndex, value);
+            return this;
+        }
+
         public void End(Syrario.eDigital.TestInstruction test)
         {
             this._parent._instrument.Dynamic.End((SIG_COM_OBJ.TestInstruction) test);
