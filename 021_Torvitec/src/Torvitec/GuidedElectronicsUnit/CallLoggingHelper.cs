@@ -249,7 +249,7 @@ namespace Torvitec.GuidedElectronicsUnit
         /// The return value and the out/ref arguments are logged in one function-return record; the
         /// arguments use the same name/value pairing as FunctionStart.
         /// </summary>
-        public static void FunctionEnd(Type t, string functionName, object returnValue, params object[] outOrRefArgs)
+        public static void FunctionEnd(Type t, string functionName, object returnValue = null, params object[] outOrRefArgs)
         {
             if (!s_helper._callAdapter.IsFunctionReturnLoggingEnabled(s_source))
             {

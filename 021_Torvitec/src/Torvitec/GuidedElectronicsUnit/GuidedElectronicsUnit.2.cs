@@ -7,7 +7,7 @@ namespace Torvitec.GuidedElectronicsUnit
     /// <summary>
     /// The root of the instrument API. Each property exposes one emulated subsystem.
     /// </summary>
-    public interface IGuidedElectronicsUnit
+    public interface IGuidedElectronicsUnit : IIviDriver
     {
         IGuidedElectronicsUnitDiscrete Discrete { get; }
         IGuidedElectronicsUnitInertialMeasurementUnitEmulator InertialMeasurementUnitEmulator { get; }

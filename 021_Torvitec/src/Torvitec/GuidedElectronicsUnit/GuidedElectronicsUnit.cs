@@ -12,15 +12,6 @@ namespace Torvitec.GuidedElectronicsUnit
 
     using Ivi.Driver;
 	
-	using Syrario.HighSpeedUtilities.Simulation;
-
-    using Syrario.Instruments.Diagnostics;
-    using Syrario.Instruments.Diagnostics.FirmwareInformation;
-    using Syrario.Instruments.Diagnostics.Pll;
-
-	using HSSub6020a;
-	using HSSub9100;
-
 	#endregion
 
 	/// <summary>
@@ -32,7 +23,7 @@ namespace Torvitec.GuidedElectronicsUnit
 	[DriverMetadataAttribute(NimbusDriverSubsystem.Instrument)]
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", 
 		Justification="Done so by code generator")]
-	public sealed class GuidedElectronicsUnit : Driver, IGuidedElectronicsUnit, IGuidedElectronicsUnitDiscrete, 
+	public sealed class GuidedElectronicsUnit : Driver, IGuidedElectronicsUnit, IIviDriverIdentity, IIviDriverOperation, IIviDriverUtility, IGuidedElectronicsUnitDiscrete, 
 		IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulator, 
 		IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA, 
 		IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelACS, 
@@ -2874,7 +2865,7 @@ namespace Torvitec.GuidedElectronicsUnit
 				using (AcquireLock())
 				{
 					CheckDisposed();
-					fifoWrCountReturn = Get9100Session().EdaEmulator.ChannelA.CS.FifoWrCount;
+					fifoWrCountReturn = Get9100Session().EdaEmulator.ChannelA.PT.FifoWrCount;
 					PollInstrumentErrors();
 				}
 				return fifoWrCountReturn;

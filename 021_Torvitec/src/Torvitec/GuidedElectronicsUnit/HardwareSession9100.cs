@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using CallLogging;
-using Syrario.HighSpeed.TdfSessionToolkit;
 
 namespace Torvitec.GuidedElectronicsUnit
 {

@@ -1,9 +1,4 @@
-using ZennoVex.Logging.FunctionCalls.Common;
-using ZennoVex.Logging.FunctionCalls.Messages;
-using ZennoVex.Logging.FunctionCalls.Producer;
-using Syrario.Instruments.Logging.Client.Common;
 using ZennoVex.Nimbus;
-using ZennoVex.Nimbus.Messaging;
 
 namespace Torvitec.GuidedElectronicsUnit
 {

@@ -4,9 +4,9 @@ namespace Torvitec.GuidedElectronicsUnit
     {
         public IdaStatus(uint status)
         {
-            // The masked bit is cast without a shift, so PllState receives 0 or 2 and ResetState
-            // receives 0 or 1.
-            GeuToII40MhzClockLocked = (PllState) (int) (status & (uint) BitMask.GeuToII40MhzClockLocked);
+            // The clock bit (bit 1) is shifted down, so PllState receives 0 or 1; the reset bit is
+            // bit 0, so ResetState receives 0 or 1 as it stands.
+            GeuToII40MhzClockLocked = (PllState) (int) ((status & (uint) BitMask.GeuToII40MhzClockLocked) >> 1);
             IIEmulatorReset = (ResetState) (int) (status & (uint) BitMask.IIEmulatorReset);
         }
 

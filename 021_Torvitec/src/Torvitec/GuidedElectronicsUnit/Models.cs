@@ -1,5 +1,4 @@
 using ZennoVex.Nimbus;
-using ZennoVex.Nimbus.Messaging;
 
 namespace Torvitec.GuidedElectronicsUnit
 {

@@ -1,7 +1,3 @@
-using Syrario.Common.Bitmapping;
-using Syrario.Common.Collections;
-using Syrario.Instruments.SyrarioDrivenFpga;
-
 namespace Torvitec.GuidedElectronicsUnit
 {
     /// <summary>
