@@ -12,7 +12,8 @@ namespace Drivers
         {
             string verb = args.Length > 0 ? args[0] : "";
             if (verb == "geu") return GuidedElectronicsUnit(args);
-            Console.WriteLine("usage: Drivers.exe geu");
+            if (verb == "edigital") return EDigital(args);
+            Console.WriteLine("usage: Drivers.exe geu | edigital");
             return 2;
         }
     }
