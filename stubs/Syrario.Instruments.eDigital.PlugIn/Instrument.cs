@@ -203,7 +203,6 @@ namespace Syrario.Instruments.eDigital.PlugIn
         public Timing Timing { get; private set; }
         public Alignment Alignment { get; private set; }
         public Alarm Alarm { get; private set; }
-        public bool IsClosed { get; private set; }
 
         /// <summary>
         /// Clearing it puts the instrument in its disable state, from the file given for it.
@@ -221,9 +220,11 @@ namespace Syrario.Instruments.eDigital.PlugIn
             }
         }
 
+        /// <summary>
+        /// The simulated device holds no connection or handle to release.
+        /// </summary>
         public void Close()
         {
-            IsClosed = true;
         }
 
         public SelfTestResult SelfTest()
