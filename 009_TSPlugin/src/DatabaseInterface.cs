@@ -34,8 +34,6 @@ namespace TSPlugin
 
         try
         {
-            // When a key is missing, ReadDatabaseFile returns a "not found" text instead of an
-            // empty string. Parse then throws, and this method reports failure.
             powerFail = ReadDatabaseFile(uut, modelPlugin, createIfMissing, out powerDownTime, out powerUpDuration, out errorCode, out errorMsg);
 
             if (!powerDownTime.Equals(string.Empty))
@@ -165,18 +163,17 @@ namespace TSPlugin
             EPDataClient client = new EPDataClient(epdServer, ".");
 
             string currentData = client.GetPluginData(uutSerial, uutPart);
-            // An empty response makes Deserialize throw, which is reported as a failure.
-            Dictionary<string, string> existingData = Deserialize(currentData);
+            Dictionary<string, string> existingData = string.IsNullOrEmpty(currentData) ? new Dictionary<string, string>() : Deserialize(currentData);
 
             // Retrieve the values by key
             if (!existingData.TryGetValue("Power_TestCount_LastPowerDownTime", out lastPowerDownTime))
             {
-                lastPowerDownTime = "Last Power Down Time not found";
+                lastPowerDownTime = string.Empty;
             }
 
             if (!existingData.TryGetValue("PowerCycleWaitTime_LastPowerUpDuration", out lastPowerUpDuration))
             {
-                lastPowerUpDuration = "Last Power Up Duration not found";
+                lastPowerUpDuration = string.Empty;
             }
         }
         catch (NullReferenceException ex)

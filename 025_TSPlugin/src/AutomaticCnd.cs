@@ -513,7 +513,7 @@ namespace TSPlugin
             else if (retestRequirements.RetestIndex >= 0)
             {
                 int jumpIndex = -1;
-                if (_fastRetestPolicy.RetestMode == RetestMode.Undefined)
+                if (_fastRetestPolicy.RetestMode == RetestMode.Static)
                 {
                     if (!retestRequirements.FullRetestRequired && _fastRetestPolicy.IsPartialAllowed)
                     {
@@ -774,7 +774,7 @@ namespace TSPlugin
 
         /// <summary>
         /// Starts a retest cycle for the failing step. It does nothing in interactive mode, when
-        /// the retest mode is None, or when no failed pcode is found.
+        /// the retest mode is Undefined, or when no failed pcode is found.
         /// </summary>
         private static void RunCndTests(SequenceContext sequenceContext)
         {
@@ -788,14 +788,14 @@ namespace TSPlugin
                 FindClientSequenceContext(sequenceContext, ref clientSequenceContext, clientStep);
                 string pcodeNumber = FindPCodeNumberAndIndex(clientSequenceContext, clientStep, ref measurementIndex);
 
-                if (_fastRetestPolicy.RetestMode == RetestMode.None || pcodeNumber.Equals(string.Empty))
+                if (_fastRetestPolicy.RetestMode == RetestMode.Undefined || pcodeNumber.Equals(string.Empty))
                 {
                     if (pcodeNumber.Equals(string.Empty))
                     {
                         Log<AutomaticCND>.Info($"No pcode for failed test: {clientStep.Name}, exiting AutoCND process early.");
                     }
 
-                    if (_fastRetestPolicy.RetestMode == RetestMode.None)
+                    if (_fastRetestPolicy.RetestMode == RetestMode.Undefined)
                     {
                         Log<AutomaticCND>.Info("FAST Retest Mode is Undefined, exiting AutoCND process early.");
                     }
@@ -844,7 +844,7 @@ namespace TSPlugin
                     }
 
                     // This can only be done at the main sequence level
-                    if (_fastRetestPolicy.RetestMode == RetestMode.Undefined && !_fastRetestPolicy.IsPartialAllowed)
+                    if (_fastRetestPolicy.RetestMode == RetestMode.Static && !_fastRetestPolicy.IsPartialAllowed)
                     {
                         // TestSequenceThread CallStack needs to be 1
                         while (sequenceContext.CallStackDepth > 1)
@@ -882,7 +882,7 @@ namespace TSPlugin
             string compMember = "Comp";
             string extendedCompMember = $"Result.Measurement[{measurementIndex}].Comp";
 
-            if (_fastRetestPolicy.RetestMode == RetestMode.Undefined)
+            if (_fastRetestPolicy.RetestMode == RetestMode.Static)
             {
                 retestRequirements.TotalRetests = _fastRetestPolicy.Retests;
                 retestRequirements.FullRetestRequired = _fastRetestPolicy.IsFinalFullRequired;
