@@ -10,6 +10,7 @@ using TALSADEX.DataContracts;
 using TALSADEX.DataContracts.Translate;
 using Binding = System.ServiceModel.Channels.Binding;
 using FastRetestPolicy = TALSADEX.Core.Models.FastRetestPolicy;
+using FastTestPositionData = TALSADEX.DataContracts.FastTestPositionData;
 
 namespace TALSADEX.TRS.Client
 {

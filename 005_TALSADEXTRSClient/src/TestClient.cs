@@ -9,6 +9,7 @@ using System.ServiceModel.Channels;
 using System.Threading;
 using ActionResult = TALSADEX.Core.Models.ActionResult;
 using RequestedAction = TALSADEX.Core.Models.RequestedAction;
+using TestResult = TALSADEX.Core.Models.TestResult;
 
 namespace TALSADEX.TRS.Client
 {
@@ -98,14 +99,14 @@ namespace TALSADEX.TRS.Client
                     serviceClient.Open();
                     serviceClient.ProcessTestInfo(requestedAction.ToRequestedAction(), sessionId);
                     retVal.Data = string.Empty;
-                    retVal.Result = TestResult.Passed;
+                    retVal.Result = TestResult.Pass;
                     retVal.ResultMessage = "Action successfully received by TRS";
                 }
                 catch (Exception ex)
                 {
                     serviceClient.Abort();
                     retVal.Data = ex.ToString();
-                    retVal.Result = TestResult.Failed;
+                    retVal.Result = TestResult.Fail;
                     retVal.ResultMessage = ex.Message;
                 }
             }
@@ -326,9 +327,7 @@ namespace TALSADEX.TRS.Client
 
         public string GetServiceStatus()
         {
-            using (var serviceClient = new TRSClient.EPStatusClient(
-                 new NetNamedPipeBinding(),
-                 new EndpointAddress($"{NameOrAddress}EPStatus")))
+            using (var serviceClient = GetEpStatusClient())
             {
                 try
                 {
@@ -396,7 +395,8 @@ namespace TALSADEX.TRS.Client
         {
             try
             {
-                OperatorInterfaceClient.Open();
+                if (OperatorInterfaceClient.State == CommunicationState.Created)
+                    OperatorInterfaceClient.Open();
                 OperatorInterfaceClient.Handshake(caller);
             }
             catch (Exception)

@@ -394,7 +394,7 @@ namespace TALSADEX.TRS.Client
 			//Is an address
 			if (IsAddress)
 			{
-				return new EPStatusClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress(new Uri(NameOrAddress + "EPSTatus"), EndpointIdentity.CreateDnsIdentity("localhost")));
+				return new EPStatusClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress(new Uri(NameOrAddress + "EPStatus"), EndpointIdentity.CreateDnsIdentity("localhost")));
 			}
 
 			//should be configured

@@ -15,7 +15,7 @@ namespace TALSADEX.TRS.Client
 	{
 		public TrsTestSession(string partNumber, string serialNumber, int operationNumber, string workOrder,
 			string operatorId, string originatingClient, string testStationId, string equipmentId,
-			ProcessingMode processingMode = ProcessingMode.BufferAndForward, TestResult testResult = TestResult.Unknown, string address = "net.pipe://localhost/")
+			ProcessingMode processingMode = ProcessingMode.Automatic, TestResult testResult = TestResult.Undefined, string address = "net.pipe://localhost/")
 		{
 			// Every new session gets a fresh GUID as SessionId, and all actions are correlated by
 			// it. StartTime is local time.
@@ -299,7 +299,7 @@ namespace TALSADEX.TRS.Client
 		{
 			// Open sends no characteristics or as-builds. This goes through SendTestResults,
 			// whereas the Sync variant below waits for the result.
-			var result = PostResultToPrism(operatorUsername, operatorPassword, prismBehavior, PrismAction.Open, null,
+			var result = PostResultToPrism(operatorUsername, operatorPassword, prismBehavior, PrismAction.StartOperation, null,
 				null);
 			resultMessage = result.ResultMessage;
 			return result.Result == TestResult.Pass;
@@ -312,7 +312,7 @@ namespace TALSADEX.TRS.Client
 			{
 				OperatorUsername = operatorUsername,
 				OperatorPassword = operatorPassword,
-				PrismAction = PrismAction.Open,
+				PrismAction = PrismAction.StartOperation,
 				Behavior = prismBehavior,
 				Characteristics = null,
 				AsBuildsItems = null

@@ -58,6 +58,27 @@ namespace TALSADEX.TRS.Client.TRSClient {
         TALSADEX.DataContracts.ServiceStatus GetServiceStatus();
     }
     
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class EPStatusClient : System.ServiceModel.ClientBase<EPStatus>, EPStatus {
+        
+        public EPStatusClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+        
+        public EPStatusClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        public bool IsAlive() {
+            return base.Channel.IsAlive();
+        }
+        
+        public TALSADEX.DataContracts.ServiceStatus GetServiceStatus() {
+            return base.Channel.GetServiceStatus();
+        }
+    }
+    
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(ConfigurationName="TRSClient.IOperatorInterface", CallbackContract=typeof(IOperatorInterfaceCallback))]
     public interface IOperatorInterface {
@@ -77,6 +98,27 @@ namespace TALSADEX.TRS.Client.TRSClient {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IOperatorInterface/IsSequenceRunning", ReplyAction="http://tempuri.org/IOperatorInterface/IsSequenceRunningResponse")]
         bool IsSequenceRunning();
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class OperatorInterfaceClient : System.ServiceModel.DuplexClientBase<IOperatorInterface>, IOperatorInterface {
+        
+        public OperatorInterfaceClient(System.ServiceModel.InstanceContext callbackInstance, string endpointConfigurationName) : 
+                base(callbackInstance, endpointConfigurationName) {
+        }
+        
+        public OperatorInterfaceClient(System.ServiceModel.InstanceContext callbackInstance, System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(callbackInstance, binding, remoteAddress) {
+        }
+        
+        public void Handshake(string caller) {
+            base.Channel.Handshake(caller);
+        }
+        
+        public void MenuCommand(string command) {
+            base.Channel.MenuCommand(command);
+        }
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]

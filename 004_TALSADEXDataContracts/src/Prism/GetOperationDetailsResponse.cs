@@ -17,10 +17,7 @@ namespace TALSADEX.DataContracts.Prism
         [DataMember]
         public string ErrorMessage { get; set; }
 
-        /// <summary>
-        /// This property has no DataMember attribute. The data contract serializer therefore leaves
-        /// it out of the message.
-        /// </summary>
+        [DataMember]
         public ICs ICs { get; set; }
 
         [DataMember]

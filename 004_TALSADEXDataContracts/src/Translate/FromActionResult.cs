@@ -16,7 +16,7 @@ namespace TALSADEX.DataContracts.Translate
                 Id = from.Id,
                 EndTime = from.EndTime,
                 StartTime = from.StartTime,
-                Result = from.Result,
+                Result = (TestResult)from.Result,
                 ResultMessage = from.ResultMessage,
                 RequestedAction = FromRequestedAction.ToRequestedAction(from.RequestedAction),
                 Data = from.Data
@@ -30,7 +30,7 @@ namespace TALSADEX.DataContracts.Translate
         /// <summary>
         /// Reverse direction: the bytes are wrapped in a new memory stream positioned at the start.
         /// </summary>
-        public static TALSADEX.Core.Models.ActionResult ToActionResult(ActionResult from)
+        public static TALSADEX.Core.Models.ActionResult ToActionResult(this ActionResult from)
         {
             if (from == null) return null;
             var am = new TALSADEX.Core.Models.ActionResult
@@ -38,7 +38,7 @@ namespace TALSADEX.DataContracts.Translate
                 Id = from.Id,
                 EndTime = from.EndTime,
                 StartTime = from.StartTime,
-                Result = from.Result,
+                Result = (TALSADEX.Core.Models.TestResult)from.Result,
                 ResultMessage = from.ResultMessage,
                 RequestedAction = FromRequestedAction.ToRequestedAction(from.RequestedAction),
                 Data = from.Data

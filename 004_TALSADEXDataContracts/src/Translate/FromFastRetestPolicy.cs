@@ -31,7 +31,7 @@ namespace TALSADEX.DataContracts.Translate
             return am;
         }
 
-        public static TALSADEX.Core.Models.FastRetestPolicy ToFastRetestPolicy(FastRetestPolicy from)
+        public static TALSADEX.Core.Models.FastRetestPolicy ToFastRetestPolicy(this FastRetestPolicy from)
         {
             if (from == null) return null;
             var am = new TALSADEX.Core.Models.FastRetestPolicy

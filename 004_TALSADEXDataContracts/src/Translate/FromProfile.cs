@@ -35,7 +35,7 @@ namespace TALSADEX.DataContracts.Translate
                 OperatorId = from.OperatorId,
                 OriginatingClient = from.OriginatingClient,
                 PartNumber = from.PartNumber,
-                ProcessingMode = from.ProcessingMode,
+                ProcessingMode = (ProcessingMode)from.ProcessingMode,
                 ProfileActions = null,
                 WorkOrder = from.WorkOrder
             };
@@ -57,7 +57,7 @@ namespace TALSADEX.DataContracts.Translate
                 OperatorId = from.OperatorId,
                 OriginatingClient = from.OriginatingClient,
                 PartNumber = from.PartNumber,
-                ProcessingMode = from.ProcessingMode,
+                ProcessingMode = (TALSADEX.Core.Models.ProcessingMode)from.ProcessingMode,
                 ProfileActions = null,
                 WorkOrder = from.WorkOrder
             };

@@ -13,7 +13,7 @@ namespace TALSADEX.DataContracts.Translate
     public static class FromRequestedAction // convert back and forth
     {
         //Convert from core model to data contract
-        public static RequestedAction ToRequestedAction(TALSADEX.Core.Models.RequestedAction from)
+        public static RequestedAction ToRequestedAction(this TALSADEX.Core.Models.RequestedAction from)
         {
             // cannot translate a null object
             if (from == null)
@@ -131,7 +131,7 @@ namespace TALSADEX.DataContracts.Translate
                     Id = ra.Id,
                     ProfileId = pid,
                     ConvertedFilePath = ra.ConvertedFilePath,
-                    FileType = ra.FileType,
+                    FileType = (FileType)ra.FileType,
                     OriginalFilePath = ra.OriginalFilePath,
                     StyleFilePath = ra.StyleFilePath,
                     IsRequired = ra.IsRequired,
@@ -141,10 +141,10 @@ namespace TALSADEX.DataContracts.Translate
                 // Stream content is converted to a byte array for the wire. A null stream leaves
                 // the contract field unset rather than producing an empty array.
                 if (ra.OriginalFileContent != null)
-                    converterReq.OriginalFileContent = TALSADEX.Core.Models.Extensions.StreamExtension.ToByteArray(ra.OriginalFileContent);
+                    converterReq.OriginalFileContent = StreamExtension.ToByteArray(ra.OriginalFileContent);
 
                 if (ra.StyleFileContent != null)
-                    converterReq.StyleFileContent = TALSADEX.Core.Models.Extensions.StreamExtension.ToByteArray(ra.StyleFileContent);
+                    converterReq.StyleFileContent = StreamExtension.ToByteArray(ra.StyleFileContent);
 
 
                 return converterReq;
@@ -174,7 +174,7 @@ namespace TALSADEX.DataContracts.Translate
 
                 // The PDEL content is only read into bytes when a stream is present.
                 if (ra.PdelFileContent != null)
-                    tr.PdelFileContent = TALSADEX.Core.Models.Extensions.StreamExtension.ToByteArray(ra.PdelFileContent);
+                    tr.PdelFileContent = StreamExtension.ToByteArray(ra.PdelFileContent);
 
                 return tr;
             }
@@ -215,8 +215,8 @@ namespace TALSADEX.DataContracts.Translate
                     OperatorPassword = ra.OperatorPassword,
                     IsRequired = ra.IsRequired,
                     IsUnrecordable = ra.IsUnrecordable,
-                    Behavior = ra.Behavior,
-                    PrismAction = ra.PrismAction,
+                    Behavior = (PrismBehavior)ra.Behavior,
+                    PrismAction = (PrismAction)ra.PrismAction,
                     Characteristics = Prism.FromCharacteristic.ToCharacteristicList(ra.Characteristics),
                     AsBuildsItems = Prism.FromAsBuildsItem.ToAsBuildsItemList(ra.AsBuildsItems)
                 };
@@ -392,7 +392,7 @@ namespace TALSADEX.DataContracts.Translate
                     Id = ra.Id,
                     ProfileId = ra.ProfileId.ToString(),
                     ConvertedFilePath = ra.ConvertedFilePath,
-                    FileType = ra.FileType,
+                    FileType = (TALSADEX.Core.Models.Actions.FileType)ra.FileType,
                     OriginalFilePath = ra.OriginalFilePath,
                     StyleFilePath = ra.StyleFilePath,
                     IsRequired = ra.IsRequired,
@@ -459,8 +459,8 @@ namespace TALSADEX.DataContracts.Translate
                     OperatorPassword = ra.OperatorPassword,
                     IsRequired = ra.IsRequired,
                     IsUnrecordable = ra.IsUnrecordable,
-                    Behavior = ra.Behavior,
-                    PrismAction = ra.PrismAction,
+                    Behavior = (TALSADEX.Core.Models.Actions.PrismBehavior)ra.Behavior,
+                    PrismAction = (TALSADEX.Core.Models.Actions.PrismAction)ra.PrismAction,
                     Characteristics = Prism.FromCharacteristic.ToCharacteristicList(ra.Characteristics),
                     AsBuildsItems = Prism.FromAsBuildsItem.ToAsBuildsItemList(ra.AsBuildsItems)
                 };

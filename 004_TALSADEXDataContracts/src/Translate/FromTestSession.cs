@@ -33,8 +33,8 @@ namespace TALSADEX.DataContracts.Translate
                         OriginatingClient = from.OriginatingClient,
                         PartNumber = from.PartNumber,
                         SerialNumber = from.SerialNumber,
-                        ProcessingMode = from.ProcessingMode,
-                        TestResult = from.TestResult,
+                        ProcessingMode = (ProcessingMode)from.ProcessingMode,
+                        TestResult = (TestResult)from.TestResult,
                         WorkOrder = from.WorkOrder,
                         EquipmentId = from.EquipmentId,
                         TestStationId = from.TestStationId
@@ -65,8 +65,8 @@ namespace TALSADEX.DataContracts.Translate
                 OriginatingClient = from.OriginatingClient,
                 PartNumber = from.PartNumber,
                 SerialNumber = from.SerialNumber,
-                ProcessingMode = from.ProcessingMode,
-                TestResult = from.TestResult,
+                ProcessingMode = (TALSADEX.Core.Models.ProcessingMode)from.ProcessingMode,
+                TestResult = (TALSADEX.Core.Models.TestResult)from.TestResult,
                 WorkOrder = from.WorkOrder,
                 EquipmentId = from.EquipmentId,
                 TestStationId = from.TestStationId

@@ -88,6 +88,31 @@ namespace TALSADEX.TRS.Client.TrsDomainService
         TALSADEX.DataContracts.ServiceStatus GetServiceStatus();
     }
 
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class EPStatusClient : System.ServiceModel.ClientBase<EPStatus>, EPStatus
+    {
+        public EPStatusClient(string endpointConfigurationName) :
+                base(endpointConfigurationName)
+        {
+        }
+
+        public EPStatusClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) :
+                base(binding, remoteAddress)
+        {
+        }
+
+        public bool IsAlive()
+        {
+            return base.Channel.IsAlive();
+        }
+
+        public TALSADEX.DataContracts.ServiceStatus GetServiceStatus()
+        {
+            return base.Channel.GetServiceStatus();
+        }
+    }
+
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(ConfigurationName="TrsDomainService.IPrismService")]
     public interface IPrismService

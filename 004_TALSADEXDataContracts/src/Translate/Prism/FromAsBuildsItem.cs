@@ -54,7 +54,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
             return toAsBuildsItem;
         }
 
-        public static List<TALSADEX.DataContracts.Prism.AsBuildsItem> ToAsBuildsItemList(List<TALSADEX.Core.Models.Prism.AsBuildsItem> from)
+        public static List<TALSADEX.DataContracts.Prism.AsBuildsItem> ToAsBuildsItemList(this List<TALSADEX.Core.Models.Prism.AsBuildsItem> from)
         {
             if (from == null)
             {

@@ -60,7 +60,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
             return toCharacteristic;
         }
 
-        public static List<TALSADEX.DataContracts.Prism.Characteristic> ToCharacteristicList(List<TALSADEX.Core.Models.Prism.Characteristic> from)
+        public static List<TALSADEX.DataContracts.Prism.Characteristic> ToCharacteristicList(this List<TALSADEX.Core.Models.Prism.Characteristic> from)
         {
             if (from == null)
             {

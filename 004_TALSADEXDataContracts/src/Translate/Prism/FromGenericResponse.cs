@@ -30,7 +30,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
         }
 
         //Convert from data contract to core model
-        public static TALSADEX.Core.Models.Prism.GenericResponse ToGenericResponse(TALSADEX.DataContracts.Prism.GenericResponse from)
+        public static TALSADEX.Core.Models.Prism.GenericResponse ToGenericResponse(this TALSADEX.DataContracts.Prism.GenericResponse from)
         {
             if (from == null)
             {

@@ -39,7 +39,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
         /// The flat Result and ErrorMessage are folded back into a GenericResponse. A missing ICs
         /// wrapper or ItemList yields a null ICs list.
         /// </summary>
-        public static Core.Models.Prism.OperationDetailResponse ToOperationDetailsResponse(DataContracts.Prism.GetOperationDetailsResponse from)
+        public static Core.Models.Prism.OperationDetailResponse ToOperationDetailsResponse(this DataContracts.Prism.GetOperationDetailsResponse from)
         {
             if(from == null)
                 return null;

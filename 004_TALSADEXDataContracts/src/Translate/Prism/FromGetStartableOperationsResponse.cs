@@ -44,7 +44,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
         /// Each missing wrapper or item list on the wire becomes a null model list, not an empty
         /// one. The lists are copied into new List instances.
         /// </summary>
-        public static Core.Models.Prism.StartableOperationResponse ToStartableOperationResponse(DataContracts.Prism.GetStartableOperationsResponse from)
+        public static Core.Models.Prism.StartableOperationResponse ToStartableOperationResponse(this DataContracts.Prism.GetStartableOperationsResponse from)
         {
             if(from == null)
                 return null;

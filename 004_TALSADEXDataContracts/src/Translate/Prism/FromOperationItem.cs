@@ -57,7 +57,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
         /// <summary>
         /// Mirror of the overload above. Order and count are preserved.
         /// </summary>
-        public static List<Core.Models.Prism.OperationItem> ToOperationItemList(List<DataContracts.Prism.OperationItem> from)
+        public static List<Core.Models.Prism.OperationItem> ToOperationItemList(this List<DataContracts.Prism.OperationItem> from)
         {
             if(from == null)
                 return null;

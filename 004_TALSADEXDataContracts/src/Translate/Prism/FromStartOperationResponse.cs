@@ -28,7 +28,7 @@ namespace TALSADEX.DataContracts.Translate.Prism
         /// A null wire response gives a null model. Missing fields stay null rather than
         /// defaulting.
         /// </summary>
-        public static Core.Models.Prism.StartOperationResponse ToStartOperationResponse(DataContracts.Prism.StartOperationResponse from)
+        public static Core.Models.Prism.StartOperationResponse ToStartOperationResponse(this DataContracts.Prism.StartOperationResponse from)
         {
             if(from == null)
                 return null;
