@@ -21,6 +21,7 @@ namespace Libraries
                 case "units": return Units(args);
                 case "log": return LogLines(args);
                 case "settings": return Settings(args);
+                case "data": return Data(args);
                 default:
                     Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER");
                     return 2;
