@@ -14,6 +14,10 @@ namespace TestStandHost
             switch (verb)
             {
                 case "reports": return Reports(args);
+                case "csv": return Csv(args);
+                case "database": return Database(args);
+                case "powercycle": return PowerCycle(args);
+                case "cnd": return Cnd(args);
                 default:
                     Console.WriteLine("usage: TestStandHost.exe VERB ARGUMENTS (the verbs are listed in README.md)");
                     return 2;
