@@ -13,28 +13,47 @@ namespace TrsServer
     public class GuiStandIn : ITestInfoService, IOperatorInterface, EPStatus
     {
         private readonly Store _store;
+        private readonly TrsStandIn _trs;
         private readonly List<ITestInfoServiceCallback> _subscribers = new List<ITestInfoServiceCallback>();
 
         public GuiStandIn(Store store)
         {
             _store = store;
+            _trs = new TrsStandIn(store);
         }
 
+        /// <summary>
+        /// Records the action and answers through NotifyAction with the result the TRS stand-in
+        /// computes for it; other actions are answered as received.
+        /// </summary>
         public void ProcessTestInfo(RequestedAction requestedAction, string sessionId)
         {
             lock (_store)
             {
                 _store.TestInfos.Add(new KeyValuePair<string, RequestedAction>(sessionId, requestedAction));
             }
-            OperationContext.Current.GetCallbackChannel<ITestInfoServiceCallback>().NotifyAction(new ActionResult
+            ActionResult result;
+            switch (requestedAction)
             {
-                StartTime = DateTime.Now,
-                EndTime = DateTime.Now,
-                RequestedAction = requestedAction,
-                Result = TestResult.Pass,
-                ResultMessage = $"{requestedAction.GetType().Name} received for session {sessionId}",
-                Data = string.Empty
-            });
+                case BarcodeRequestedAction barcode: result = _trs.GenerateBarcode(barcode); break;
+                case ConverterRequestedAction converter: result = _trs.ConvertFile(converter); break;
+                case PrismVerifySNPNAction verify: result = _trs.PrismVerifySNPN(verify); break;
+                case PrismRequestedAction prism: result = _trs.SendToPrism(prism); break;
+                case DragonRequestedAction dragon: result = _trs.SendToDragon(dragon); break;
+                case EmailRequestedAction email: result = _trs.SendEmail(email); break;
+                default:
+                    result = new ActionResult
+                    {
+                        StartTime = DateTime.Now,
+                        EndTime = DateTime.Now,
+                        RequestedAction = requestedAction,
+                        Result = TestResult.Pass,
+                        ResultMessage = $"{requestedAction.GetType().Name} received for session {sessionId}",
+                        Data = string.Empty
+                    };
+                    break;
+            }
+            OperationContext.Current.GetCallbackChannel<ITestInfoServiceCallback>().NotifyAction(result);
         }
 
         /// <summary>
