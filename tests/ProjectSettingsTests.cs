@@ -6,6 +6,11 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// The project folder setting is process-wide: these tests and the plug-in tests that read the
+    /// station's project list run one after another.
+    /// </summary>
+    [Collection("ProjectFolder")]
     public class ProjectSettingsTests
     {
         [Fact]
@@ -16,19 +21,27 @@ namespace Tests
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             var defaults = (ApplicationSettingsBase)Type.GetType("COI.ProjectSettings.Properties.Defaults, COI.ProjectSettings")
                 .GetProperty("Default").GetValue(null);
+            object projectFolder = defaults["ProjectFolder"];
             defaults["ProjectFolder"] = folder;
-            var list = new ProjectSettingsListObject();
-            list.ProjectSettingsList[0].MenuTitle = "Zeta";
-            list.ProjectSettingsList.Add(new ProjectSettings { MenuTitle = "Alpha", DatabaseName = "EPData", Partition = "P1" });
-            list.Save();
-            Assert.True(File.Exists(folder + "COI.Project.List"));
+            try
+            {
+                var list = new ProjectSettingsListObject();
+                list.ProjectSettingsList[0].MenuTitle = "Zeta";
+                list.ProjectSettingsList.Add(new ProjectSettings { MenuTitle = "Alpha", DatabaseName = "EPData", Partition = "P1" });
+                list.Save();
+                Assert.True(File.Exists(folder + "COI.Project.List"));
 
-            var loaded = new ProjectSettingsListObject();
-            loaded.Load();
-            Assert.Equal(new[] { "Alpha", "Zeta" }, loaded.ProjectSettingsList.ConvertAll(p => p.MenuTitle));
-            Assert.Equal("P1", loaded.ProjectSettingsList[0].Partition);
-            Assert.Equal(2, loaded.BoundProjectList.Count);
-            Directory.Delete(folder, true);
+                var loaded = new ProjectSettingsListObject();
+                loaded.Load();
+                Assert.Equal(new[] { "Alpha", "Zeta" }, loaded.ProjectSettingsList.ConvertAll(p => p.MenuTitle));
+                Assert.Equal("P1", loaded.ProjectSettingsList[0].Partition);
+                Assert.Equal(2, loaded.BoundProjectList.Count);
+            }
+            finally
+            {
+                defaults["ProjectFolder"] = projectFolder;
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

@@ -22,6 +22,7 @@ namespace Libraries
                 case "log": return LogLines(args);
                 case "settings": return Settings(args);
                 case "appenders": return Appenders(args);
+                case "data": return Data(args);
                 default:
                     Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE");
                     return 2;
