@@ -75,6 +75,10 @@ namespace Tests
             File.Delete(other);
             File.WriteAllText(NLogConfigFile, File.ReadAllText(Path.Combine(Bin, "NLog.config")).Replace("LogDashboard", "Other").Replace("dashboard.log", "other.log"));
             ILog log = ConfigureAppender("Tests.Dashboard", "Log4NetAppenders.LogDashboardAppender, Log4NetAppenders", "%message");
+            // The appender renders queued events on its start-up thread with the layout it also uses
+            // for live events, so the test logs once that start-up is over.
+            var ready = typeof(Log4NetAppenders.LogDashboardAppender).GetField("_loggerReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            WaitFor(() => (bool)ready.GetValue(null));
 
             log.Info("dropped");
             File.Copy(Path.Combine(Bin, "NLog.config"), NLogConfigFile, true);
