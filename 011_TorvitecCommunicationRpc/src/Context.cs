@@ -1,5 +1,4 @@
 using System;
-using Torvitec.Communication.Ums.Core;
 using System.Linq;
 using System.Runtime.Caching;
 using System.Threading;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using Torvitec.Communication.Ums.Core;
 
 namespace Torvitec.Communication.Rpc
 {

@@ -1,5 +1,4 @@
 using System;
-using Torvitec.Communication.Ums.Core;
 
 namespace Torvitec.Communication.Rpc
 {

@@ -1,5 +1,4 @@
 using System;
-using Torvitec.Communication.Ums.Core;
 using System.Reflection;
 
 namespace Torvitec.Communication.Rpc

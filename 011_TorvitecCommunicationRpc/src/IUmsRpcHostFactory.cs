@@ -1,4 +1,3 @@
-using Torvitec.Communication.Ums.Core;
 
 namespace Torvitec.Communication.Rpc
 {

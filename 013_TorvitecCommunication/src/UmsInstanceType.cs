@@ -9,6 +9,8 @@ namespace Torvitec.Communication
         /// Passed to the factory to select the instance role; exposed again as IUms.Gender.
         /// </summary>
         Client,
-        Server
+        Server,
+        ServerClient = Client,
+        ServerHost = Server
     }
 }

@@ -6,6 +6,8 @@ namespace Torvitec.Communication.Media
     public enum UmsGenderType
     {
         Client,
-        Server
+        Server,
+        ActAsClient = Client,
+        ActAsServer = Server
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Torvitec.Communication;
-using Torvitec.Communication.Rpc.Attributes;
 
 namespace Torvitec.Communication.Rpc
 {

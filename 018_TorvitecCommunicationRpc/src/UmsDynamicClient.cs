@@ -355,7 +355,7 @@ namespace Torvitec.Communication.Rpc
 
         private IUmsMessage CreateMessage(InvokeMemberBinder binder, object[] args)
         {
-            var message = UmsInstance.CreateMessage(binder.Name, UmsMessageType.Request);
+            var message = UmsInstance.CreateMessage(binder.Name, UmsMessageType.Command);
             for (int i = 0; i < binder.CallInfo.ArgumentCount; i++)
             {
                 message.AddParameter(binder.CallInfo.ArgumentNames[i], string.Empty, string.Empty, args[i]);
@@ -463,7 +463,7 @@ namespace Torvitec.Communication.Rpc
         /// </summary>
         public void Abort()
         {
-            var message = UmsInstance.CreateMessage("Abort", UmsMessageType.Request);
+            var message = UmsInstance.CreateMessage("Abort", UmsMessageType.Command);
             UmsInstance.SendMessage(message);
             CloseIfIdle();
         }
@@ -519,7 +519,7 @@ namespace Torvitec.Communication.Rpc
         /// <param name="name">The EPO reason.</param>
         public void EmergencyPowerOff(int level, string name)
         {
-            var message = UmsInstance.CreateMessage("EmergencyPowerOff", UmsMessageType.Request);
+            var message = UmsInstance.CreateMessage("EmergencyPowerOff", UmsMessageType.Command);
             message.AddParameter("Level", "Integer", "", level);
             message.AddParameter("Name", "String", "", name);
             UmsInstance.SendMessage(message);
@@ -590,7 +590,7 @@ namespace Torvitec.Communication.Rpc
         /// <returns>Response Flow.</returns>
         public IUmsMessage SendMessage(string service, string method, params IUmsMessageParameter[] parameters)
         {
-            var message = UmsInstance.CreateMessage(string.Format("{0}.{1}", service, method), UmsMessageType.Request);
+            var message = UmsInstance.CreateMessage(string.Format("{0}.{1}", service, method), UmsMessageType.Command);
 
             if (parameters != null)
             {
@@ -637,7 +637,7 @@ namespace Torvitec.Communication.Rpc
         /// <param name="parameters">The parameters.</param>
         public void SendOneWayMessage(string service, string method, params IUmsMessageParameter[] parameters)
         {
-            var message = UmsInstance.CreateMessage(string.Format("{0}.{1}", service, method), UmsMessageType.Request);
+            var message = UmsInstance.CreateMessage(string.Format("{0}.{1}", service, method), UmsMessageType.Command);
 
             if (parameters != null)
             {

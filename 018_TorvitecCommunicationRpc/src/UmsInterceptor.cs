@@ -536,7 +536,7 @@ namespace Torvitec.Communication.Rpc
         /// <returns>A IUmsMessage.</returns>
         private IUmsMessage CreateMessage(IInvocation invocation, string umsCommand)
         {
-            IUmsMessage message = UmsInstance.CreateMessage(umsCommand, UmsMessageType.Request);
+            IUmsMessage message = UmsInstance.CreateMessage(umsCommand, UmsMessageType.Command);
 
             var param_info = invocation.Method.GetParameters();
             var args = invocation.Arguments;
@@ -705,7 +705,7 @@ namespace Torvitec.Communication.Rpc
         /// </summary>
         public void SendAbort()
         {
-            var msg = UmsInstance.CreateMessage("Abort", UmsMessageType.Request);
+            var msg = UmsInstance.CreateMessage("Abort", UmsMessageType.Command);
             UmsInstance.SendMessage(msg);
             // When CloseOnIdle is set and no request is pending, sending an abort also closes the
             // connection.
@@ -719,7 +719,7 @@ namespace Torvitec.Communication.Rpc
         /// <param name="name">The name of the operator sending the command.</param>
         public void SendEmergencyPowerOff(int level, string name)
         {
-            var msg = UmsInstance.CreateMessage("EmergencyPowerOff", UmsMessageType.Request);
+            var msg = UmsInstance.CreateMessage("EmergencyPowerOff", UmsMessageType.Command);
             msg.AddParameter("Level", "Integer", "", level);
             msg.AddParameter("Name", "String", "", name);
             UmsInstance.SendMessage(msg);
@@ -853,7 +853,7 @@ namespace Torvitec.Communication.Rpc
                             break;
                     }
                     break;
-                case UmsMessageType.Notify:
+                case UmsMessageType.Status:
                     // Notifications are dispatched off the receiving thread, so a slow subscriber
                     // cannot delay acknowledgements or results.
                     Task.Factory.StartNew(() => NotifyStatusListeners(e.Message));
@@ -943,7 +943,7 @@ namespace Torvitec.Communication.Rpc
         /// <returns></returns>
         private IUmsMessage CreateServiceMessage(string service, string method, IUmsMessageParameter[] parameters)
         {
-            IUmsMessage message = CreateMessage(string.Format("{0}.{1}", service, method), UmsMessageType.Request);
+            IUmsMessage message = CreateMessage(string.Format("{0}.{1}", service, method), UmsMessageType.Command);
             foreach (var parameter in parameters)
             {
                 message.AddParameter(parameter);

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using Torvitec.Communication.Rpc.Contracts;
 using Torvitec.Logging;
 
 namespace Torvitec.Communication.Rpc
@@ -45,6 +45,7 @@ namespace Torvitec.Communication.Rpc
         }
 
         private HashSet<IUmsContractHandler> _subscribedHandlers = new HashSet<IUmsContractHandler>();
+        private Dictionary<Assembly, List<IUmsContractHandler>> _assemblyHandlers = new Dictionary<Assembly, List<IUmsContractHandler>>();
 
         public bool GlobalBusy { get; set; }
 
@@ -772,6 +773,45 @@ namespace Torvitec.Communication.Rpc
             AddAttributedMethods(handler, contractType);
             AddAttributedEvents(handler, contractType);
             SubscribeToContractHandlerEvents(handler);
+        }
+
+        /// <summary>
+        /// Composes the assembly and registers every IUmsContractHandler it exports for each of its
+        /// [UmsContract] interfaces.
+        /// </summary>
+        public void RegisterForContracts(Assembly handler)
+        {
+            var container = new CompositionContainer(new AssemblyCatalog(handler));
+            var handlers = container.GetExportedValues<IUmsContractHandler>().ToList();
+            foreach (var contractHandler in handlers)
+            {
+                foreach (var contractType in GetContractTypes(contractHandler))
+                {
+                    RegisterForContract(contractHandler, contractType);
+                }
+            }
+            _assemblyHandlers[handler] = handlers;
+        }
+
+        public void UnregisterForContracts(Assembly handler)
+        {
+            List<IUmsContractHandler> handlers;
+            if (_assemblyHandlers.TryGetValue(handler, out handlers))
+            {
+                foreach (var contractHandler in handlers)
+                {
+                    foreach (var contractType in GetContractTypes(contractHandler))
+                    {
+                        UnregisterForContract(contractHandler, contractType);
+                    }
+                }
+                _assemblyHandlers.Remove(handler);
+            }
+        }
+
+        private static IEnumerable<Type> GetContractTypes(IUmsContractHandler contractHandler)
+        {
+            return contractHandler.GetType().GetInterfaces().Where(i => i.IsDefined(typeof(UmsContractAttribute), false));
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
