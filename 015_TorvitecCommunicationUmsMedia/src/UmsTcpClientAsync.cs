@@ -308,7 +308,7 @@ namespace Torvitec.Communication.Ums.Media
                     _logger.Debug("Closing Client");
                     // The socket is closed first, so a blocked Read in the read task fails and
                     // that task can finish within the wait below.
-                    _client.Close();
+                    var c = _client; if (c != null) c.Close();
                     if (_sendMessageQueue != null)
                     {
                         _sendMessageQueue.CompleteAdding();
@@ -318,12 +318,13 @@ namespace Torvitec.Communication.Ums.Media
                         }
                         // Each task gets up to 5 seconds; a timeout throws, and the remaining
                         // cleanup is skipped.
-                        if (!_writeTask.Wait(5000))
+                        var wt = _writeTask;
+                        if (wt != null && !wt.Wait(5000))
                         {
                             throw new TimeoutException("Waiting for write task timed out");
                         }
 
-                        _writeTask.Dispose();
+                        if (wt != null) wt.Dispose();
                     }
                     if (_readTask != null)
                     {

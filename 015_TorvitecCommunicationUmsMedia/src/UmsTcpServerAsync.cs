@@ -273,7 +273,7 @@ namespace Torvitec.Communication.Ums.Media
             try
             {
                 // Check for any IP.
-                if (IPAddress.Parse(host).Equals(IPAddress.Any))
+                if (IPAddress.Parse(host).Equals(IPAddress.Any) || IPAddress.IsLoopback(IPAddress.Parse(host)))
                 {
                     return true;
                 }

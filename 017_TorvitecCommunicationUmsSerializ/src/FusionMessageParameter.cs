@@ -434,6 +434,7 @@ namespace Torvitec.Communication.Ums.Serialization
         private void ParseParameterValue()
         {
             XElement valueNode = _xml.Element("Value");
+            if (valueNode == null) { _parameterValue = null; return; }
             switch (Type.ToLower())
             {
                 case "string":

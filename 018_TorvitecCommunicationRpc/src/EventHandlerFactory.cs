@@ -51,38 +51,35 @@ namespace Torvitec.Communication.Rpc
         /// <returns>A new EventHandler.</returns>
         public object GetEventHandler(EventInfo info)
         {
-            // Handlers live in a static table keyed by helper name followed by event name. Every
-            // factory with the same helper name therefore reuses the first handler built for an
-            // event of that name. A null info is rejected before that key is formed.
+            // Handler types live in a static table keyed by helper name followed by event name.
+            // Every factory with the same helper name reuses the first type built for an event of
+            // that name, and every call gets its own handler. A null info is rejected before that
+            // key is formed.
             if (info == null)
                 throw new ArgumentNullException("info");
 
             // Create a unique reference for our handler
             string key = this.helperName + info.Name;
 
-            // Get the event handler
-            object handler = eventHandlers[key];
+            // Get the constructor for our handler
+            ConstructorInfo constructor = (ConstructorInfo)eventHandlers[key];
 
-            // If no handler was available
-            if (handler == null)
+            // If no handler type was available
+            if (constructor == null)
             {
-                // Get the constructor for our handler
-                ConstructorInfo constructor =
+                constructor =
                     emitter.GetEventHandlerType(info).GetConstructor(
                     new Type[] { typeof(EventInfo)});
 
-                // The parameters to use to construct our handler
-                object[] initParams = new object[] { info };
-
-                // Create our new handler
-                handler = constructor.Invoke(initParams);
-
-                // Remember our handler for later use
-                eventHandlers.Add(key, handler);
+                // Remember our handler type for later use
+                eventHandlers.Add(key, constructor);
             }
 
-            // Return the handler
-            return handler;
+            // The parameters to use to construct our handler
+            object[] initParams = new object[] { info };
+
+            // Create and return our new handler
+            return constructor.Invoke(initParams);
         }
     }
 }

@@ -249,6 +249,7 @@ namespace Torvitec.Communication.Rpc
                 }
 
                 CloseIfIdle();
+                handled = true;
             }
 
             return handled;
@@ -313,13 +314,13 @@ namespace Torvitec.Communication.Rpc
         [SuppressMessage("Microsoft.Usage", "CA2201:DoNotRaiseReservedExceptionTypes")]
         private static void ThrowResponseException(IUmsMessage iUmsMessage)
         {
-            var ex = (Exception)iUmsMessage.Parameter("Exception").Value;
+            var ex = iUmsMessage.Parameter("Exception").Value as UmsException;
             if (ex == null)
             {
                 _logger.Warn("Deserialized exception was null, creating an empty one with the xml of the message.");
-                ex = new Exception(iUmsMessage.ToLog());
+                ex = new UmsException(iUmsMessage.ToLog());
             }
-            throw ex;
+            throw new System.ServiceModel.FaultException(ex.Message);
         }
 
         private UmsWaiter SendMessage(InvokeMemberBinder binder, IUmsMessage message)

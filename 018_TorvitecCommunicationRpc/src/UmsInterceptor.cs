@@ -1024,21 +1024,21 @@ namespace Torvitec.Communication.Rpc
         }
 
         /// <summary>
-        /// Does nothing in this client.
+        /// Sends an Abort message.
         /// </summary>
         public void Abort()
         {
-            //do nothing
+            SendAbort();
         }
 
         /// <summary>
-        /// Does nothing in this client.
+        /// Sends an EmergencyPowerOff message.
         /// </summary>
         /// <param name="level">The level.</param>
         /// <param name="name">The name.</param>
         public void EmergencyPowerOff(int level, string name)
         {
-            //do nothing
+            SendEmergencyPowerOff(level, name);
         }
 
         /// <summary>

@@ -160,7 +160,7 @@ namespace Torvitec.Communication.Rpc
             // e.Context is expected to be the SynchronizationContext of the task running the
             // command. A context with no entry means the handler has already finished, and the
             // update is dropped.
-            if (!_taskMessageLookup.TryGetValue(e.Context, out source))
+            if (e.Context == null || !_taskMessageLookup.TryGetValue(e.Context, out source))
             {
                 _logger.Warn("Got an etoc update for a message that is not running");
                 return;
@@ -516,6 +516,7 @@ namespace Torvitec.Communication.Rpc
                     // This must come before the lookup Add, because SynchronizationContext.Current
                     // is the key. A null key would make the dictionary throw.
                     SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                    var ctx = SynchronizationContext.Current;
                     lock (_taskMessageLock)
                     {
                         _taskMessageLookup.Add(SynchronizationContext.Current, message);
@@ -550,11 +551,13 @@ namespace Torvitec.Communication.Rpc
                             {
                                 // Runs the target method on an inner task so that the outer task
                                 // can keep sending "OK" heartbeats while it runs.
+                                object[] parameters = null;
                                 var invoke = Task.Factory.StartNew(() =>
                                                                        {
+                                                                           SynchronizationContext.SetSynchronizationContext(ctx);
                                                                            Context.Current.SenderId = message.SenderId;
                                                                            Context.Current.SenderName = message.SenderName;
-                                                                           var parameters = GetParameters(message, method);
+                                                                           parameters = GetParameters(message, method);
                                                                            result = method.Invoke(target, parameters);
                                                                        });
 
@@ -565,11 +568,11 @@ namespace Torvitec.Communication.Rpc
                                 while (!invoke.IsCanceled && !invoke.IsCompleted && !invoke.IsFaulted)
                                 {
                                     // Wait(int) rethrows a faulted task's exception as an
-                                    // AggregateException. Its InnerException is examined in the
-                                    // outer catch below.
+                                    // AggregateException. It is unwrapped in the catch below.
                                     invoke.Wait(1000);
                                     AcknowledgeRequest(message);
                                 }
+                                invoke.Wait();
 
                                 //
                                 //  Complete the response
@@ -578,8 +581,12 @@ namespace Torvitec.Communication.Rpc
                                 {
                                     response.Name = "Complete";
                                     _logger.Trace("Adding output parameters");
-                                    GenerateOutputParams(response, method, inputParams);
+                                    GenerateOutputParams(response, method, parameters);
                                 }
+                            }
+                            catch (AggregateException aex)
+                            {
+                                throw aex.InnerException.GetBaseException();
                             }
                             catch (TargetInvocationException tex)
                             {
@@ -759,11 +766,12 @@ namespace Torvitec.Communication.Rpc
             if (handler is IUmsContractHandler)
             {
                 var contractHandler = handler as IUmsContractHandler;
-                // The handler is keyed by its Name. A second handler with the same name is not
-                // added, but its events are still subscribed above.
-                if (!_umsContractHandlers.ContainsKey(contractHandler.Name))
+                // The handler is keyed by its Name, or its type's full name when it has none. A
+                // second handler with the same name is not added, but its events are still
+                // subscribed above.
+                if (!_umsContractHandlers.ContainsKey(contractHandler.Name ?? handler.GetType().FullName))
                 {
-                    _umsContractHandlers.Add(contractHandler.Name, contractHandler);
+                    _umsContractHandlers.Add(contractHandler.Name ?? handler.GetType().FullName, contractHandler);
                 }
             }
         }
