@@ -609,7 +609,7 @@ namespace Torvitec.Communication.Rpc
                         }
                         catch (Exception ex)
                         {
-                            // Exceptions from the inner task arrive wrapped. A wrapped
+                            // The inner task's exceptions arrive unwrapped from above. A wrapped
                             // UmsBusyException becomes a "Busy" reply, and any other exception is
                             // rethrown to the outer handler, which sends an "Error" reply.
                             if (ex.InnerException != null)
