@@ -319,7 +319,6 @@ namespace Torvitec.TSPlugin
                     service.ClearSequenceContext();
 
                     ((ICommunicationObject)service).Close();
-                    factory.Close();
                 }
                 catch (Exception ex)
                 {
@@ -352,7 +351,6 @@ namespace Torvitec.TSPlugin
                     error.Occurred = service.ClearSocketTable();
 
                     ((ICommunicationObject)service).Close();
-                    factory.Close();
                 }
                 catch (Exception ex)
                 {
@@ -421,7 +419,6 @@ namespace Torvitec.TSPlugin
                     error.Occurred = service.UpdateSocket(data);
 
                     ((ICommunicationObject)service).Close();
-                    factory.Close();
                 }
                 catch
                 {
@@ -451,7 +448,6 @@ namespace Torvitec.TSPlugin
                     service.SetPowerOnFlag(isOn);
 
                     ((ICommunicationObject)service).Close();
-                    factory.Close();
                 }
                 catch
                 {
@@ -473,7 +469,6 @@ namespace Torvitec.TSPlugin
                     service.ShowUI();
 
                     ((ICommunicationObject)service).Close();
-                    factory.Close();
                 }
                 catch (Exception e)
                 {
@@ -987,6 +982,8 @@ namespace Torvitec.TSPlugin
                 {
                     case MachineState.INTERNAL_POWER_SHUTDOWN:
                     {
+                        StopTimer(socketIndex);
+
                         return 0;
                     }
                     case MachineState.INTERNAL_POWER_RECOVER:
@@ -1782,22 +1779,22 @@ namespace Torvitec.TSPlugin
                         pair.Value.TokenSource = null;
 
                         // resolve any Managed interface objects
-                        if (pair.Value.SeqContext != null)
+                        if (pair.Value.SeqContext != null && Marshal.IsComObject(pair.Value.SeqContext))
                         {
                             Marshal.FinalReleaseComObject(pair.Value.SeqContext);
                         }
 
-                        if (pair.Value.ExecutionObject != null)
+                        if (pair.Value.ExecutionObject != null && Marshal.IsComObject(pair.Value.ExecutionObject))
                         {
                             Marshal.FinalReleaseComObject(pair.Value.ExecutionObject);
                         }
 
-                        if (ModelPlugin != null)
+                        if (ModelPlugin != null && Marshal.IsComObject(ModelPlugin))
                         {
                             Marshal.FinalReleaseComObject(ModelPlugin);
                         }
 
-                        if (Uut != null)
+                        if (Uut != null && Marshal.IsComObject(Uut))
                         {
                             Marshal.FinalReleaseComObject(Uut);
                         }

@@ -8,6 +8,10 @@ using System.Text;
 
 namespace FileIO
 {
+    public class SerializeCls
+    {
+    }
+
     public static class Serialize
     {
         /// <summary>

@@ -77,10 +77,17 @@ namespace PowerMonitorService
             }
             catch (Exception ex)
             {
-                _host.Abort();
+                _host?.Abort();
 
-                System.Windows.MessageBox.Show($"error launching Power Monitor Service host {ex}");
+                ShowError($"error launching Power Monitor Service host {ex}");
             }
+        }
+
+        // Kept out of Start, so Start loads where PresentationFramework is missing (Mono).
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void ShowError(string message)
+        {
+            System.Windows.MessageBox.Show(message);
         }
 
         public void Stop()

@@ -13,8 +13,7 @@ namespace TestExec
     /// </summary>
     interface ITestExecutive
     {
-        PowerMonitorService.Socket GetSocketStatus(PowerMonitorService.Socket data);
-        void Start();
+        Socket GetSocketStatus(PowerMonitorService.Socket data);
         void Pause();
         void Stop();
     }

@@ -38,7 +38,8 @@ namespace TestStand
 
             foreach (var client in _clientSequenceContexts)
             {                
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(client);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(client))
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(client);
             }
             _clientSequenceContexts.Clear();
 

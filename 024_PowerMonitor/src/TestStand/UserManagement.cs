@@ -212,7 +212,7 @@ namespace TestStand
                 // if user exists and group is passed, make sure user is also a member of that group
                 if(!string.IsNullOrEmpty(groupName))
                 {
-                    userExists = VerifyGroupExists( usersFile, groupName, out groupModified, addIfMissing );
+                    userExists &= VerifyGroupExists( usersFile, groupName, out groupModified, addIfMissing );
                     if(userExists && addIfMissing)
                         AddUserToGroup( usersFile, userLoginName, groupName, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_CaseInsensitiveLookup) );
                 }
