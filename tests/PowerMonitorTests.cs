@@ -242,10 +242,10 @@ namespace Tests
         {
             var options = Options(5, 1, 6, 2, 1);
             var uut = Unit("SN-DB").Locals.GetPropertyObject("UUT");
-            Assert.False(DatabaseInterface.UpdateDatabaseFile(uut, options, "100", "90", "", "7", "3", out _, out _));
-            Assert.False(DatabaseInterface.UpdateDatabaseFile(uut, options, "200", "", "", "6", "", out _, out _));
+            Assert.False(DatabaseInterface.UpdateDatabaseFile(uut, options, "100", "90", "", "7", "3", out _, out string m1), m1);
+            Assert.False(DatabaseInterface.UpdateDatabaseFile(uut, options, "200", "", "", "6", "", out _, out string m2), m2);
             Assert.False(DatabaseInterface.ReadDatabaseFile(uut, options, out string stamp, out string down, out _,
-                out string remaining, out string cumulative, out _, out _));
+                out string remaining, out string cumulative, out _, out string m3), m3);
             Assert.Equal(new[] { "200", "90", "6", "3" }, new[] { stamp, down, remaining, cumulative });
 
             Assert.True(DatabaseInterface.ReadDatabaseFile(Unit("SN-NEW").Locals.GetPropertyObject("UUT"), options,
