@@ -14,6 +14,7 @@ namespace TestStandHost
             switch (verb)
             {
                 case "reports": return Reports(args);
+                case "powermonitor": return PowerMonitor(args);
                 default:
                     Console.WriteLine("usage: TestStandHost.exe VERB ARGUMENTS (the verbs are listed in README.md)");
                     return 2;
