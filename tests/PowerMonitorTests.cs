@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using CommonServiceLocator;
@@ -18,6 +19,12 @@ using Plugin = Torvitec.TSPlugin.PowerMonitor;
 using Socket = PowerMonitorService.Socket;
 using State = Torvitec.TSPlugin.PowerMonitor.MachineState;
 
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
+}
+
 namespace Tests
 {
     /// <summary>
@@ -32,6 +39,27 @@ namespace Tests
         public readonly PowerMonitorServiceHost Host = new PowerMonitorServiceHost();
         public readonly Plugin Plugin;
         public readonly PowerViewModel VM;
+
+        /// <summary>
+        /// Mono's WCF finds a contract named in a .config (tests/App.config) by listing the types of
+        /// each loaded assembly once; the program's WPF types (App, TimeConverter) can't be listed
+        /// under Mono, so the first such lookup after the program is loaded would fail. Before any
+        /// test runs, load the program and let one lookup pass it.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void ListProgramTypesOnce()
+        {
+            GC.KeepAlive(typeof(PowerViewModel).Assembly);
+            MethodInfo lookup = typeof(ChannelFactory).Assembly.GetType("System.ServiceModel.Configuration.ConfigUtil")?
+                .GetMethod("GetTypeFromConfigString", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                lookup?.Invoke(null, new[] { "-", Enum.ToObject(lookup.GetParameters()[1].ParameterType, 1) });
+            }
+            catch (TargetInvocationException)
+            {
+            }
+        }
 
         public PowerMonitorFixture()
         {
