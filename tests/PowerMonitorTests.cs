@@ -141,7 +141,7 @@ namespace Tests
                 timeRemaining.ToString(), "0", out _, out _));
         }
 
-        TestExec.Socket Row(int id) => f.VM.Sockets.FirstOrDefault(s => s.SocketId == id);
+        TestExec.Socket Row(int id) => f.VM.Sockets.ToArray().FirstOrDefault(s => s.SocketId == id);   // timers add rows meanwhile
 
         [Fact]
         public void ServiceCallsFromThePluginReachTheViewModel()
@@ -157,7 +157,7 @@ namespace Tests
             Assert.False(f.Plugin.SetSocketPowerData(new Socket { SocketId = 5, PowerTime = "00:04", PowerOn = true }).Occurred);
             Assert.Equal(new object[] { "PN-1", "SN-ROWS", "00:04", true },
                          new object[] { Row(5).PartNumber, Row(5).SerialNumber, Row(5).PowerTime, Row(5).PowerOn });
-            Assert.Single(f.VM.Sockets, s => s.SocketId == 5);
+            Assert.Single(f.VM.Sockets.ToArray(), s => s.SocketId == 5);
 
             // A negative socket id is the first socket.
             f.Plugin.SetSocketPowerData(new Socket { SocketId = -1, PartNumber = "PN-0" });
@@ -224,6 +224,7 @@ namespace Tests
             Assert.Equal(-4, Cmd(State.TEX_POWER_OFF, unit, 1));
             Thread.Sleep(2400);
             Assert.True(Cmd(State.TEX_POWER_TIME, unit, 1) < 0);                  // still recovering
+            Assert.True(WaitFor(() => Row(1)?.PowerTime == "00:03"));             // recovered: full time shown
         }
 
         [Fact]
@@ -237,6 +238,7 @@ namespace Tests
             Assert.True(WaitFor(() => ((HostExecution)unit.Execution).Terminated, 3000));
             Thread.Sleep(100);
             Assert.Equal(-2, Cmd(State.TEX_POWER_OFF, unit, 2));
+            Assert.True(WaitFor(() => Row(2)?.PowerTime == "00:10"));
         }
 
         [Fact]
