@@ -18,6 +18,7 @@ namespace TestStandHost
                 case "database": return Database(args);
                 case "powercycle": return PowerCycle(args);
                 case "cnd": return Cnd(args);
+                case "powermonitor": return PowerMonitor(args);
                 default:
                     Console.WriteLine("usage: TestStandHost.exe VERB ARGUMENTS (the verbs are listed in README.md)");
                     return 2;
