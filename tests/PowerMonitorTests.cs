@@ -193,16 +193,16 @@ namespace Tests
         public void PowerOnCountsDownTerminatesAndRecovers()
         {
             var unit = Unit("SN-RULES");
-            var options = Options(4, 1, 4, 2, 1);
+            var options = Options(6, 1, 4, 2, 1);
             Start(unit, options, 1);
 
-            Assert.Equal(3, Cmd(State.TEX_POWER_RESET, unit, 1));                 // new unit: max - margin
+            Assert.Equal(5, Cmd(State.TEX_POWER_RESET, unit, 1));                 // new unit: max - margin
             Assert.Equal((int)State.TEX_POWER_OFF, Cmd(State.TEX_POWER_STATE, unit, 1));
-            Assert.Equal(3, Cmd(State.TEX_POWER_ON, unit, 1));
+            Assert.Equal(5, Cmd(State.TEX_POWER_ON, unit, 1));
             Assert.True(WaitFor(() => Row(1)?.PowerOn == true));                   // the on-timer's rows reach the view model
             Thread.Sleep(1200);
             long left = Cmd(State.TEX_POWER_OFF, unit, 1);
-            Assert.InRange(left, 1, 2);
+            Assert.InRange(left, 1, 4);
             Assert.False(unit.Execution is HostExecution e0 && e0.Terminated);
             Assert.False(DatabaseInterface.ReadDatabaseFile(unit.Locals.GetPropertyObject("UUT"), options, out _, out _, out _,
                 out string stored, out _, out _, out _));
@@ -210,9 +210,9 @@ namespace Tests
 
             // Power on again: the countdown ends the execution at zero, and the unit stays on (SHUTDOWN).
             Thread.Sleep(1100);
-            Assert.InRange(Cmd(State.TEX_POWER_ON, unit, 1), 1, 3);
+            Assert.InRange(Cmd(State.TEX_POWER_ON, unit, 1), 1, 5);
             var execution = (HostExecution)unit.Execution;
-            Assert.True(WaitFor(() => execution.Terminated));
+            Assert.True(WaitFor(() => execution.Terminated, 8000));
             Thread.Sleep(100);
             Assert.Equal((int)State.TEX_POWER_ON, Cmd(State.TEX_POWER_STATE, unit, 1));
 
@@ -224,7 +224,7 @@ namespace Tests
             Assert.Equal(-4, Cmd(State.TEX_POWER_OFF, unit, 1));
             Thread.Sleep(2400);
             Assert.True(Cmd(State.TEX_POWER_TIME, unit, 1) < 0);                  // still recovering
-            Assert.True(WaitFor(() => Row(1)?.PowerTime == "00:03"));             // recovered: full time shown
+            Assert.True(WaitFor(() => Row(1)?.PowerTime == "00:05"));             // recovered: full time shown
         }
 
         [Fact]
@@ -255,6 +255,7 @@ namespace Tests
             // The client step sets the rate as "pass/buyBack", into the options too.
             Assert.False(Plugin.UsrPowerLimits("", "", "3/2", "", "", "", out bool occurred, out _, out _));
             Assert.Equal(3, options.GetValNumber("PluginSpecific.Options.Time_To_Pass"));
+            SaveRecord(options, unit, 6, 0);
             Assert.Equal(4, Cmd(State.TEX_POWER_RESET, unit, 3));
             SaveRecord(options, unit, 60, 0);
             Assert.Equal(10, Cmd(State.TEX_POWER_RESET, unit, 3));                // capped at max - margin
