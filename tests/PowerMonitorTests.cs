@@ -235,7 +235,7 @@ namespace Tests
 
             Assert.Equal(10, Cmd(State.TEX_POWER_RESET, unit, 2));
             Assert.Equal(10, Cmd(State.TEX_POWER_ON, unit, 2));
-            Assert.True(WaitFor(() => ((HostExecution)unit.Execution).Terminated, 3000));
+            Assert.True(WaitFor(() => ((HostExecution)unit.Execution).Terminated));
             Thread.Sleep(100);
             Assert.Equal(-2, Cmd(State.TEX_POWER_OFF, unit, 2));
             Assert.True(WaitFor(() => Row(2)?.PowerTime == "00:10"));
