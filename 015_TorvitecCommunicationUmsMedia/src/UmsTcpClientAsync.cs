@@ -308,7 +308,11 @@ namespace Torvitec.Communication.Ums.Media
                     _logger.Debug("Closing Client");
                     // The socket is closed first, so a blocked Read in the read task fails and
                     // that task can finish within the wait below.
-                    var c = _client; if (c != null) c.Close();
+                    var client = _client;
+                    if (client != null)
+                    {
+                        client.Close();
+                    }
                     if (_sendMessageQueue != null)
                     {
                         _sendMessageQueue.CompleteAdding();
@@ -324,7 +328,10 @@ namespace Torvitec.Communication.Ums.Media
                             throw new TimeoutException("Waiting for write task timed out");
                         }
 
-                        if (wt != null) wt.Dispose();
+                        if (wt != null)
+                        {
+                            wt.Dispose();
+                        }
                     }
                     if (_readTask != null)
                     {

@@ -769,9 +769,10 @@ namespace Torvitec.Communication.Rpc
                 // The handler is keyed by its Name, or its type's full name when it has none. A
                 // second handler with the same name is not added, but its events are still
                 // subscribed above.
-                if (!_umsContractHandlers.ContainsKey(contractHandler.Name ?? handler.GetType().FullName))
+                string name = contractHandler.Name ?? handler.GetType().FullName;
+                if (!_umsContractHandlers.ContainsKey(name))
                 {
-                    _umsContractHandlers.Add(contractHandler.Name ?? handler.GetType().FullName, contractHandler);
+                    _umsContractHandlers.Add(name, contractHandler);
                 }
             }
         }
