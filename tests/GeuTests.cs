@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Ivi.Driver;
@@ -287,13 +288,31 @@ namespace Tests
         }
 
         [Fact]
-        public void CallLoggingOffConvertsNoArguments()
+        public void CallLoggingWritesTheDriverCallsToItsFileOnlyWhileItIsNamed()
         {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
             Assert.False(CallLoggingHelper.IsLoggingEnabled());
             // An odd argument list would throw once converted; with logging off nothing is built.
             CallLoggingHelper.FunctionStart(typeof(GeuTests), "Call", "unpaired");
             CallLoggingHelper.FunctionEnd(typeof(GeuTests), "Call");
             CallLoggingHelper.Message("message");
+
+            Environment.SetEnvironmentVariable("CALLLOG_OUT", path);
+            try
+            {
+                Assert.True(CallLoggingHelper.IsLoggingEnabled());
+                Run(geu => geu.GsKwSyncronousDataLinkControl.SdlcControl(SdlcControlBits.InternalLoopback, ControlState.Enabled));
+                string[] lines = File.ReadAllLines(path);
+                int call = Array.IndexOf(lines, "call Torvitec.GuidedElectronicsUnit.HardwareSession9100.SdlcControl("
+                    + "control=SdlcControlBits(" + (int)SdlcControlBits.InternalLoopback + "), state=ControlState(1))");
+                Assert.True(call >= 0);
+                Assert.Contains("return Torvitec.GuidedElectronicsUnit.HardwareSession9100.SdlcControl() = null", lines.Skip(call));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CALLLOG_OUT", null);
+                File.Delete(path);
+            }
         }
     }
 }
