@@ -9,8 +9,9 @@ namespace TrsServer
     public static class Program
     {
         /// <summary>
-        /// TrsServer.exe [epDataPort trsPort prismPort guiPort [policyFolder]]; the defaults are the
-        /// clients' default ports 9030, 9021, 9020 and 9040 for the GUI.
+        /// TrsServer.exe [epDataPort trsPort prismPort guiPort [folder]]; the defaults are the
+        /// clients' default ports 9030, 9021, 9020 and 9040 for the GUI. The folder holds the policy
+        /// files and TrsServer.data.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -20,6 +21,7 @@ namespace TrsServer
                 if (args.Length > 4)
                 {
                     server.Store.LoadPolicies(args[4]);
+                    server.Store.LoadData(args[4]);
                 }
                 server.StartEPData(Port(0, 9030));
                 server.StartTrs(Port(1, 9021));

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using TALSADEX.DataContracts;
 using TALSADEX.DataContracts.Prism;
@@ -69,6 +70,32 @@ namespace TrsServer
             }
         }
 
+        /// <summary>
+        /// Loads the Prism units, test positions and their latest TSL audits of a folder's
+        /// "TrsServer.data" file (JSON of StandInData).
+        /// </summary>
+        public void LoadData(string folder)
+        {
+            using (var stream = File.OpenRead(Path.Combine(folder, "TrsServer.data")))
+            {
+                var data = (StandInData)new DataContractJsonSerializer(typeof(StandInData)).ReadObject(stream);
+                lock (this)
+                {
+                    foreach (var unit in data.Units)
+                    {
+                        var prismUnit = new PrismUnit { OrderNumber = unit.OrderNumber, MaterialNumber = unit.MaterialNumber };
+                        prismUnit.Operations.AddRange(unit.Operations);
+                        Units[Key(unit.PartNumber, unit.SerialNumber)] = prismUnit;
+                    }
+                    foreach (var position in data.TestPositions)
+                    {
+                        TestPositions[position.Id] = new FastTestPositionData { StationId = position.Id, StationStatus = position.Status };
+                        TslAudits[position.Id] = DateTime.Parse(position.LatestAudit);
+                    }
+                }
+            }
+        }
+
         public Dictionary<string, string> Counts()
         {
             lock (this)
@@ -107,5 +134,56 @@ namespace TrsServer
         public List<Characteristic> Characteristics { get; } = new List<Characteristic>();
 
         public List<AsBuildsItem> AsBuilts { get; } = new List<AsBuildsItem>();
+    }
+
+    /// <summary>
+    /// The data file's content: Prism units and test positions.
+    /// </summary>
+    [DataContract]
+    public class StandInData
+    {
+        [DataMember]
+        public List<UnitData> Units { get; set; }
+
+        [DataMember]
+        public List<TestPositionData> TestPositions { get; set; }
+    }
+
+    [DataContract]
+    public class UnitData
+    {
+        [DataMember]
+        public string PartNumber { get; set; }
+
+        [DataMember]
+        public string SerialNumber { get; set; }
+
+        [DataMember]
+        public string OrderNumber { get; set; }
+
+        [DataMember]
+        public string MaterialNumber { get; set; }
+
+        /// <summary>
+        /// The unit's work list.
+        /// </summary>
+        [DataMember]
+        public List<OperationItem> Operations { get; set; }
+    }
+
+    /// <summary>
+    /// A test position, its station status and its latest TSL audit ("yyyy-MM-ddTHH:mm:ss").
+    /// </summary>
+    [DataContract]
+    public class TestPositionData
+    {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public string Status { get; set; }
+
+        [DataMember]
+        public string LatestAudit { get; set; }
     }
 }
