@@ -23,8 +23,9 @@ namespace Libraries
                 case "settings": return Settings(args);
                 case "appenders": return Appenders(args);
                 case "data": return Data(args);
+                case "trs": return Trs(args);
                 default:
-                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE");
+                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE | trs [ADDRESS_PREFIX]");
                     return 2;
             }
         }
