@@ -24,8 +24,9 @@ namespace Libraries
                 case "appenders": return Appenders(args);
                 case "data": return Data(args);
                 case "trs": return Trs(args);
+                case "nlog": return NLogLines(args);
                 default:
-                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE | trs [ADDRESS_PREFIX]");
+                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE | trs [ADDRESS_PREFIX] | nlog");
                     return 2;
             }
         }
