@@ -72,25 +72,28 @@ namespace TrsServer
 
         /// <summary>
         /// Loads the Prism units, test positions and their latest TSL audits of a folder's
-        /// "TrsServer.data" file (JSON of StandInData).
+        /// "TrsServer.data" file (JSON of StandInData), if it has one.
         /// </summary>
         public void LoadData(string folder)
         {
-            using (var stream = File.OpenRead(Path.Combine(folder, "TrsServer.data")))
+            foreach (var file in Directory.GetFiles(folder, "TrsServer.data"))
             {
-                var data = (StandInData)new DataContractJsonSerializer(typeof(StandInData)).ReadObject(stream);
-                lock (this)
+                using (var stream = File.OpenRead(file))
                 {
-                    foreach (var unit in data.Units)
+                    var data = (StandInData)new DataContractJsonSerializer(typeof(StandInData)).ReadObject(stream);
+                    lock (this)
                     {
-                        var prismUnit = new PrismUnit { OrderNumber = unit.OrderNumber, MaterialNumber = unit.MaterialNumber };
-                        prismUnit.Operations.AddRange(unit.Operations);
-                        Units[Key(unit.PartNumber, unit.SerialNumber)] = prismUnit;
-                    }
-                    foreach (var position in data.TestPositions)
-                    {
-                        TestPositions[position.Id] = new FastTestPositionData { StationId = position.Id, StationStatus = position.Status };
-                        TslAudits[position.Id] = DateTime.Parse(position.LatestAudit);
+                        foreach (var unit in data.Units)
+                        {
+                            var prismUnit = new PrismUnit { OrderNumber = unit.OrderNumber, MaterialNumber = unit.MaterialNumber };
+                            prismUnit.Operations.AddRange(unit.Operations);
+                            Units[Key(unit.PartNumber, unit.SerialNumber)] = prismUnit;
+                        }
+                        foreach (var position in data.TestPositions)
+                        {
+                            TestPositions[position.Id] = new FastTestPositionData { StationId = position.Id, StationStatus = position.Status };
+                            TslAudits[position.Id] = DateTime.Parse(position.LatestAudit);
+                        }
                     }
                 }
             }
