@@ -40,7 +40,7 @@ namespace Tests
         {
             Assert.Equal(3.10685596, new UnitizedValue(5, "km").GetValueAs("mile"), 6);
             Assert.Equal(Math.PI / 2, new UnitizedValue(90, "deg").GetValueAs("rad"), 6);
-            Assert.Throws<ArgumentException>(() => new UnitizedValue(1, "m").GetValueAs("s"));
+            Assert.Throws<ArgumentException>(() => new UnitizedValue(1, "m").GetValueAs("sec"));
         }
 
         [Fact]
@@ -49,7 +49,7 @@ namespace Tests
             Assert.Equal("1500 meter", (new UnitizedValue(1, "km") + new UnitizedValue(500, "m")).ToString());
             Assert.Equal("6 meter", (new UnitizedValue(2, "m") * new UnitizedValue(3)).ToString());
             Assert.Equal("6 meter", (new UnitizedValue(3) * new UnitizedValue(2, "m")).ToString());
-            Assert.Throws<ArgumentException>(() => new UnitizedValue(1, "m") + new UnitizedValue(1, "s"));
+            Assert.Throws<ArgumentException>(() => new UnitizedValue(1, "m") + new UnitizedValue(1, "sec"));
             Assert.Throws<ArgumentException>(() => new UnitizedValue(6, "m") / new UnitizedValue(2, "m"));
             Assert.True(UnitizedValue.ValidateWithLimits(new UnitizedValue(1000, "m"), new UnitizedValue(0, "km"), new UnitizedValue(1, "km")));
             Assert.True(new UnitizedValue(1, "km") > new UnitizedValue(999, "m"));
