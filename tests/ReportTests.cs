@@ -186,6 +186,16 @@ namespace Tests
                 Assert.Equal("Passed", Pdel.ProcessTestStatusIndex(k));
             }
             Assert.Equal("Unknown", Pdel.ProcessTestStatusIndex(4));
+
+            // A main sequence whose first step is a full test opens no empty group before it.
+            list = new PropertyNode("ResultList", true);
+            Numeric(list, "Full A", "P1", 1.5, 1, 2, "GELE").SetValBoolean("IsAFullTest", Insert, true);
+            Numeric(list, "Full B", "P2", 1.5, 1, 2, "GELE").SetValBoolean("IsAFullTest", Insert, true);
+            Pdel.InitializeResultListItems();
+            files = Pdel.PreProcessResultList(new HostReportSection(), list, ref options, ref runtime, "MainSequence", "Main.seq", 1);
+            Assert.Equal(2, files.Count);
+            Assert.Equal(new[] { 0, 1 }, files.NewReportIndices);
+            Assert.Equal("Passed", Pdel.ProcessTestStatusIndex(0));
         }
 
         [Fact]

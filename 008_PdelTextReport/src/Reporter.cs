@@ -893,7 +893,7 @@ namespace PdelTextReport
             // TORVITEC:
             // special handling so that we call each overall step its own test,
             // which we do by making each top level step call a new resultListItem
-            if (result.Exists("IsAFullTest", 4096) && result.GetValBoolean("IsAFullTest", 4096))
+            if (result.Exists("IsAFullTest", 4096) && result.GetValBoolean("IsAFullTest", 4096) && ResultListItems[keyToUse].Any())
             {
                 //create a test for this step
                 keyToUse += 1;
