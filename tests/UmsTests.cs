@@ -392,6 +392,9 @@ namespace Tests
                 var reply = client.SendMessage("IUmsCalc", "Add", client.CreateParameter("a", "", "", 1), client.CreateParameter("b", "", "", 2));
                 Assert.Equal("Complete", reply.Name);
                 Assert.Equal(3, reply.ParameterValue("Result"));
+                reply = client.SendMessage("IUmsCalc", "Double", client.CreateParameter("x", "", "", 4));
+                Assert.Equal("Complete", reply.Name);
+                Assert.Equal(8, reply.ParameterValue("d"));
 
                 client.EmergencyPowerOff(1, "typed");
                 client.Abort();

@@ -335,8 +335,8 @@ namespace Torvitec.Communication.Rpc
         /// <summary>
         /// Builds the argument array in method-parameter order by matching message parameters by
         /// name. A missing value is only allowed for out or ref parameters, which receive
-        /// DefaultValue. Any other missing input throws ArgumentNullException, naming that
-        /// parameter.
+        /// DefaultValue, or null without one. Any other missing input throws ArgumentNullException,
+        /// naming that parameter.
         /// </summary>
         private static object[] GetParameters(IUmsMessage message, MethodInfo method)
         {
@@ -373,14 +373,14 @@ namespace Torvitec.Communication.Rpc
                 else if (methodParam.IsOut)
                 {
                     _logger.Trace("Output parameter: {0}", methodParam.Name);
-                    paramList[methodParam.Position] = methodParam.DefaultValue;
+                    paramList[methodParam.Position] = methodParam.HasDefaultValue ? methodParam.DefaultValue : null;
                     continue;
                 }
 
                 if (methodParam.ParameterType.IsByRef)
                 {
                     _logger.Trace("Ref parameter: {0}", methodParam.Name);
-                    paramList[methodParam.Position] = methodParam.DefaultValue;
+                    paramList[methodParam.Position] = methodParam.HasDefaultValue ? methodParam.DefaultValue : null;
                     continue;
                 }
                 
