@@ -134,11 +134,21 @@ namespace Tests
             return condition();
         }
 
-        static void SaveRecord(PropertyObject options, HostContext unit, long secondsAgo, long timeRemaining)
+        static long SaveRecord(PropertyObject options, HostContext unit, long secondsAgo, long timeRemaining)
         {
-            string then = (DateTimeOffset.Now.ToUnixTimeSeconds() - secondsAgo).ToString();
-            Assert.False(DatabaseInterface.UpdateDatabaseFile(unit.Locals.GetPropertyObject("UUT"), options, then, then, "",
+            long then = DateTimeOffset.Now.ToUnixTimeSeconds() - secondsAgo;
+            Assert.False(DatabaseInterface.UpdateDatabaseFile(unit.Locals.GetPropertyObject("UUT"), options, then.ToString(), then.ToString(), "",
                 timeRemaining.ToString(), "0", out _, out _));
+            return then;
+        }
+
+        /// <summary>RESET of a unit off since secondsAgo with nothing left: the rule's buyBack per pass
+        /// seconds off, for the seconds that really passed up to the RESET.</summary>
+        void AssertResetBuysBack(PropertyObject options, HostContext unit, long secondsAgo, long pass, long buyBack)
+        {
+            long then = SaveRecord(options, unit, secondsAgo, 0), before = DateTimeOffset.Now.ToUnixTimeSeconds();
+            long onTime = Cmd(State.TEX_POWER_RESET, unit, 3);
+            Assert.InRange(onTime, (before - then) * buyBack / pass, (DateTimeOffset.Now.ToUnixTimeSeconds() - then) * buyBack / pass);
         }
 
         TestExec.Socket Row(int id) => f.VM.Sockets.ToArray().FirstOrDefault(s => s.SocketId == id);   // timers add rows meanwhile
@@ -249,14 +259,12 @@ namespace Tests
             var unit = Unit("SN-KNOWN");
             var options = Options(10, 0, 25, 0, 0);
             Start(unit, options, 3);
-            SaveRecord(options, unit, 6, 0);
-            Assert.Equal(2, Cmd(State.TEX_POWER_RESET, unit, 3));
+            AssertResetBuysBack(options, unit, 6, 3, 1);                           // 2 s when nothing delays it
 
             // The client step sets the rate as "pass/buyBack", into the options too.
             Assert.False(Plugin.UsrPowerLimits("", "", "3/2", "", "", "", out bool occurred, out _, out _));
             Assert.Equal(3, options.GetValNumber("PluginSpecific.Options.Time_To_Pass"));
-            SaveRecord(options, unit, 6, 0);
-            Assert.Equal(4, Cmd(State.TEX_POWER_RESET, unit, 3));
+            AssertResetBuysBack(options, unit, 6, 3, 2);                           // 4 s when nothing delays it
             SaveRecord(options, unit, 60, 0);
             Assert.Equal(10, Cmd(State.TEX_POWER_RESET, unit, 3));                // capped at max - margin
 
