@@ -24,7 +24,7 @@ namespace Libraries
                 case "appenders": return Appenders(args);
                 case "data": return Data(args);
                 default:
-                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE");
+                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE | data [ADDRESS]");
                     return 2;
             }
         }
