@@ -26,7 +26,7 @@ namespace Libraries
                 case "trs": return Trs(args);
                 case "nlog": return NLogLines(args);
                 default:
-                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE | trs [ADDRESS_PREFIX] | nlog");
+                    Console.WriteLine("usage: Libraries.exe units VALUE FROM TO | log MESSAGE | settings FOLDER | appenders MESSAGE | data [ADDRESS] | trs [ADDRESS_PREFIX] | nlog");
                     return 2;
             }
         }
