@@ -301,12 +301,17 @@ namespace Tests
             try
             {
                 Assert.True(CallLoggingHelper.IsLoggingEnabled());
-                Run(geu => geu.GsKwSyncronousDataLinkControl.SdlcControl(SdlcControlBits.InternalLoopback, ControlState.Enabled));
+                Run(geu =>
+                {
+                    geu.GsKwSyncronousDataLinkControl.SdlcControl(SdlcControlBits.InternalLoopback, ControlState.Enabled);
+                    geu.LowLevel.HSSub6020a.EnableIO = ControlState.Disabled;
+                });
                 string[] lines = File.ReadAllLines(path);
                 int call = Array.IndexOf(lines, "call Torvitec.GuidedElectronicsUnit.HardwareSession9100.SdlcControl("
                     + "control=SdlcControlBits(" + (int)SdlcControlBits.InternalLoopback + "), state=ControlState(1))");
                 Assert.True(call >= 0);
                 Assert.Contains("return Torvitec.GuidedElectronicsUnit.HardwareSession9100.SdlcControl() = null", lines.Skip(call));
+                Assert.Contains("call Torvitec.GuidedElectronicsUnit.HardwareSession6020a.setEnableIO(value=ControlState(0))", lines);
             }
             finally
             {

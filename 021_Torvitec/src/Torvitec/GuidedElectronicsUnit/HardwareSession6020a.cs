@@ -164,7 +164,7 @@ namespace Torvitec.GuidedElectronicsUnit
             }
             set
             {
-                CallLoggingHelper.FunctionStart(GetType(), "setEnableIO", value);
+                CallLoggingHelper.FunctionStart(GetType(), "setEnableIO", "value", value);
                 try
                 {
                     // 0x00220140 - "Alt DIO Control"
