@@ -2,10 +2,13 @@
 // None) on loopback, one ServiceHost per port with all of that port's endpoints, all sharing one
 // Store. Tests start the parts they need on their own ports and dispose the server after.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using System.Threading;
 
 namespace TrsServer
 {
@@ -78,6 +81,18 @@ namespace TrsServer
             }
             host.Open();
             _hosts.Add(host);
+
+            // Mono's TCP listener loses a connection that comes while its accept loop first arms (it
+            // looks at its queue of accepted sockets, then adds the handle the accept callback sets),
+            // and the client then waits forever: tests connect at once, so wait until it is armed.
+            const BindingFlags fields = BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (object wrapper in host.ChannelDispatchers.Select(dispatcher => dispatcher.Listener))
+            {
+                object listener = wrapper.GetType().GetField("inner_listener", fields)?.GetValue(wrapper) ?? wrapper;
+                var armed = listener.GetType().GetField("accept_handles", fields)?.GetValue(listener) as ICollection;
+                for (int waited = 0; armed != null && armed.Count == 0 && waited < 5000; waited += 10)
+                    Thread.Sleep(10);
+            }
         }
 
         public void Dispose()
