@@ -124,6 +124,21 @@ namespace Tests
         }
 
         [Fact]
+        public void NLogWrapperManagerTakesTheTargetsOfAWholeNlogConfiguration()
+        {
+            NLog.LogManager.Configuration = new LoggingConfiguration();
+            try
+            {
+                Assert.True(new NLogWrapperManager().AddTargets(XElement.Parse("<nlog><targets><target name='nested' type='Memory'/></targets></nlog>")));
+                Assert.NotNull(NLog.LogManager.Configuration.FindTargetByName("nested"));
+            }
+            finally
+            {
+                NLog.LogManager.Configuration = null;
+            }
+        }
+
+        [Fact]
         public void UserLogWritesTheDailyFileWithItsBanner()
         {
             string file = Path.Combine(Bin, "user-" + DateTime.Now.ToString("yyyy-MM-dd") + ".log");

@@ -96,7 +96,7 @@ namespace Torvitec.Fusion.Logging
 
             // An element with no children can only be a single logger; any other childless element
             // fails the second check. Elements() matches names exactly, so only lowercase logger
-            // children of a parent are copied.
+            // elements are copied, whether direct children or inside a nested rules block.
             if (!configuration.HasElements)
             {
                 AssertName(configuration, ELEMENT_NAME_LOGGER);
@@ -104,7 +104,7 @@ namespace Torvitec.Fusion.Logging
             }
             else
             {
-                foreach (XElement rule in configuration.Elements(ELEMENT_NAME_LOGGER))
+                foreach (XElement rule in configuration.Elements(ELEMENT_NAME_LOGGER).Concat(configuration.Descendants(ELEMENT_NAME_RULES).Elements(ELEMENT_NAME_LOGGER)))
                 {
                     ruleDoc.Add(rule);
                 }
@@ -144,9 +144,8 @@ namespace Torvitec.Fusion.Logging
 
             XElement targetDoc = CreateTargetsDocument();
 
-            // A childless element must itself be a target. With children, only the direct target
-            // children are taken, so a full configuration with a nested targets block yields no
-            // targets.
+            // A childless element must itself be a target. With children, the direct target
+            // children and the target children of any nested targets block are taken.
             if (!configuration.HasElements)
             {
                 AssertName(configuration, ELEMENT_NAME_TARGET);
@@ -154,7 +153,7 @@ namespace Torvitec.Fusion.Logging
             }
             else
             {
-                foreach (XElement target in configuration.Elements(ELEMENT_NAME_TARGET))
+                foreach (XElement target in configuration.Elements(ELEMENT_NAME_TARGET).Concat(configuration.Descendants(ELEMENT_NAME_TARGETS).Elements(ELEMENT_NAME_TARGET)))
                 {
                     targetDoc.Add(target);
                 }
