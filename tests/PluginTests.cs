@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using COI.ProjectSettings;
 using NationalInstruments.TestStand.Interop.API;
@@ -49,6 +51,24 @@ namespace Tests
             Assert.Contains("Not Found in", message);
             Assert.False(CSVReaderWriter.ReadPowerTimes(unknown, false, out down, out duration, out _, out _));
             Assert.Equal(0, down + duration);
+        }
+
+        [Fact]
+        public void CsvKeepsAFractionalDurationUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var uut = Uut("SN-" + Guid.NewGuid().ToString("N"));
+                Assert.False(CSVReaderWriter.LogPowerUpDuration(uut, true, 12.5, out _, out _));
+                Assert.False(CSVReaderWriter.ReadPowerTimes(uut, true, out _, out double duration, out _, out _));
+                Assert.Equal(12.5, duration);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace TSPlugin
 
             if (!powerUpDuration.Equals(string.Empty))
             {
-                lastPowerUpDuration = Convert.ToDouble(powerUpDuration);
+                lastPowerUpDuration = Convert.ToDouble(powerUpDuration, CultureInfo.InvariantCulture);
             }
         }
         catch (Exception ex)
@@ -87,7 +87,7 @@ namespace TSPlugin
         errorMsg = string.Empty;
 
         // An empty down time leaves the stored down time as it is.
-        return UpdateCsvFile(uut, createIfMissing, "", lastPowerUpDuration.ToString(), out errorCode, out errorMsg);
+        return UpdateCsvFile(uut, createIfMissing, "", lastPowerUpDuration.ToString(CultureInfo.InvariantCulture), out errorCode, out errorMsg);
     }
 
     /// <summary>
