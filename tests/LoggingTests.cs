@@ -226,6 +226,19 @@ namespace Tests
         }
 
         [Fact]
+        public void LogRemoveAppenderLeavesTheAppenderToOtherLoggers()
+        {
+            string marker = Guid.NewGuid().ToString();
+            Log<LoggingTests>.Debug("configured");
+            Log.AddAppender("file");
+            Log.RemoveAppender("file");
+            Log<LoggingTests>.Info(marker);
+
+            using (var reader = new StreamReader(new FileStream(Path.Combine(Bin, "Torvitec.Common.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                Assert.Contains(marker, reader.ReadToEnd());
+        }
+
+        [Fact]
         public void Log4NetWrapperWritesThroughTheConfiguredFileAppender()
         {
             string marker = Guid.NewGuid().ToString();

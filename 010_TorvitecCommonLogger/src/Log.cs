@@ -50,7 +50,7 @@ namespace Torvitec.Common.Logger
             var appender = ((log4net.Repository.Hierarchy.Logger)_log.Logger).Hierarchy.Root.GetAppender(appenderName);
             if (appender != null)
             {
-                ((log4net.Repository.Hierarchy.Logger)_log.Logger).Hierarchy.Root.RemoveAppender(appender.Name);
+                ((log4net.Repository.Hierarchy.Logger)_log.Logger).RemoveAppender(appender.Name);
             }
         }
 
