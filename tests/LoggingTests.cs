@@ -176,6 +176,23 @@ namespace Tests
         }
 
         [Fact]
+        public void LoggingConfigRemovesOnlyTheRefWithTheGivenName()
+        {
+            try
+            {
+                File.WriteAllText(LoggingConfigFile, File.ReadAllText(Path.Combine(Bin, "Logging.config")).Replace("<appender-ref ref=\"file\" />", "<appender-ref ref=\"logfile\" /><appender-ref ref=\"file\" />"));
+                LoggingConfig.RemoveAppender("file");
+                var saved = new XmlDocument();
+                saved.Load(LoggingConfigFile);
+                Assert.Equal(new[] { "logfile" }, saved.SelectNodes("log4net/root/appender-ref/@ref").Cast<XmlNode>().Select(n => n.Value));
+            }
+            finally
+            {
+                File.Copy(Path.Combine(Bin, "Logging.config"), LoggingConfigFile, true);
+            }
+        }
+
+        [Fact]
         public void LogLibAppenderSendsEachEventWithItsMappedSeverity()
         {
             string output = Path.Combine(Bin, "loglib.log");

@@ -87,9 +87,8 @@ namespace Torvitec.Common.Logger
                 }
 
                 XmlElement newNode = null;
-                // Casting each child to XmlElement throws if the root holds a comment or text
-                // node; the catch below turns that into a message box.
-                foreach (XmlElement node in root.ChildNodes)
+                // Only element children are examined; comments and text nodes are skipped.
+                foreach (XmlElement node in root.ChildNodes.OfType<XmlElement>())
                 {
                     // Matching is done on the serialized XML, so any child whose markup contains
                     // "level" is treated as the level element, including an appender-ref whose
@@ -152,10 +151,8 @@ namespace Torvitec.Common.Logger
                 XmlNode removeMe = null;
                 foreach (XmlNode node in root.ChildNodes)
                 {
-                    // This is a substring match on the serialized node, so the first child
-                    // containing the name anywhere is removed. For example, "File" would match a
-                    // ref to "RollingFile".
-                    if (node.OuterXml.Contains(appenderName))
+                    // Only an appender-ref element whose ref attribute equals the name is removed.
+                    if (node is XmlElement && node.Name == AppenderNodeRef && ((XmlElement)node).GetAttribute(AppenderRef) == appenderName)
                     {
                         removeMe = node;
                         break;
@@ -203,7 +200,7 @@ namespace Torvitec.Common.Logger
                 }
 
                 XmlElement newNode = null;
-                foreach(XmlElement node in root.ChildNodes)
+                foreach(XmlElement node in root.ChildNodes.OfType<XmlElement>())
                 {
                     // The same substring match means an existing ref whose name contains
                     // appenderName counts as already present, and no new ref is added.
