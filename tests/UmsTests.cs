@@ -316,6 +316,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ContextCurrentWorksAfterADisposedContext()
+        {
+            Context.Current.Dispose();
+            Context.Current.SetProperty("Station", "S2");
+            Assert.Equal("S2", Context.Current.GetProperty("Station"));
+        }
+
+        [Fact]
         public void TypedClientReceivesEventsStatusEpoAndSendsAbortEpo()
         {
             var handler = new UmsCalcHandler();

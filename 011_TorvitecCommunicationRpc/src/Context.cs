@@ -102,8 +102,8 @@ namespace Torvitec.Communication.Rpc
         public string SenderName { get; set; }
 
         /// <summary>
-        /// Disposing one context with disposing true also disposes the shared static ContextCache
-        /// and sets it to null, which affects every thread that reads Current afterwards.
+        /// Disposing one context with disposing true also removes it from the shared static ContextCache,
+        /// so the next read of Current on its thread creates a new context.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -118,8 +118,11 @@ namespace Torvitec.Communication.Rpc
                 {
                     if (ContextCache != null)
                     {
-                        ContextCache.Dispose();
-                        ContextCache = null;
+                        var key = ContextCache.Where(e => ReferenceEquals(e.Value, this)).Select(e => e.Key).FirstOrDefault();
+                        if (key != null)
+                        {
+                            ContextCache.Remove(key);
+                        }
                     }
                 }
 
