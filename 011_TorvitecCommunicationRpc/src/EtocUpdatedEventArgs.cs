@@ -5,7 +5,7 @@ using System.Threading;
 namespace Torvitec.Communication.Rpc
 {
     /// <summary>
-    /// Order 1 is unused; Context is member 2.
+    /// Order 1 is unused; Context is not serialized.
     /// </summary>
     [DataContract]
     public class EtocUpdatedEventArgs : EventArgs
@@ -22,9 +22,13 @@ namespace Torvitec.Communication.Rpc
             {
                 return _etoc;
             }
+            private set
+            {
+                _etoc = value;
+            }
         }
 
-        [DataMember(Order = 2)]
+        [IgnoreDataMember]
         public SynchronizationContext Context { get; private set; }
 
         public EtocUpdatedEventArgs(int updatedEtoc)
