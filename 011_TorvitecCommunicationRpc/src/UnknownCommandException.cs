@@ -73,7 +73,7 @@ namespace Torvitec.Communication.Rpc
             }
 
             Command = info.GetString("Command");
-            _message = info.GetString("Message");
+            _message = info.GetString("CommandMessage");
         }
 
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -88,7 +88,7 @@ namespace Torvitec.Communication.Rpc
             }
 
             info.AddValue("Command", Command);
-            info.AddValue("Message", _message);
+            info.AddValue("CommandMessage", _message);
         }
 
         #endregion
