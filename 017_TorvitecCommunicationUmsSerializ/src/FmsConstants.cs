@@ -150,7 +150,12 @@ namespace Torvitec.Communication.Ums.Serialization
 			long messageLength = 0;
 			try
 			{
-				read = stream.Read(lengthBytes, 0, 4);
+				var total = 0;
+				do
+				{
+					read = stream.Read(lengthBytes, total, 4 - total);
+					total += read;
+				} while (read > 0 && total < 4);
 				messageLength = IPAddress.HostToNetworkOrder(BitConverter.ToInt32(lengthBytes, 0));
 			}
 			catch (SocketException se)
