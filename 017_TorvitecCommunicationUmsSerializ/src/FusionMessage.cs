@@ -528,6 +528,14 @@ namespace Torvitec.Communication.Ums.Serialization
 				{
 					_xmlDocument = System.Xml.Linq.XDocument.Parse(messageXml);
 					DecomposeMessage();
+					_xmlMessage = _xmlDocument.Root;
+					_xmlMessageId = BindElement(_xmlMessageId);
+					_xmlMessageName = BindElement(_xmlMessageName);
+					_xmlMessageType = BindElement(_xmlMessageType);
+					_xmlSenderId = BindElement(_xmlSenderId);
+					_xmlSenderName = BindElement(_xmlSenderName);
+					_xmlTimestamp = BindElement(_xmlTimestamp);
+					_xmlEtoc = BindElement(_xmlEtoc);
 				}
 			}
 			catch (Exception e)
@@ -567,6 +575,11 @@ namespace Torvitec.Communication.Ums.Serialization
 			_xmlMessage.Add(_xmlSenderName);
 			_xmlMessage.Add(_xmlTimestamp);
 			_xmlMessage.Add(_xmlEtoc);
+		}
+
+		private XElement BindElement(XElement detached)
+		{
+			return _xmlMessage.Element(detached.Name) ?? detached;
 		}
 
 		internal void SetMessageName(string messageName)
