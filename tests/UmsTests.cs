@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
@@ -199,6 +200,27 @@ namespace Tests
             Assert.Equal(42, parsed.ParameterValue("Count"));
             Assert.Equal(2, ((UmsPoint)parsed.ParameterValue("Point")).Y);
             Assert.Null(parsed.ParameterValue("Nothing"));
+        }
+
+        [Fact]
+        public void FusionCharAndDoubleParseAsWritten()
+        {
+            var serializer = Container.GetExportedValue<IUmsSerializerFactory>().Create();
+            var message = serializer.CreateMessage("Sender", UmsMessageType.Command, "1");
+            message.AddParameter("Letter", "", "", 'A');
+            message.AddParameter("Ratio", "", "", 1.5);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var parsed = serializer.Deserialize(serializer.Serialize(message));
+                Assert.Equal('A', parsed.ParameterValue("Letter"));
+                Assert.Equal(1.5, parsed.ParameterValue("Ratio"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -175,7 +175,7 @@ namespace Torvitec.Communication.Ums.Serialization
         [DataMember(Order = 3)]
         public string Units
         {
-            get { return _xml.Element("Units").Value; }
+            get { return (string)_xml.Element("Units"); }
             set { _xml.SetElementValue("Units", value); }
         }
 
@@ -256,6 +256,12 @@ namespace Torvitec.Communication.Ums.Serialization
         {
         }
 
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            _xml = new XElement("Parameter");
+        }
+
         public FusionMessageParameter(string name, string type, string units, object value)
         {
             _xml = new XElement("Parameter");
@@ -288,6 +294,7 @@ namespace Torvitec.Communication.Ums.Serialization
             if (null == parameter)
             {
                 IsNull = true;
+                _xml.SetElementValue("Value", null);
                 return;
             }
 
@@ -456,11 +463,11 @@ namespace Torvitec.Communication.Ums.Serialization
                     return;
 
                 case "float":
-                    _parameterValue = float.Parse(valueNode.Value);
+                    _parameterValue = System.Xml.XmlConvert.ToSingle(valueNode.Value);
                     return;
 
                 case "double":
-                    _parameterValue = double.Parse(valueNode.Value);
+                    _parameterValue = System.Xml.XmlConvert.ToDouble(valueNode.Value);
                     return;
 
                 case "sbyte":
@@ -472,7 +479,7 @@ namespace Torvitec.Communication.Ums.Serialization
                     return;
 
                 case "char":
-                    _parameterValue = char.Parse(valueNode.Value);
+                    _parameterValue = (char)ushort.Parse(valueNode.Value);
                     return;
 
                 case "short":
