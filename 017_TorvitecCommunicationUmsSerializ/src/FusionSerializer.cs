@@ -431,6 +431,11 @@ namespace Torvitec.Communication.Ums.Serialization
                     if (_bufferQueue != null)
                     {
                         _bufferQueue.CompleteAdding();
+                        if (_messageParser != null && Task.CurrentId != _messageParser.Id)
+                        {
+                            try { _messageParser.Wait(); }
+                            catch (AggregateException) { }
+                        }
                         _bufferQueue.Dispose();
                         _bufferQueue = null;
                     }
