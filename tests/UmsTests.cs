@@ -203,6 +203,24 @@ namespace Tests
         }
 
         [Fact]
+        public void FusionFrameWithHeaderAndFooterStartInItsLengthRoundTrips()
+        {
+            var serializer = Container.GetExportedValue<IUmsSerializerFactory>().Create();
+            var message = serializer.CreateMessage("Sender", UmsMessageType.Command, "1");
+            var text = message.AddParameter("Text", "", "", "");
+            text.Value = new string('x', 0xA1F0 + 12 - serializer.Serialize(message).Length);
+            var bytes = serializer.Serialize(message);
+            Assert.Equal(new byte[] { 0, 0, 0xA1, 0xF0 }, bytes.Skip(4).Take(4));
+
+            var done = new BlockingCollection<IUmsMessage>();
+            serializer.UmsMessageCompleted += (s, e) => done.Add(e.Message);
+            serializer.AddChunk(bytes);
+            IUmsMessage parsed;
+            Assert.True(done.TryTake(out parsed, Timeout));
+            Assert.Equal(text.Value, parsed.ParameterValue("Text"));
+        }
+
+        [Fact]
         public void FusionCharAndDoubleParseAsWritten()
         {
             var serializer = Container.GetExportedValue<IUmsSerializerFactory>().Create();

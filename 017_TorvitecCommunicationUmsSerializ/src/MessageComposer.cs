@@ -181,7 +181,7 @@ namespace Torvitec.Communication.Ums.Serialization
                 // Write the header that we have been collecting into the output stream
                 MovePartialHeaderToStream();
             }
-            else if (!IsFooterBufferEmpty())
+            if (!IsFooterBufferEmpty())
             {
                 // Write the footer that we have been collecting into the output stream
                 MovePartialFooterToStream();
