@@ -17,10 +17,10 @@ namespace Torvitec.Communication.Ums.Serialization
             if (type == null)
                 throw new ArgumentNullException("type");
 
-            KnownTypes.Add(type);
-
             lock (_typeDictionaryLock)
             {
+                KnownTypes.Add(type);
+
                 // do not throw an exception if the key already exists
                 if (!TypeDictionary.ContainsKey(type.FullName))
                     TypeDictionary.Add(type.FullName, type);
@@ -38,10 +38,10 @@ namespace Torvitec.Communication.Ums.Serialization
 
             lock (_typeDictionaryLock)
             {
-                found = TypeDictionary.TryGetValue(typeString, out expectedType);
+                found = TypeDictionary.TryGetValue(typeString, out expectedType) || UnknownTypes.Contains(typeString);
             }
 
-            if (!found && !UnknownTypes.Contains(typeString))
+            if (!found)
             {
                 // Get the type. If it is in the current assembly, type.Name will suffice
                 expectedType = Type.GetType(typeString);
@@ -65,7 +65,10 @@ namespace Torvitec.Communication.Ums.Serialization
 
                 if (expectedType == null)
                 {
-                    UnknownTypes.Add(typeString);
+                    lock (_typeDictionaryLock)
+                    {
+                        UnknownTypes.Add(typeString);
+                    }
                 }
             }
 
