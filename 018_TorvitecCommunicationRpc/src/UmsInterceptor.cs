@@ -796,13 +796,20 @@ namespace Torvitec.Communication.Rpc
                         case "complete":
                         case "error":
                         case "aborted":
-                            if (_waiters.TryGetValue(e.Message.MessageId, out waiter))
+                            lock (_waitersLock)
                             {
-                                waiter.MessageReceived(e.Message);
+                                if (_waiters.TryGetValue(e.Message.MessageId, out waiter))
+                                {
+                                    waiter.MessageReceived(e.Message);
+                                }
                             }
                             break;
                         case "busy":
-                            if (_waiters.TryGetValue(e.Message.MessageId, out waiter))
+                            lock (_waitersLock)
+                            {
+                                _waiters.TryGetValue(e.Message.MessageId, out waiter);
+                            }
+                            if (waiter != null)
                             {
                                 // While the server reports busy and retries remain, this event
                                 // handler sleeps for TimeBetweenRetries and then resends.
