@@ -319,5 +319,22 @@ namespace Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void CallLoggingRecordsByteArraysAsTextAndWordArraysAsNumbers()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
+            Environment.SetEnvironmentVariable("CALLLOG_OUT", path);
+            try
+            {
+                CallLoggingHelper.FunctionStart(typeof(GeuTests), "Call", "bytes", new byte[] { 1, 2 }, "words", new uint[] { 3, 4 });
+                Assert.Equal(new[] { "call Tests.GeuTests.Call(bytes=\"1,2\", words=[3, 4])" }, File.ReadAllLines(path));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CALLLOG_OUT", null);
+                File.Delete(path);
+            }
+        }
     }
 }

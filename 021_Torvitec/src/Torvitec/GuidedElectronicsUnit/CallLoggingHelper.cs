@@ -116,8 +116,8 @@ namespace Torvitec.GuidedElectronicsUnit
                 if (objType.IsArray)
                 {
                     System.Array vArray = value as System.Array;
-                    // Arrays of any element type other than bool or double are copied as 4-byte
-                    // Int32 values, so a long or byte array gets the wrong type tag and size.
+                    // Arrays of int or uint are copied as 4-byte Int32 values; bool and double have
+                    // their own cases and other element types are logged as text.
                     int elementSize = sizeof(int);
                     Type elementType = objType.GetElementType().UnderlyingSystemType;
                     type = LoggingDataParameterType.Int32;
@@ -133,6 +133,12 @@ namespace Torvitec.GuidedElectronicsUnit
                         elementSize = sizeof(double);
                         type = LoggingDataParameterType.Double;
                     }
+                    else if (elementType != typeof(int) && elementType != typeof(uint))
+                    {
+                        // Other element types are logged as one comma-separated text value.
+                        elementSize = 0;
+                        type = LoggingDataParameterType.AsciiString;
+                    }
 
                     localBuffer = new byte[vArray.Length * elementSize];
                     if (elementType == typeof(bool))
@@ -143,6 +149,16 @@ namespace Torvitec.GuidedElectronicsUnit
                             BitConverter.GetBytes((bool)element ? (short)1 : (short)0).CopyTo(localBuffer, offset);
                             offset += elementSize;
                         }
+                    }
+                    else if (type == LoggingDataParameterType.AsciiString)
+                    {
+                        List<string> items = new List<string>();
+                        foreach (object element in vArray)
+                        {
+                            items.Add(Convert.ToString(element));
+                        }
+
+                        localBuffer = Encoding.ASCII.GetBytes(string.Join(",", items));
                     }
                     else
                     {
@@ -210,7 +226,7 @@ namespace Torvitec.GuidedElectronicsUnit
 
                 var tup = ConvertToLoggingData(obj);
 
-                if (obj != null && obj.GetType().IsArray)
+                if (obj != null && obj.GetType().IsArray && tup.Item1 != LoggingDataParameterType.AsciiString)
                 {
                     var param = new LoggingDataArrayParameter(paraName, tup.Item1, tup.Item4, tup.Item2, tup.Item3);
                     loggingDataParameters.Add(param);
