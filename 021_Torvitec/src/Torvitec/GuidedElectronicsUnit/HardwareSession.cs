@@ -505,6 +505,8 @@ namespace Torvitec.GuidedElectronicsUnit
             {
                 switch (sdlc)
                 {
+                    case SdlcInterface.GSKW:
+                        bitRegAddr = 0x28000c; break;
                     case SdlcInterface.IMU:
                         bitRegAddr = 0x28003c; break;
                     case SdlcInterface.EDACS:
