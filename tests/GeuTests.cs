@@ -288,6 +288,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ReadsBackSyncAndEnableIOAsWritten()
+        {
+            Run(geu =>
+            {
+                geu.GsKwSyncronousDataLinkControl.Sync = true;
+                Assert.True(geu.GsKwSyncronousDataLinkControl.Sync);
+                geu.LowLevel.HSSub9100.EnableIO = ControlState.Disabled;
+                Assert.Equal(ControlState.Disabled, geu.LowLevel.HSSub9100.EnableIO);
+                geu.LowLevel.HSSub9100.EnableIO = ControlState.Enabled;
+                Assert.Equal(ControlState.Enabled, geu.LowLevel.HSSub9100.EnableIO);
+            });
+        }
+
+        [Fact]
         public void CallLoggingWritesTheDriverCallsToItsFileOnlyWhileItIsNamed()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");

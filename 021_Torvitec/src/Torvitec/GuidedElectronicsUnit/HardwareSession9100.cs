@@ -599,7 +599,7 @@ namespace Torvitec.GuidedElectronicsUnit
         bool IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.Sync
         {
             get
-            { return IsBitSet(ReadRegister(0x00280018), 1); }
+            { return IsBitSet(ReadRegister(0x00280018), 0); }
             set
             { ReadModifyWrite(0x00280018, Convert.ToUInt32(value), 1); }
         }
@@ -891,8 +891,8 @@ namespace Torvitec.GuidedElectronicsUnit
         {
             get
             {
-                // The register bit is active-low: a cleared bit 1 means I/O is enabled.
-                if (!IsBitSet(ReadRegister(0x00220140), 1)) return ControlState.Enabled;
+                // The register bit is active-low: a cleared bit 0 means I/O is enabled.
+                if (!IsBitSet(ReadRegister(0x00220140), 0)) return ControlState.Enabled;
                 else return ControlState.Disabled;
             }
             set
@@ -945,7 +945,10 @@ namespace Torvitec.GuidedElectronicsUnit
             // PAM state stay in step.
             if ((uint)0x280104 == address)
             {
-                SetAutoForwardDestination(data);
+                lock (componentLock)
+                {
+                    SetAutoForwardDestination(data);
+                }
                 return;
             }
             WriteRegister(address, data);
