@@ -302,6 +302,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondDriverOnTheSameBoardKeepsItUntilItClosesToo()
+        {
+            IGuidedElectronicsUnit first = Open("Simulate=true");
+            _board9100.Dispose();
+            IGuidedElectronicsUnit second = new GuidedElectronicsUnit("SIM::6020A", false, false, "Simulate=true");
+            second.LowLevel.HSSub6020a.WriteRegister(RegisterMapHSSub6020a.TER_LB__SCRATCH0, 0x1234);
+            first.Close();
+            Assert.Equal(0x1234u, second.LowLevel.HSSub6020a.ReadRegister(RegisterMapHSSub6020a.TER_LB__SCRATCH0));
+            second.Close();
+            terHsi board = terHsi.CreateSession("SIM::6020A", false, "simulate=true");
+            board.Dispose();
+            Assert.NotSame(_board6020a, board);
+        }
+
+        [Fact]
         public void CallLoggingWritesTheDriverCallsToItsFileOnlyWhileItIsNamed()
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");

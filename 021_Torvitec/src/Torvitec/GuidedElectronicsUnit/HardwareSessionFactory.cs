@@ -26,6 +26,10 @@ namespace Torvitec.GuidedElectronicsUnit
                 if (_resourceNameToHardwareSession.ContainsKey(resourceName))
                 {
                     var foundHardwareSession = _resourceNameToHardwareSession[resourceName] as T;
+                    List<Driver> foundDriverSessions;
+                    if (foundHardwareSession != null &&
+                        _hardwareSessionToDriverSession.TryGetValue(foundHardwareSession, out foundDriverSessions))
+                        foundDriverSessions.Add(driverSession);
                     return foundHardwareSession;
                 }
 
@@ -93,11 +97,13 @@ namespace Torvitec.GuidedElectronicsUnit
                     _hardwareSessionToDriverSession.Remove(hardwareSession);
                     hardwareSession.TerHsiSession?.Reset();
                     hardwareSession.TerHsiSession?.Dispose();
+                    // Every resource name of the session goes with it; while other drivers still
+                    // share the session, the names stay so that their own end finds it.
+                    foreach (var name in new List<string>(_resourceNameToHardwareSession.Keys))
+                        if (_resourceNameToHardwareSession[name] == hardwareSession)
+                            _resourceNameToHardwareSession.Remove(name);
                     hardwareSession = null;
                 }
-                // The resource name entry is removed even while other drivers still share the
-                // session.
-                _resourceNameToHardwareSession.Remove(resourceName);
             }
         }
 
