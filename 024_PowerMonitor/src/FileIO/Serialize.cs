@@ -38,18 +38,24 @@ namespace FileIO
 
         /// <summary>
         /// Errors are logged and swallowed, so the caller gets no signal that the write failed.
-        /// FileMode.Create truncates any existing file before writing.
+        /// The data is written to a temporary file first, and the existing file is replaced only
+        /// after writing succeeds.
         /// </summary>
         public static void SerializeObject<T>(List<T> listObjects, string filename)
         {
             XmlWriter writer = null;
+            string tempFile = filename + ".tmp";
             try
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<T>));
                 // The file is written as UTF-16. Closing the XmlTextWriter in finally also closes
                 // this FileStream.
-                writer = new XmlTextWriter(new FileStream(filename, FileMode.Create), Encoding.Unicode);
+                writer = new XmlTextWriter(new FileStream(tempFile, FileMode.Create), Encoding.Unicode);
                 xmlSerializer.Serialize(writer, listObjects);
+                writer.Close();
+                writer = null;
+                if (File.Exists(filename)) File.Replace(tempFile, filename, null);
+                else File.Move(tempFile, filename);
             }
             catch (Exception ex)
             {
@@ -58,6 +64,7 @@ namespace FileIO
             finally
             {
                 if (writer != null) writer.Close();
+                try { File.Delete(tempFile); } catch (Exception) { }
             }
         }
     }
