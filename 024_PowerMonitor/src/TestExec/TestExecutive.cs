@@ -165,17 +165,17 @@ namespace TestExec
  
         public void Pause()
         {            
-            _testExec.Pause();
+            _testExec?.Pause();
         }
 
         public void Resume()
         {
-           _testExec.Resume();
+           _testExec?.Resume();
         }
 
         public void Stop()
         {
-            _testExec.Stop();
+            _testExec?.Stop();
         }
 
         public bool SetSequenceContext(SequenceContext sequenceContext)
@@ -229,7 +229,7 @@ namespace TestExec
         public void Dispose()
         {
             _token.Dispose();
-            _testExec.Dispose();
+            _testExec?.Dispose();
         }
     }
 }
