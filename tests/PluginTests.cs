@@ -273,6 +273,26 @@ namespace Tests
         }
 
         [Fact]
+        public void CndJudgesTheMeasurementOfEachPcode()
+        {
+            // Custom results list the pcodes last-defined first: P200 is measurement 0, P100 measurement 1.
+            WriteProjectList();
+            var station = new Station("Dynamic.seq", withPcode: false);
+            foreach (string pcode in new[] { "P100", "P200" })
+                station.Step.AdditionalResults.CustomResults.Add(new CustomResult { Name = "\"PDEL\"", Elements = { new CustomResultElement { ValueToLog = $"\"{pcode}\"" } } });
+            var step = station.Step.AsPropertyObject();
+            step.SetValString("Result.Measurement[0].Status", 1, "Failed");
+            step.SetValString("Result.Measurement[1].Status", 1, "Passed");
+            step.SetValString("Result.Measurement[1].Comp", 1, "EQ");
+            station.Run(12.0);
+            Assert.True(station.Start());
+
+            station.Run(5.0);
+            station.Check();
+            Assert.Equal(1, station.Client.NextStepIndex);
+        }
+
+        [Fact]
         public void CndLeavesEarlyWithoutPcodeOrRetestMode()
         {
             WriteProjectList();

@@ -673,9 +673,11 @@ namespace TSPlugin
                         status = step.AsPropertyObject().GetValString("Result.Status", 4096);
                     }
 
-                    if (step.AsPropertyObject().Exists($"Result.Measurement[{i}].Status", 4096))
+                    // TestStand reverses the naming order of CustomResults. The last index is the first defined.
+                    int measurementIndex = step.AdditionalResults.CustomResults.Count - i - 1;
+                    if (step.AsPropertyObject().Exists($"Result.Measurement[{measurementIndex}].Status", 4096))
                     {
-                        status = step.AsPropertyObject().GetValString($"Result.Measurement[{i}].Status", 4096);
+                        status = step.AsPropertyObject().GetValString($"Result.Measurement[{measurementIndex}].Status", 4096);
                     }
 
                     if (status.ToLower().Equals("failed"))
@@ -683,7 +685,7 @@ namespace TSPlugin
                         pcodeNumber = clientSequenceContext.AsPropertyObject()
                             .EvaluateEx(step.AdditionalResults.CustomResults[i].Elements[0].ValueToLog, 0)
                             .GetValString(string.Empty, 0);
-                        pdelIndex = i;
+                        pdelIndex = measurementIndex;
                         break;
                     }
                 }
