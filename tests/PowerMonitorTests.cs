@@ -286,6 +286,8 @@ namespace Tests
             Assert.False(DatabaseInterface.ReadDatabaseFile(uut, options, out string stamp, out string down, out _,
                 out string remaining, out string cumulative, out _, out string m3), m3);
             Assert.Equal(new[] { "200", "90", "6", "3" }, new[] { stamp, down, remaining, cumulative });
+            Assert.False(DatabaseInterface.ReadPowerTimes(uut, options, true, out double downTime, out double upDuration, out _, out _));
+            Assert.Equal(0, downTime + upDuration);                               // no legacy keys stored
 
             Assert.True(DatabaseInterface.ReadDatabaseFile(Unit("SN-NEW").Locals.GetPropertyObject("UUT"), options,
                 out _, out _, out _, out _, out _, out int code, out _));

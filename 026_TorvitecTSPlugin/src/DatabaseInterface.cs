@@ -62,7 +62,7 @@ namespace Torvitec.TSPlugin
                 // This overload reads the "Power_TestCount_" and "PowerCycleWaitTime_" keys, not
                 // the "PowerMonitor_" keys that UpdateDatabaseFile writes.
                 success = ReadDatabaseFile(uut, modelPlugin, createIfMissing, out lastPowerDownTimeString, out lastPowerUpDurationString, out errorCode, out errorMsg);
-                if (!lastPowerDownTimeString.Equals(string.Empty))
+                if (!lastPowerDownTimeString.Equals(string.Empty) && !lastPowerDownTimeString.Equals("Last Power Down Time not found"))
                 {
                     // The text is parsed with the en-US culture whatever the station's culture is,
                     // so month/day order is fixed. For example, "1/2/2020 3:00:00 PM" is always
@@ -73,7 +73,7 @@ namespace Torvitec.TSPlugin
                     // UTC gives 86400.0.
                     lastPowerDownTimeUtcSeconds = ToSecondsSinceUtcEpoch(dateTime.ToUniversalTime());
                 }
-                if (!lastPowerUpDurationString.Equals(string.Empty))
+                if (!lastPowerUpDurationString.Equals(string.Empty) && !lastPowerUpDurationString.Equals("Last Power Up Duration not found"))
                 {
                     lastPowerUpDuration = System.Convert.ToDouble(lastPowerUpDurationString);
                 }
