@@ -238,6 +238,17 @@ namespace Tests
         }
 
         [Fact]
+        public void PowerOnRightAfterItsTimerStopsStartsItAgain()
+        {
+            var unit = Unit("SN-AGAIN");
+            Start(unit, Options(3, 0, 4, 2, 1), 4);
+            Assert.Equal(3, Cmd(State.TEX_POWER_RESET, unit, 4));
+            Assert.Equal(3, Cmd(State.TEX_POWER_ON, unit, 4));
+            Assert.InRange(Cmd(State.TEX_POWER_ON, unit, 4), 2, 3);               // stops the timer just started, starts a new one
+            Assert.True(WaitFor(() => ((HostExecution)unit.Execution).Terminated));
+        }
+
+        [Fact]
         public void SecondaryLimitTerminatesOnCumulativeTimeAndUsesItsRecovery()
         {
             var unit = Unit("SN-SECOND");
@@ -249,6 +260,21 @@ namespace Tests
             Thread.Sleep(100);
             Assert.Equal(-2, Cmd(State.TEX_POWER_OFF, unit, 2));
             Assert.True(WaitFor(() => Row(2)?.PowerTime == "00:10"));
+        }
+
+        [Fact]
+        public void PowerOnBeforeALongerSecondaryRecoveryEndsIsAPenalty()
+        {
+            var unit = Unit("SN-SECOND-LONG");
+            Start(unit, Options(10, 0, 1, 2, 1, secondary: true, maxCumulative: 1, recover2: 4), 6);
+
+            Assert.Equal(10, Cmd(State.TEX_POWER_RESET, unit, 6));
+            Assert.Equal(10, Cmd(State.TEX_POWER_ON, unit, 6));
+            Assert.True(WaitFor(() => ((HostExecution)unit.Execution).Terminated));
+            Thread.Sleep(100);
+            Assert.Equal(-4, Cmd(State.TEX_POWER_OFF, unit, 6));
+            Thread.Sleep(1100);
+            Assert.Equal(0, Cmd(State.TEX_POWER_ON, unit, 6));                   // past Recover_Time, not Recover_Time_2
         }
 
         [Fact]

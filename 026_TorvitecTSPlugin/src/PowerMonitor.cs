@@ -60,6 +60,8 @@ namespace Torvitec.TSPlugin
             public long PowerOffCount;
 
             public long PowerOnCount;
+
+            public long BuyBackTime = -1;
         }
         
         public enum ErrorCodes
@@ -141,8 +143,6 @@ namespace Torvitec.TSPlugin
         private static string _modelType;
 
         // machine power metrologies
-        private static long BuyBackTime = -1;
-
         private static long CoolingRateTimeToBuyBack = -1;
 
         private static long CoolingRateTimeToBuyBack2 = -1;
@@ -1244,8 +1244,23 @@ namespace Torvitec.TSPlugin
                     return;
                 }
 
-                // A timer is started only if none is running for the socket. A second CreateTimer
-                // call while a loop is active is therefore ignored, not queued.
+                // A timer is started only if none is running for the socket. A stopped loop is waited
+                // for first; a second CreateTimer call while a loop is active is ignored, not queued.
+                if (stopWatchTaskObj.TokenSource?.IsCancellationRequested == true)
+                {
+                    try
+                    {
+                        stopWatchTaskObj.StopWatchTask?.Wait();
+                    }
+                    catch (AggregateException)
+                    {
+                    }
+
+                    stopWatchTaskObj.TokenSource?.Dispose();
+
+                    stopWatchTaskObj.TokenSource = null;
+                }
+
                 if (_stopWatchTaskDictionary.ContainsKey(socketIndex) && stopWatchTaskObj.TokenSource == null)
                 {
                     stopWatchTaskObj.TokenSource = new CancellationTokenSource();
@@ -1614,9 +1629,9 @@ namespace Torvitec.TSPlugin
                 {
                     StopWatchTask.PowerMonitorState.PowerOffCount += elapsedTime;
 
-                    // Recovery is complete once accumulated off time reaches RecoverTime. On-time
-                    // is then restored to the full usable amount.
-                    if (StopWatchTask.PowerMonitorState.PowerOffCount >= RecoverTime)
+                    // Recovery is complete once accumulated off time reaches the recovery time
+                    // used by GetRecoveryTime. On-time is then restored to the full usable amount.
+                    if (GetRecoveryTime() >= 0)
                     {
                         Logger.Info("Minimum Recovery Time has been satisfied; setting cycle to power off.");
 
@@ -1639,16 +1654,16 @@ namespace Torvitec.TSPlugin
                         {
                             // BuyBackTime collects off seconds across calls and pays them out only
                             // once a whole TimeToPass period has built up, so rates such as 3:1
-                            // are not lost to integer rounding on short intervals. It is static,
-                            // so every socket shares one accumulator. Its starting value of -1
+                            // are not lost to integer rounding on short intervals. It is kept
+                            // per socket in the power state. Its starting value of -1
                             // takes one second from the first accumulation.
-                            BuyBackTime += elapsedTime;
+                            StopWatchTask.PowerMonitorState.BuyBackTime += elapsedTime;
 
-                            if (BuyBackTime >= CoolingRateTimeToPass)
+                            if (StopWatchTask.PowerMonitorState.BuyBackTime >= CoolingRateTimeToPass)
                             {
                                 try
                                 {
-                                    StopWatchTask.PowerMonitorState.PowerOnCount += BuyBackTime * CoolingRateTimeToBuyBack / CoolingRateTimeToPass;
+                                    StopWatchTask.PowerMonitorState.PowerOnCount += StopWatchTask.PowerMonitorState.BuyBackTime * CoolingRateTimeToBuyBack / CoolingRateTimeToPass;
                                 }
                                 catch (DivideByZeroException)
                                 {
@@ -1657,14 +1672,14 @@ namespace Torvitec.TSPlugin
                                 StopWatchTask.PowerMonitorState.PowerOnCount = StopWatchTask.PowerMonitorState.PowerOnCount > MaxTimeMinusMargin ?
                                     MaxTimeMinusMargin :
                                     StopWatchTask.PowerMonitorState.PowerOnCount;
-                                BuyBackTime = 0;
+                                StopWatchTask.PowerMonitorState.BuyBackTime = 0;
                             }
                         }
                     }
                     else
                     {
                         StopWatchTask.PowerMonitorState.PowerOnCount = MaxTimeMinusMargin;
-                        BuyBackTime = 0;
+                        StopWatchTask.PowerMonitorState.BuyBackTime = 0;
                     }
                     break;
                 }
