@@ -136,6 +136,25 @@ namespace Tests
         }
 
         [Fact]
+        public void PinmapSetErrorsKeepEntriesAndLoadCollectsThem()
+        {
+            using (var session = Open())
+            {
+                Assert.Throws<ArgumentException>(() => session.Pinmap.Set(21, "LOOPIN", Pinmap.Channel(8)));
+                Assert.Equal(21, session.Pinmap.Find("LOOPOUT"));
+
+                var warnings = new List<string>();
+                session.DriverOperation.Warning += (sender, e) => warnings.Add(e.Text);
+                string file = Path.Combine(_dir, "dup.txt");
+                File.WriteAllLines(file, new[] { "0, \"CLK\", (0)", "30, \"DATA\", (9)", "31, \"P 31\", (10)" });
+                session.Pinmap.Load(file);
+                Assert.StartsWith("Line 2: A pin with name 'DATA' already exists.", Assert.Single(warnings));
+                Assert.Equal(1, session.Pinmap.Find("DATA"));
+                Assert.Equal(31, session.Pinmap.Find("P 31"));
+            }
+        }
+
+        [Fact]
         public void PinSettingsGoToEveryResolvedChannel()
         {
             using (var session = Open())

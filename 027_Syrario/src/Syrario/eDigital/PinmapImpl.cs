@@ -20,7 +20,7 @@ namespace Syrario.eDigital
 		/// (channel).
 		/// </summary>
 		private static Regex _regEx
-            = new Regex(@"(?s)^(?<Index>\d+)\s*,\s*\""?(?<Name>(\w+|\s\w+)+)\""?\s*,\s*((?<RefIndex>\d+)|\(\s*(?<InstrumentChannel>\d+)\s*\)|\(\s*(?<Slot>\d+)\s*,\s*(?<SlotChannel>\d+)\s*\)|\(\s*(?<SocketSlot>\d+)\s*,\s*(?<Socket>-?\d+)\s*,\s*(?<SocketChannel>\d+)\s*\)|(((?<GroupPin>\d+|\(\s*\d+\s*\))\s*,\s*)+(?<GroupPin>\d+|\(\s*\d+\s*\))))$");
+            = new Regex(@"(?s)^(?<Index>\d+)\s*,\s*\""?(?<Name>\s?\w+(\s\w+)*)\""?\s*,\s*((?<RefIndex>\d+)|\(\s*(?<InstrumentChannel>\d+)\s*\)|\(\s*(?<Slot>\d+)\s*,\s*(?<SlotChannel>\d+)\s*\)|\(\s*(?<SocketSlot>\d+)\s*,\s*(?<Socket>-?\d+)\s*,\s*(?<SocketChannel>\d+)\s*\)|(((?<GroupPin>\d+|\(\s*\d+\s*\))\s*,\s*)+(?<GroupPin>\d+|\(\s*\d+\s*\))))$");
 
 		/// <summary>
 		/// The array is sized so that every predefined offset up to FirstChannel plus the channel
@@ -64,6 +64,22 @@ namespace Syrario.eDigital
 			}
 
 			return values.ToArray();
+		}
+
+		private Boolean TrySetFromFile(Int32 lineNum, StringBuilder msgBuilder, Int32 pinmapIndex, String name, params Int32[] pins)
+		{
+			try
+			{
+				Set(pinmapIndex, name, pins);
+				return true;
+			}
+			catch (ArgumentException ex)
+			{
+				if (msgBuilder.Length > 0)
+					msgBuilder.AppendLine();
+				msgBuilder.AppendFormat("Line {0}: {1}", lineNum, ex.Message);
+				return false;
+			}
 		}
 
 		internal Hw.Channel[] IndexListToChannelList(params Int32[] pinmapIndex)
@@ -139,11 +155,14 @@ namespace Syrario.eDigital
 		}
 
 		/// <summary>
-		/// Redefining a slot reuses the existing user entry. Its old name is freed before the
+		/// Redefining a slot reuses the existing user entry. A name held by the same slot passes the
 		/// duplicate-name check, so an entry can keep its own name.
 		/// </summary>
 		private void SetUserDefinedEntry(Int32 index, String name, params Int32[] indices)
 		{
+			if (_nameToIndexMap.ContainsKey(name) && _nameToIndexMap[name] != index)
+				throw new ArgumentException(String.Format("A pin with name '{0}' already exists.", name), "Name");
+
 			PinmapEntryUserDefined apiEntry = null;
 			if (_pinmap[index] is PinmapEntryUserDefined)
 			{
@@ -324,8 +343,8 @@ namespace Syrario.eDigital
 					if (refIndexString != null)
 					{
 						Int32 refIndex = Int32.Parse(refIndexString);
-						Set(entryIndex, entryName, refIndex);
-						goodEntryFound = true;
+						if (TrySetFromFile(lineNum, msgBuilder, entryIndex, entryName, refIndex))
+							goodEntryFound = true;
 						continue;
 					}
 
@@ -334,8 +353,8 @@ namespace Syrario.eDigital
 					if (instrChannelString != null)
 					{
 						Int32 instrChannel = Int32.Parse(instrChannelString);
-						Set(entryIndex, entryName, Pinmap.Channel(instrChannel));
-						goodEntryFound = true;
+						if (TrySetFromFile(lineNum, msgBuilder, entryIndex, entryName, Pinmap.Channel(instrChannel)))
+							goodEntryFound = true;
 						continue;
 					}
 
@@ -351,8 +370,8 @@ namespace Syrario.eDigital
 						String pinmapPositionKey = GetPositionKey(slot, -1, slotChan);
 						if (_positionKeyToIndexMap.ContainsKey(pinmapPositionKey))
 						{
-							Set(entryIndex, entryName, _positionKeyToIndexMap[pinmapPositionKey]);
-							goodEntryFound = true;
+							if (TrySetFromFile(lineNum, msgBuilder, entryIndex, entryName, _positionKeyToIndexMap[pinmapPositionKey]))
+								goodEntryFound = true;
 						}
 						else
 						{
@@ -373,8 +392,8 @@ namespace Syrario.eDigital
 						String pinmapPositionKey = GetPositionKey(slot, socket, socketChan);
 						if (_positionKeyToIndexMap.ContainsKey(pinmapPositionKey))
 						{
-							Set(entryIndex, entryName, _positionKeyToIndexMap[pinmapPositionKey]);
-							goodEntryFound = true;
+							if (TrySetFromFile(lineNum, msgBuilder, entryIndex, entryName, _positionKeyToIndexMap[pinmapPositionKey]))
+								goodEntryFound = true;
 						}
 						else
 						{
@@ -411,8 +430,8 @@ namespace Syrario.eDigital
 
 							pinIndices.Add(pinIndex);
 						}
-						Set(entryIndex, entryName, pinIndices.ToArray());
-						goodEntryFound = true;
+						if (TrySetFromFile(lineNum, msgBuilder, entryIndex, entryName, pinIndices.ToArray()))
+							goodEntryFound = true;
 					}
 				}
 			}
