@@ -126,6 +126,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TextReportKeepsResultsBeforeANestedMainSequenceAndAFailureBeforeASkip()
+        {
+            var options = new TextReportOptions();
+            var runtime = new TextReportRuntimeVariables();
+            var list = new PropertyNode("ResultList", true);
+            Numeric(list, "Vcc", "P1", 2.5, 1, 2, "GELE", "Failed");
+            var call = Add(list, "Call", "SequenceCall", "Passed");
+            call.SetValString("TS.SequenceCall.Sequence", Insert, "MainSequence");
+            call.SetValString("TS.SequenceCall.SequenceFile", Insert, "Other.seq");
+            call.NewSubProperty("TS.SequenceCall.ResultList", PropertyValueTypes.PropValType_Container, true, "", 0);
+            Numeric(call.GetPropertyObject("TS.SequenceCall.ResultList"), "Inner", "P2", 1.5, 1, 2, "GELE");
+            Numeric(list, "Later", "P3", 1.5, 1, 2, "GELE", "Skipped");
+
+            Assert.Equal(3, Text.PreProcessResultList(new HostReportSection(), list, ref options, ref runtime, "MainSequence", "Main.seq", 1));
+            Assert.Equal("Failed", Text.ProcessTestStatusIndex(0));
+            Text.ProcessHeaderListFinish(new HostReportSection(), "Failed", "");
+        }
+
+        [Fact]
         public void PdelWritesDefinesValuesCommentsAndCustomHeaders()
         {
             var options = new PdelReportOptions { Notation = "Scientific", AutogenerateCodes = true, LimitDescription = "SPEC", InsertComments = true };

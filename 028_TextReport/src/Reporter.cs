@@ -119,8 +119,8 @@ namespace TextReport
             var resultCount = resultList.GetNumElements();
 
             // The list is cleared only for the top-level sequence (compared case-insensitively).
-            // Nested sequence calls recurse through here and must append to the same list, not
-            // reset it.
+            // Nested sequence calls are walked by PreProcessOneResult and append to the same list,
+            // not reset it.
             if (sequence.ToLower().Equals("mainsequence"))
                 ResultListItems.Clear();
             for (var listItem = 0; listItem < resultCount; listItem++)
@@ -191,9 +191,10 @@ namespace TextReport
 
             foreach (var resultListItem in ResultListItems)
             {
-                // The last non-"Passed" status in list order wins. Example: Passed, Failed, Error,
+                // The last non-"Passed" status in list order wins, except that Skipped or Done does
+                // not replace an earlier non-passing status. Example: Passed, Failed, Error,
                 // Passed yields "Error", not "Failed".
-                if(resultListItem.Status != "Passed")
+                if(resultListItem.Status != "Passed" && (status == "Passed" || (resultListItem.Status != "Skipped" && resultListItem.Status != "Done")))
                     status = resultListItem.Status;
             }
 
@@ -899,9 +900,11 @@ namespace TextReport
                     sequence = result.GetValString(callback + ".Sequence", 0);
                     sequenceFile = result.GetValString(callback + ".SequenceFile", 0);
                     var subResultList = result.GetPropertyObject(callback + ".ResultList", 0);
-                    // This recursion passes through PreProcessResultList. The list is not cleared
-                    // unless the nested sequence itself is named "mainsequence".
-                    PreProcessResultList(reportSection, subResultList, ref options, ref runtimeVariables, sequence, sequenceFile, threadId);
+                    // This recursion walks the nested list directly, so the shared list is never
+                    // cleared here, whatever the nested sequence is named.
+                    var subResultCount = subResultList.GetNumElements();
+                    for (var subItem = 0; subItem < subResultCount; subItem++)
+                        PreProcessOneResult(reportSection, subResultList.GetPropertyObjectByOffset(subItem, 0), ref options, ref runtimeVariables, sequence, sequenceFile, threadId, true);
                 }
             }
         }
