@@ -64,7 +64,7 @@ namespace Torvitec.GuidedElectronicsUnit
                     // ID differs from the expected value.
                     targetDeviceIsNotPreviouslyLoadedWithLatestFW
                         = ((ciddata & 0xFFFF) != ExpectedCustomerId
-                        || ((ciddata >> pxiePllLockedBitIndex) & 0xFFFF) != ExpectedApplicationId || rid != ExpectedRevisionId);
+                        || ((ciddata >> 16) & 0xFFFF) != ExpectedApplicationId || rid != ExpectedRevisionId);
                 }
                 // Defaults are applied only after a fresh firmware load. A device that already
                 // matches keeps its current register state.
