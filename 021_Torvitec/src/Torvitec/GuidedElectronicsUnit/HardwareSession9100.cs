@@ -144,17 +144,17 @@ namespace Torvitec.GuidedElectronicsUnit
             pamAddr1 = (ulong)(TerHsiSession.PAM_FetchBufferInfo(pam1)[0]);
             // The buffers are filled with 0xb0 and 0xb1 so that bytes never written by hardware
             // show which buffer they came from.
-            byte[] temp2 = new byte[pamBufferSize];
+            byte[] fillPattern = new byte[pamBufferSize];
             for (int i = 0; i < pamBufferSize; i++)
             {
-                temp2[i] = 0xb0;
+                fillPattern[i] = 0xb0;
             }
-            TerHsiSession.PAM_Write(pam0, 0, temp2);
+            TerHsiSession.PAM_Write(pam0, 0, fillPattern);
             for (int i = 0; i < pamBufferSize; i++)
             {
-                temp2[i] = 0xb1;
+                fillPattern[i] = 0xb1;
             }
-            TerHsiSession.PAM_Write(pam1, 0, temp2);
+            TerHsiSession.PAM_Write(pam1, 0, fillPattern);
 
             TerHsiSession.LB_Write64(0x00280108, pamAddr0);
             TerHsiSession.LB_Write64(0x00280114, pamAddr1);
@@ -654,9 +654,9 @@ namespace Torvitec.GuidedElectronicsUnit
                 // Converts seconds to counts of 10 ns. For example, 2.5e-6 s becomes 250. The
                 // getter reads back only the low 12 bits, so values above 4095 counts are not
                 // returned as written.
-                var temp = (uint)(Math.Round(value / 1.0E-8, MidpointRounding.AwayFromZero));
+                var counts = (uint)(Math.Round(value / 1.0E-8, MidpointRounding.AwayFromZero));
 
-                WriteRegister(0x00280024, temp);
+                WriteRegister(0x00280024, counts);
             }
         }
 
@@ -753,10 +753,10 @@ namespace Torvitec.GuidedElectronicsUnit
             get { return (ReadRegister(0x00280020) & 0xfffffff) * 1.0E-8; }
             set
             {
-                var temp = Math.Round(value / 1.0E-8, MidpointRounding.AwayFromZero);
+                var counts = Math.Round(value / 1.0E-8, MidpointRounding.AwayFromZero);
 
                 ReadModifyWrite(0x00280020,
-                                (UInt32)temp,
+                                (UInt32)counts,
                                 0xfffffff);
             }
         }
@@ -897,17 +897,17 @@ namespace Torvitec.GuidedElectronicsUnit
             }
             set
             {
-                var temp = Convert.ToBoolean(value);
+                var enable = Convert.ToBoolean(value);
                 // Writes 0 to enable and 1 to disable, matching the inverted read above. The
                 // RS-485 termination and receivers on port bit 16 of both channels follow the same
                 // on or off state.
-                var var = (uint)(temp ? 0 : 1);
-                WriteRegister(0x00220140, var);
+                var disableBit = (uint)(enable ? 0 : 1);
+                WriteRegister(0x00220140, disableBit);
                 int port = 0x1 << 16;
-                TerHsiSession.Rs485.SetTermEnable(0, port, temp);
-                TerHsiSession.Rs485.SetTermEnable(1, port, temp);
-                TerHsiSession.Rs485.SetRxEnable(0, port, temp);
-                TerHsiSession.Rs485.SetRxEnable(1, port, temp);
+                TerHsiSession.Rs485.SetTermEnable(0, port, enable);
+                TerHsiSession.Rs485.SetTermEnable(1, port, enable);
+                TerHsiSession.Rs485.SetRxEnable(0, port, enable);
+                TerHsiSession.Rs485.SetRxEnable(1, port, enable);
             }
         }
 
