@@ -20,15 +20,15 @@ namespace Torvitec.GuidedElectronicsUnit
             // With 10 ADC bits, the health readings divide by 1024.
             this.AdcBitCount = 10;
             this.WordSwap = false;
-            this.ExpectedApplicationId = 0x2;
-            this.ExpectedCustomerId = 0x2;
-            this.ExpectedRevisionId = 0x10;
-            this.RegisterConstant = 0x00200000;
-            this.RegisterApplicationCustomerId = 0x00200004;
-            this.RegisterRevisionId = 0x00200008;
-            this.RegisterPllStatus = 0x0020000C;
-            this.RegisterVccIntDieTemp = 0x00200010;
-            this.RegisterVccAux = 0x00200014;
+            this.ExpectedApplicationId = RegisterMapHSSub6020a.ExpectedAppID;
+            this.ExpectedCustomerId = RegisterMapHSSub6020a.ExpectedCustID;
+            this.ExpectedRevisionId = RegisterMapHSSub6020a.ExpectedRevID;
+            this.RegisterConstant = RegisterMapHSSub6020a.TER_LB__FPGA_CONST;
+            this.RegisterApplicationCustomerId = RegisterMapHSSub6020a.TER_LB__APP_CUST_ID;
+            this.RegisterRevisionId = RegisterMapHSSub6020a.TER_LB__REV_ID;
+            this.RegisterPllStatus = RegisterMapHSSub6020a.TER_LB__PLL;
+            this.RegisterVccIntDieTemp = RegisterMapHSSub6020a.TER_LB__VCCINT_DT;
+            this.RegisterVccAux = RegisterMapHSSub6020a.TER_LB__VCCAUX;
         }
         public IGuidedElectronicsUnitIntegratedDewarAssemblyInterfaceEmulator IdaEmulator { get { return this; } }
         public IGuidedElectronicsUnitLowLevelHSSub6020a LowLevel { get { return this; } }

@@ -58,11 +58,11 @@ namespace Torvitec.GuidedElectronicsUnit
             AdcBitCount = 12;
             WordSwap = false;
 
-            ExpectedApplicationId = 4;
-            ExpectedCustomerId = 2;
-            ExpectedRevisionId = 9;
+            ExpectedApplicationId = RegisterMapHSSub9100.ExpectedAppID;
+            ExpectedCustomerId = RegisterMapHSSub9100.ExpectedCustID;
+            ExpectedRevisionId = RegisterMapHSSub9100.ExpectedRevID;
 
-            RegisterConstant = 0x00200000;
+            RegisterConstant = RegisterMapHSSub9100.TER_LB__FPGA_CONST;
             RegisterApplicationCustomerId = RegisterConstant + 0x4;
             RegisterRevisionId = RegisterConstant + 0x8;
             RegisterPllStatus = RegisterConstant + 0xC;
