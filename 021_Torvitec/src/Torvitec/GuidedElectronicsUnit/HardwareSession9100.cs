@@ -156,11 +156,11 @@ namespace Torvitec.GuidedElectronicsUnit
             }
             TerHsiSession.PAM_Write(pam1, 0, fillPattern);
 
-            TerHsiSession.LB_Write64(0x00280108, pamAddr0);
-            TerHsiSession.LB_Write64(0x00280114, pamAddr1);
+            TerHsiSession.LB_Write64(RegisterMapHSSub9100.GS_KW__SYS_ADDR_H0, pamAddr0);
+            TerHsiSession.LB_Write64(RegisterMapHSSub9100.GS_KW__SYS_ADDR_H1, pamAddr1);
             // Selects buffer index 0, which matches CurrentPam = pam0 on the next line;
             // SwitchPamBuffer relies on the two agreeing.
-            TerHsiSession.LB_Write32(0x00280120, 0);
+            TerHsiSession.LB_Write32(RegisterMapHSSub9100.GS_KW__SYS_ADDR_SEL, 0);
             CurrentPam = pam0;
 
             SetAutoForwardDestination(0x000a0000);
@@ -178,13 +178,13 @@ namespace Torvitec.GuidedElectronicsUnit
             AutoForwardDestination = destination;
             SwitchPamBuffer();
             SwitchPamBuffer();
-            WriteRegister(0x00280104, AutoForwardDestination);
+            WriteRegister(RegisterMapHSSub9100.GS_KW__FWD_DEST_ADDR, AutoForwardDestination);
         }
 
         private int AutoForwardEnabled
         {
-            get { return (int)ReadRegister(0x00280100); }
-            set { ReadModifyWrite(0x00280100, (UInt32)value, 0x7); }
+            get { return (int)ReadRegister(RegisterMapHSSub9100.GS_KW__FWD_EN); }
+            set { ReadModifyWrite(RegisterMapHSSub9100.GS_KW__FWD_EN, (UInt32)value, 0x7); }
         }
 
         private int CurrentPam { get; set; }
@@ -196,9 +196,9 @@ namespace Torvitec.GuidedElectronicsUnit
         private void SwitchPamBuffer()
         {
             var nextPamIndex = CurrentPam == pam0 ? 1 : 0;
-            WriteRegister(0x00280120, (UInt32)nextPamIndex);
+            WriteRegister(RegisterMapHSSub9100.GS_KW__SYS_ADDR_SEL, (UInt32)nextPamIndex);
             // Waits for the upper half of the status register to report the new buffer index.
-            BusyBitWait16(0x00280124, RegisterHalf.Upper, (ushort)nextPamIndex, 1, 0.5);
+            BusyBitWait16(RegisterMapHSSub9100.GS_KW__FWD_STATUS, RegisterHalf.Upper, (ushort)nextPamIndex, 1, 0.5);
             CurrentPam = nextPamIndex == 0 ? pam0 : pam1;
         }
 
@@ -226,7 +226,7 @@ namespace Torvitec.GuidedElectronicsUnit
                             var pam = CurrentPam;
                             // Each PAM has its own pointer register holding how many words the
                             // hardware has written into it.
-                            var afPointerRegister = (UInt32)(pam == pam0 ? 0x00280110 : 0x0028011C);
+                            var afPointerRegister = (UInt32)(pam == pam0 ? RegisterMapHSSub9100.GS_KW__SYS_DW_CNT0 : RegisterMapHSSub9100.GS_KW__SYS_DW_CNT1);
 
                             if (ReadRegister(afPointerRegister) > 0)
                             {
@@ -321,7 +321,7 @@ namespace Torvitec.GuidedElectronicsUnit
                         // Clearing the control register turns off auto-forwarding in hardware.
                         // Once Full, this method keeps returning Full until FetchMessageData
                         // resets the state, so every later block is skipped.
-                        WriteRegister(0x00280100, 0x0);
+                        WriteRegister(RegisterMapHSSub9100.GS_KW__FWD_EN, 0x0);
 
                         if (AutoForwardBufferCapacityWarning != null)
                             AutoForwardBufferCapacityWarning(this, new SdlcEventArgs(autoForwardBufferCapacity));
@@ -345,7 +345,7 @@ namespace Torvitec.GuidedElectronicsUnit
             {
                 lock (componentLock)
                 {
-                    var regData = ReadRegister(0x0028001C);
+                    var regData = ReadRegister(RegisterMapHSSub9100.DACS_DISC_IN);
                     var state = GetSignalState(regData, NcDacsKwOrdEnBit);
                     return state;
                 }
@@ -376,7 +376,7 @@ namespace Torvitec.GuidedElectronicsUnit
                            Convert.ToUInt32(config.EdaPbitPass) << 1 |
                            Convert.ToUInt32(config.EdaPbitValid);
 
-                WriteRegister(0x002800C0, data);
+                WriteRegister(RegisterMapHSSub9100.EDA_A__CFG, data);
             }
             finally
             {
@@ -390,7 +390,7 @@ namespace Torvitec.GuidedElectronicsUnit
             EdaConfig edaConfig = new EdaConfig();
             try
             {
-                edaConfig = new EdaConfig(ReadRegister(0x002800C0));
+                edaConfig = new EdaConfig(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG));
             }
             finally
             {
@@ -402,19 +402,19 @@ namespace Torvitec.GuidedElectronicsUnit
 
         CvcwData IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.FetchCVCWData()
         {
-            return new CvcwData(ReadRegister(0x002800C8));
+            return new CvcwData(ReadRegister(RegisterMapHSSub9100.EDA_A__CVCW_RX_DATA));
         }
 
         byte[] IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.FetchCVData()
         {
             var rtnList = new List<byte>();
-            var cvCount = ReadRegister(0x002800CC);
+            var cvCount = ReadRegister(RegisterMapHSSub9100.EDA_A__CV_RX_CNT);
 
             // Each read of the data register returns the next CV byte in its low 8 bits, so
             // exactly cvCount reads are made. A count of 0 gives an empty array.
             for (int i = 0; i < cvCount; i++)
             {
-                var data = ReadRegister(0x002800D0);
+                var data = ReadRegister(RegisterMapHSSub9100.EDA_A__CV_RX_DATA);
                 rtnList.Add(Convert.ToByte(data & 0xff));
             }
 
@@ -423,59 +423,59 @@ namespace Torvitec.GuidedElectronicsUnit
 
         EdaStatus IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.FetchEdaStatus()
         {
-            return new EdaStatus(ReadRegister(0x002800C4));
+            return new EdaStatus(ReadRegister(RegisterMapHSSub9100.EDA_A__EDA_STS));
         }
 
         KwdlStatus IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.FetchKwdlStatus()
         {
-            return new KwdlStatus(ReadRegister(0x002800D8));
+            return new KwdlStatus(ReadRegister(RegisterMapHSSub9100.EDA_A__KWDL_STS));
         }
 
         Scoreboard IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.FetchScoreboard()
         {
-            var status = new Scoreboard(ReadRegister(0x002800D4));
+            var status = new Scoreboard(ReadRegister(RegisterMapHSSub9100.EDA_A__SCOREBOARD));
             return status;
         }
 
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaPbitValid
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x1); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 0, 0x1); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x1); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 0, 0x1); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaPbitPass
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x2); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 1, 0x2); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x2); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 1, 0x2); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaCVReadyValid
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x4); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 2, 0x4); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x4); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 2, 0x4); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaCVReady
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x8); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 3, 0x8); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x8); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 3, 0x8); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaCVClearPassFailValid
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x10); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 4, 0x10); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x10); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 4, 0x10); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaCVClearPassFail
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x20); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 5, 0x20); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x20); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 5, 0x20); } }
 
         short IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.EdaNumCVClear
-        { get { return (short)((ReadRegister(0x002800C0) & 0x3C0) >> 6); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 6, 0x3C0); } }
+        { get { return (short)((ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x3C0) >> 6); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 6, 0x3C0); } }
 
         short IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.KwdlRFTemp
-        { get { return (short)((ReadRegister(0x002800C0) & 0xFF0000) >> 16); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 16, 0xff0000); } }
+        { get { return (short)((ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0xFF0000) >> 16); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 16, 0xff0000); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.KwdlMbitPass
-        { get { return Convert.ToBoolean((ReadRegister(0x002800C0) & 0x1000000)); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 24, 0x1000000); } }
+        { get { return Convert.ToBoolean((ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x1000000)); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 24, 0x1000000); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.KwdlMbitComplete
-        { get { return Convert.ToBoolean((ReadRegister(0x002800C0) & 0x2000000)); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 25, 0x2000000); } }
+        { get { return Convert.ToBoolean((ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x2000000)); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 25, 0x2000000); } }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.KwdlPbitPass
-        { get { return Convert.ToBoolean((ReadRegister(0x002800C0) & 0x4000000)); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 26, 0x4000000); } }
+        { get { return Convert.ToBoolean((ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x4000000)); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 26, 0x4000000); } }
 
         KwdlState IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.KwdlState
         {
             get
             {
-                var rtn = (ReadRegister(0x002800C0) & 0x38000000) >> 27;
+                var rtn = (ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x38000000) >> 27;
                 // The 3-bit field can hold 0-7, but only 0-4 map to named states; 5-7 are reported
                 // as Invalid.
                 if (4 < rtn)
@@ -485,11 +485,11 @@ namespace Torvitec.GuidedElectronicsUnit
 
                 return (KwdlState)rtn;
             }
-            set { ReadModifyWrite(0x002800C0, (uint)value << 27, 0x38000000); }
+            set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, (uint)value << 27, 0x38000000); }
         }
 
         bool IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.KwdlLinkUp
-        { get { return Convert.ToBoolean(ReadRegister(0x002800C0) & 0x40000000); } set { ReadModifyWrite(0x002800C0, Convert.ToUInt32(value) << 30, 0x40000000); } }
+        { get { return Convert.ToBoolean(ReadRegister(RegisterMapHSSub9100.EDA_A__CFG) & 0x40000000); } set { ReadModifyWrite(RegisterMapHSSub9100.EDA_A__CFG, Convert.ToUInt32(value) << 30, 0x40000000); } }
 
         void IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelACS.SdlcControl(SdlcControlBits control, ControlState state)
         {
@@ -497,19 +497,19 @@ namespace Torvitec.GuidedElectronicsUnit
             // control bits actually change.
             var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
 
-            ReadModifyWrite(0x00280090,
+            ReadModifyWrite(RegisterMapHSSub9100.EDA_ACS__CONTROL,
                             (UInt32)controlState,
                             (UInt32)control);
         }
 
         SdlcStatus IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelACS.FetchSdlcStatus()
         {
-            return new SdlcStatus(ReadRegister(0x00280094));
+            return new SdlcStatus(ReadRegister(RegisterMapHSSub9100.EDA_ACS__STATUS));
         }
 
         SdlcFifoWrCount IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelACS.
             FifoWrCount
-        { get { return new SdlcFifoWrCount(ReadRegister(0x00280098)); } }
+        { get { return new SdlcFifoWrCount(ReadRegister(RegisterMapHSSub9100.EDA_ACS__FIFO_WR_CNT)); } }
 
         RxSdlcMessage[] IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelACS.
             ReadAllMessages()
@@ -527,19 +527,19 @@ namespace Torvitec.GuidedElectronicsUnit
         {
             var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
 
-            ReadModifyWrite(0x002800A8,
+            ReadModifyWrite(RegisterMapHSSub9100.EDA_APT__CONTROL,
                             (UInt32)controlState,
                             (UInt32)control);
         }
 
         SdlcStatus IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelAPT.FetchSdlcStatus()
         {
-            return new SdlcStatus(ReadRegister(0x002800AC));
+            return new SdlcStatus(ReadRegister(RegisterMapHSSub9100.EDA_APT__STATUS));
         }
 
         SdlcFifoWrCount IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelAPT.
             FifoWrCount
-        { get { return new SdlcFifoWrCount(ReadRegister(0x002800B0)); } }
+        { get { return new SdlcFifoWrCount(ReadRegister(RegisterMapHSSub9100.EDA_APT__FIFO_WR_CNT)); } }
 
         RxSdlcMessage[] IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelAPT.
             ReadAllMessages()
@@ -555,7 +555,7 @@ namespace Torvitec.GuidedElectronicsUnit
 
         private int RxMessageCount
         {
-            get { return (int)ReadRegister(0x0028000C); }
+            get { return (int)ReadRegister(RegisterMapHSSub9100.GS_KW__MSG_CNT); }
         }
 
         void IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.SdlcControl(SdlcControlBits control,
@@ -569,7 +569,7 @@ namespace Torvitec.GuidedElectronicsUnit
                     var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
                     var mask = (UInt32)(control);
 
-                    ReadModifyWrite(0x00280000, (UInt32)controlState, mask);
+                    ReadModifyWrite(RegisterMapHSSub9100.GS_KW__CONTROL, (UInt32)controlState, mask);
                 }
             }
             finally
@@ -580,11 +580,11 @@ namespace Torvitec.GuidedElectronicsUnit
 
         SdlcStatus IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.FetchStatus()
         {
-            return new SdlcStatus(ReadRegister(0x00280004));
+            return new SdlcStatus(ReadRegister(RegisterMapHSSub9100.GS_KW__STATUS));
         }
 
         SdlcFifoWrCount IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.FifoWrCount
-        { get { return new SdlcFifoWrCount(ReadRegister(0x00280008)); } }
+        { get { return new SdlcFifoWrCount(ReadRegister(RegisterMapHSSub9100.GS_KW__FIFO_WR_CNT)); } }
 
         RxSdlcMessage[] IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.ReadAllMessages()
         { return ReadAllMessages(SdlcInterface.GSKW); }
@@ -599,9 +599,9 @@ namespace Torvitec.GuidedElectronicsUnit
         bool IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.Sync
         {
             get
-            { return IsBitSet(ReadRegister(0x00280018), 0); }
+            { return IsBitSet(ReadRegister(RegisterMapHSSub9100.GS_KW__SYNC), 0); }
             set
-            { ReadModifyWrite(0x00280018, Convert.ToUInt32(value), 1); }
+            { ReadModifyWrite(RegisterMapHSSub9100.GS_KW__SYNC, Convert.ToUInt32(value), 1); }
         }
 
         byte[] IGuidedElectronicsUnitGsKwSyncronousDataLinkControl.FetchMessageData()
@@ -638,7 +638,7 @@ namespace Torvitec.GuidedElectronicsUnit
             try
             {
                 var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
-                ReadModifyWrite(0x00280048, (UInt32)controlState, (UInt32)control);
+                ReadModifyWrite(RegisterMapHSSub9100.IMU__CONFIG, (UInt32)controlState, (UInt32)control);
             }
             finally
             {
@@ -648,7 +648,7 @@ namespace Torvitec.GuidedElectronicsUnit
 
         double IGuidedElectronicsUnitInertialMeasurementUnitEmulator.EODSampleWidth
         {
-            get { return (ReadRegister(0x00280024) & 0xfff) * 1.0E-8; }
+            get { return (ReadRegister(RegisterMapHSSub9100.IMU__EODS_WIDTH) & 0xfff) * 1.0E-8; }
             set
             {
                 // Converts seconds to counts of 10 ns. For example, 2.5e-6 s becomes 250. The
@@ -656,7 +656,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 // returned as written.
                 var counts = (uint)(Math.Round(value / 1.0E-8, MidpointRounding.AwayFromZero));
 
-                WriteRegister(0x00280024, counts);
+                WriteRegister(RegisterMapHSSub9100.IMU__EODS_WIDTH, counts);
             }
         }
 
@@ -667,7 +667,7 @@ namespace Torvitec.GuidedElectronicsUnit
             var config = new ImuConfig();
             try
             {
-                config = new ImuConfig(ReadRegister(0x00280048));
+                config = new ImuConfig(ReadRegister(RegisterMapHSSub9100.IMU__CONFIG));
             }
             finally
             {
@@ -698,7 +698,7 @@ namespace Torvitec.GuidedElectronicsUnit
             var data = new ImuDiscreteInput();
             try
             {
-                data = new ImuDiscreteInput(ReadRegister(0x0028004C));
+                data = new ImuDiscreteInput(ReadRegister(RegisterMapHSSub9100.IMU__DISC_IN));
             }
             finally
             {
@@ -714,7 +714,7 @@ namespace Torvitec.GuidedElectronicsUnit
             var status = new SdlcStatus();
             try
             {
-                status = new SdlcStatus(ReadRegister(0x00280034));
+                status = new SdlcStatus(ReadRegister(RegisterMapHSSub9100.IMU__STATUS));
             }
             finally
             {
@@ -725,13 +725,13 @@ namespace Torvitec.GuidedElectronicsUnit
         }
 
         SdlcFifoWrCount IGuidedElectronicsUnitInertialMeasurementUnitEmulator.FifoWrCount
-        { get { return new SdlcFifoWrCount(ReadRegister(0x00280038)); } }
+        { get { return new SdlcFifoWrCount(ReadRegister(RegisterMapHSSub9100.IMU__FIFO_WR_CNT)); } }
 
         ControlState IGuidedElectronicsUnitInertialMeasurementUnitEmulator.FrameEnable
         {
             get
             {
-                if (!IsBitSet(ReadRegister(0x00280020), 31))
+                if (!IsBitSet(ReadRegister(RegisterMapHSSub9100.IMU__FRM_CTRL), 31))
                 { return ControlState.Disabled; }
 
                 return ControlState.Enabled;
@@ -740,7 +740,7 @@ namespace Torvitec.GuidedElectronicsUnit
             {
                 var controlState = (Convert.ToBoolean(value)) ? 0x80000000 : 0x00000000;
 
-                ReadModifyWrite(0x00280020,
+                ReadModifyWrite(RegisterMapHSSub9100.IMU__FRM_CTRL,
                                 (UInt32)controlState,
                                 0x80000000);
             }
@@ -750,12 +750,12 @@ namespace Torvitec.GuidedElectronicsUnit
         {
             // The low 28 bits hold the period in 10 ns counts, and bit 31 is FrameEnable, which
             // the setter's mask preserves. For example, 0.01 s becomes 1,000,000 counts.
-            get { return (ReadRegister(0x00280020) & 0xfffffff) * 1.0E-8; }
+            get { return (ReadRegister(RegisterMapHSSub9100.IMU__FRM_CTRL) & 0xfffffff) * 1.0E-8; }
             set
             {
                 var counts = Math.Round(value / 1.0E-8, MidpointRounding.AwayFromZero);
 
-                ReadModifyWrite(0x00280020,
+                ReadModifyWrite(RegisterMapHSSub9100.IMU__FRM_CTRL,
                                 (UInt32)counts,
                                 0xfffffff);
             }
@@ -775,7 +775,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
                 var mask = (UInt32)(control);
 
-                ReadModifyWrite(0x00280030, (UInt32)controlState, mask);
+                ReadModifyWrite(RegisterMapHSSub9100.IMU__CONTROL, (UInt32)controlState, mask);
             }
         }
 
@@ -790,40 +790,40 @@ namespace Torvitec.GuidedElectronicsUnit
                 switch (word)
                 {
                     case ImuMessageWord.AngleDeltaX:
-                        address = 0x0028005C;
+                        address = RegisterMapHSSub9100.IMU__AGL_DLTA_X;
                         break;
                     case ImuMessageWord.AngleDeltaY:
-                        address = 0x00280060;
+                        address = RegisterMapHSSub9100.IMU__AGL_DLTA_Y;
                         break;
                     case ImuMessageWord.AngleDeltaZ:
-                        address = 0x00280064;
+                        address = RegisterMapHSSub9100.IMU__AGL_DLTA_Z;
                         break;
                     case ImuMessageWord.VelocityDeltaX:
-                        address = 0x00280050;
+                        address = RegisterMapHSSub9100.IMU__VEL_DLTA_X;
                         break;
                     case ImuMessageWord.VelocityDeltaY:
-                        address = 0x00280054;
+                        address = RegisterMapHSSub9100.IMU__VEL_DLTA_Y;
                         break;
                     case ImuMessageWord.VelocityDeltaZ:
-                        address = 0x00280058;
+                        address = RegisterMapHSSub9100.IMU__VEL_DLTA_Z;
                         break;
                     case ImuMessageWord.ModeMuxId:
-                        address = 0x0028006C;
+                        address = RegisterMapHSSub9100.IMU__MODE_MUX;
                         break;
                     case ImuMessageWord.MuxDataWord:
-                        address = 0x00280070;
+                        address = RegisterMapHSSub9100.IMU__MUX_DATA;
                         break;
                     case ImuMessageWord.RawGyroCountX:
-                        address = 0x00280074;
+                        address = RegisterMapHSSub9100.IMU__RAW_GCNT_X;
                         break;
                     case ImuMessageWord.RawGyroCountY:
-                        address = 0x00280078;
+                        address = RegisterMapHSSub9100.IMU__RAW_GCNT_Y;
                         break;
                     case ImuMessageWord.RawGyroCountZ:
-                        address = 0x0028007C;
+                        address = RegisterMapHSSub9100.IMU__RAW_GCNT_Z;
                         break;
                     case ImuMessageWord.StatusSummaryWord:
-                        address = 0x00280068;
+                        address = RegisterMapHSSub9100.IMU__STS_SUM;
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(word.ToString());
@@ -845,19 +845,19 @@ namespace Torvitec.GuidedElectronicsUnit
             {
                 rtn = new ImuMessage()
                       {
-                          AngleDeltaX = ReadRegister(0x0028005C),
-                          AngleDeltaY = ReadRegister(0x00280060),
-                          AngleDeltaZ = ReadRegister(0x00280064),
-                          VelocityDeltaX = ReadRegister(0x00280050),
-                          VelocityDeltaY = ReadRegister(0x00280054),
-                          VelocityDeltaZ = ReadRegister(0x00280058),
-                          ModeMuxId = ReadRegister(0x0028006C),
-                          MuxDataWord = ReadRegister(0x00280070),
-                          RawGyroCountX = ReadRegister(0x00280074),
-                          RawGyroCountY = ReadRegister(0x00280078),
-                          RawGyroCountZ = ReadRegister(0x0028007C),
-                          StatusSummaryWord = ReadRegister(0x00280068),
-                          Checksum = ReadRegister(0x00280080)
+                          AngleDeltaX = ReadRegister(RegisterMapHSSub9100.IMU__AGL_DLTA_X),
+                          AngleDeltaY = ReadRegister(RegisterMapHSSub9100.IMU__AGL_DLTA_Y),
+                          AngleDeltaZ = ReadRegister(RegisterMapHSSub9100.IMU__AGL_DLTA_Z),
+                          VelocityDeltaX = ReadRegister(RegisterMapHSSub9100.IMU__VEL_DLTA_X),
+                          VelocityDeltaY = ReadRegister(RegisterMapHSSub9100.IMU__VEL_DLTA_Y),
+                          VelocityDeltaZ = ReadRegister(RegisterMapHSSub9100.IMU__VEL_DLTA_Z),
+                          ModeMuxId = ReadRegister(RegisterMapHSSub9100.IMU__MODE_MUX),
+                          MuxDataWord = ReadRegister(RegisterMapHSSub9100.IMU__MUX_DATA),
+                          RawGyroCountX = ReadRegister(RegisterMapHSSub9100.IMU__RAW_GCNT_X),
+                          RawGyroCountY = ReadRegister(RegisterMapHSSub9100.IMU__RAW_GCNT_Y),
+                          RawGyroCountZ = ReadRegister(RegisterMapHSSub9100.IMU__RAW_GCNT_Z),
+                          StatusSummaryWord = ReadRegister(RegisterMapHSSub9100.IMU__STS_SUM),
+                          Checksum = ReadRegister(RegisterMapHSSub9100.IMU__CHECKSUM)
                       };
             }
             finally
@@ -880,7 +880,7 @@ namespace Torvitec.GuidedElectronicsUnit
             // wraps on overflow. For example, a sum of 0x00012345 gives 0xDCBA.
             var checksum = ~sum & 0xffff;
 
-            WriteRegister(0x00280080, checksum);
+            WriteRegister(RegisterMapHSSub9100.IMU__CHECKSUM, checksum);
         }
 
         int IGuidedElectronicsUnitLowLevelHSSub9100.Chassis { get { return Chassis; } }
@@ -943,7 +943,7 @@ namespace Torvitec.GuidedElectronicsUnit
             // A write to the auto-forward destination register goes through
             // SetAutoForwardDestination so that the polling loop's copy of the destination and the
             // PAM state stay in step.
-            if ((uint)0x280104 == address)
+            if ((uint)RegisterMapHSSub9100.GS_KW__FWD_DEST_ADDR == address)
             {
                 lock (componentLock)
                 {
@@ -964,7 +964,7 @@ namespace Torvitec.GuidedElectronicsUnit
             var rtn = new AuroraStatus();
             try
             {
-                var data = ReadRegister(0x002A1000);
+                var data = ReadRegister(RegisterMapHSSub9100.TAURORA__STATUS);
                 rtn.SoftError = IsBitSet(data, 7);
                 rtn.HardError = IsBitSet(data, 6);
                 rtn.LinkUp = IsBitSet(data, 5);
