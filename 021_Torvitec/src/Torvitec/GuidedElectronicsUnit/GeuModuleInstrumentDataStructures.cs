@@ -39,7 +39,7 @@ namespace Torvitec.GuidedElectronicsUnit
             LowPowerMode = (EdaPowerMode)(status & (uint)BitMask.LowPowerMode);        // Bits 0 -> 1	
             // Bits 12 to 15 hold TerminalId; status 0x5000 gives 5. The int cast keeps the value
             // positive because the mask removes the upper bits.
-            TerminalId = (Int32)(((Int32)status & 0xF000) >> (int)Bit.TerminalId);
+            TerminalId = ((Int32)status & 0xF000) >> (int)Bit.TerminalId;
         }
 
         /// <summary>

@@ -116,7 +116,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 try
                 {
                     if (TerHsiSession.IsFioxi)
-                        dieMask = unchecked((int)0x0fff0000);
+                        dieMask = 0x0fff0000;
 
                     lock (this.componentLock)
                     {
@@ -172,7 +172,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 try
                 {
                     if (TerHsiSession.IsFioxi)
-                        vccAuxMask = unchecked((int)0x0fff0000);
+                        vccAuxMask = 0x0fff0000;
 
                     // This uses the same scaling as VccInt but applied to the upper field of
                     // RegisterVccAux, for example 512 / 1024 * 3 = 1.5.

@@ -226,7 +226,7 @@ namespace Torvitec.GuidedElectronicsUnit
                             var pam = CurrentPam;
                             // Each PAM has its own pointer register holding how many words the
                             // hardware has written into it.
-                            var afPointerRegister = (UInt32)(pam == pam0 ? RegisterMapHSSub9100.GS_KW__SYS_DW_CNT0 : RegisterMapHSSub9100.GS_KW__SYS_DW_CNT1);
+                            var afPointerRegister = pam == pam0 ? RegisterMapHSSub9100.GS_KW__SYS_DW_CNT0 : RegisterMapHSSub9100.GS_KW__SYS_DW_CNT1;
 
                             if (ReadRegister(afPointerRegister) > 0)
                             {
@@ -498,7 +498,7 @@ namespace Torvitec.GuidedElectronicsUnit
             var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
 
             ReadModifyWrite(RegisterMapHSSub9100.EDA_ACS__CONTROL,
-                            (UInt32)controlState,
+                            controlState,
                             (UInt32)control);
         }
 
@@ -528,7 +528,7 @@ namespace Torvitec.GuidedElectronicsUnit
             var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
 
             ReadModifyWrite(RegisterMapHSSub9100.EDA_APT__CONTROL,
-                            (UInt32)controlState,
+                            controlState,
                             (UInt32)control);
         }
 
@@ -569,7 +569,7 @@ namespace Torvitec.GuidedElectronicsUnit
                     var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
                     var mask = (UInt32)(control);
 
-                    ReadModifyWrite(RegisterMapHSSub9100.GS_KW__CONTROL, (UInt32)controlState, mask);
+                    ReadModifyWrite(RegisterMapHSSub9100.GS_KW__CONTROL, controlState, mask);
                 }
             }
             finally
@@ -638,7 +638,7 @@ namespace Torvitec.GuidedElectronicsUnit
             try
             {
                 var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
-                ReadModifyWrite(RegisterMapHSSub9100.IMU__CONFIG, (UInt32)controlState, (UInt32)control);
+                ReadModifyWrite(RegisterMapHSSub9100.IMU__CONFIG, controlState, (UInt32)control);
             }
             finally
             {
@@ -741,7 +741,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 var controlState = (Convert.ToBoolean(value)) ? 0x80000000 : 0x00000000;
 
                 ReadModifyWrite(RegisterMapHSSub9100.IMU__FRM_CTRL,
-                                (UInt32)controlState,
+                                controlState,
                                 0x80000000);
             }
         }
@@ -775,7 +775,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 var controlState = (Convert.ToBoolean(state)) ? 0xFFFFFFFF : 0x00000000;
                 var mask = (UInt32)(control);
 
-                ReadModifyWrite(RegisterMapHSSub9100.IMU__CONTROL, (UInt32)controlState, mask);
+                ReadModifyWrite(RegisterMapHSSub9100.IMU__CONTROL, controlState, mask);
             }
         }
 
@@ -943,7 +943,7 @@ namespace Torvitec.GuidedElectronicsUnit
             // A write to the auto-forward destination register goes through
             // SetAutoForwardDestination so that the polling loop's copy of the destination and the
             // PAM state stay in step.
-            if ((uint)RegisterMapHSSub9100.GS_KW__FWD_DEST_ADDR == address)
+            if (RegisterMapHSSub9100.GS_KW__FWD_DEST_ADDR == address)
             {
                 lock (componentLock)
                 {

@@ -12,7 +12,7 @@ namespace Torvitec.GuidedElectronicsUnit
             AntennaPort = (int) ((status & (uint) BitMask.AntennaPort) >> (int) Bit.AntennaPort);
             Channel = (int) ((status & (uint) BitMask.Channel) >> (int) Bit.Channel);
             // The destination field starts at bit 0, so it needs no shift.
-            DestinationId = (int) ((int) status & (int) BitMask.DestinationId);
+            DestinationId = (int) status & (int) BitMask.DestinationId;
             Location = (KwdlLocation) (int) ((status & (uint) BitMask.Location)>>(int) Bit.Location);
             RFPower = (int) ((status & (uint) BitMask.RFPower) >> (int) Bit.RFPower);
             SourceId = (int) ((status & (uint) BitMask.SourceId) >> (int) Bit.SourceId);
