@@ -346,8 +346,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 lock (componentLock)
                 {
                     var regData = ReadRegister(RegisterMapHSSub9100.DACS_DISC_IN);
-                    var state = GetSignalState(regData, NcDacsKwOrdEnBit);
-                    return state;
+                    return GetSignalState(regData, NcDacsKwOrdEnBit);
                 }
             }
         }
@@ -433,8 +432,7 @@ namespace Torvitec.GuidedElectronicsUnit
 
         Scoreboard IGuidedElectronicsUnitEncryptorDecryptorAssemblyEmulatorChannelA.FetchScoreboard()
         {
-            var status = new Scoreboard(ReadRegister(RegisterMapHSSub9100.EDA_A__SCOREBOARD));
-            return status;
+            return new Scoreboard(ReadRegister(RegisterMapHSSub9100.EDA_A__SCOREBOARD));
         }
 
 

@@ -61,8 +61,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 if (hardwareSession == null)
                 {
                     var driverSessions = new List<Driver>();
-                    var newSession = new T {TerHsiSession = hardwareSessionTerHsiSession, IsSimulated = simulated};
-                    hardwareSession = newSession;
+                    hardwareSession = new T {TerHsiSession = hardwareSessionTerHsiSession, IsSimulated = simulated};
                     driverSessions.Add(driverSession);
                     _hardwareSessionToDriverSession.Add(hardwareSession, driverSessions);
                     // InitSession runs once per terHsi session, for the first driver only.
