@@ -298,9 +298,9 @@ namespace Syrario.eDigital
         /// </summary>
         public int[] FetchFailingPins(int resultIndex)
         {
-            SIG_COM_OBJ.Channel[] mods = this._parent._instrument.Dynamic.FetchFailingChannels(resultIndex);
+            SIG_COM_OBJ.Channel[] channelList = this._parent._instrument.Dynamic.FetchFailingChannels(resultIndex);
             List<int> list = new List<int>();
-            foreach (SIG_COM_OBJ.Channel channel in mods)
+            foreach (SIG_COM_OBJ.Channel channel in channelList)
             {
                 int item = Pinmap.Channel(channel.IndexOnInstrument);
                 // A return of -1 means the channel has no pinmap entry.
@@ -327,14 +327,14 @@ namespace Syrario.eDigital
         {
             // Only the first channel of the pinmap entry is queried, even when the entry maps to
             // several channels.
-            SIG_COM_OBJ.Channel[] mods = this._parent._pinmap.FetchEntry(pinmapIndex, true);
-            return this._parent._instrument.Dynamic.FetchChannelResult(resultIndex, mods[0]);
+            SIG_COM_OBJ.Channel[] channelList = this._parent._pinmap.FetchEntry(pinmapIndex, true);
+            return this._parent._instrument.Dynamic.FetchChannelResult(resultIndex, channelList[0]);
         }
 
         public int FetchCapturedData(int resultIndex, int pinmapIndex)
         {
-            SIG_COM_OBJ.Channel[] mods = this._parent._pinmap.FetchEntry(pinmapIndex, true);
-            return this._parent._instrument.Dynamic.FetchChannelCapturedData(resultIndex, mods[0]);
+            SIG_COM_OBJ.Channel[] channelList = this._parent._pinmap.FetchEntry(pinmapIndex, true);
+            return this._parent._instrument.Dynamic.FetchChannelCapturedData(resultIndex, channelList[0]);
         }
 
         public DynamicPatternSetResult FetchResult()
@@ -505,8 +505,8 @@ namespace Syrario.eDigital
         /// </summary>
         public IDynamicPattern SetPinOpcode(Syrario.eDigital.PinOpcode opcode, params int[] pinmapIndex)
         {
-            SIG_COM_OBJ.Channel[] mods = this._parent._pinmap.IndexListToChannelList(pinmapIndex);
-            this._parent._instrument.Dynamic.SetChannelOpcode((SIG_COM_OBJ.PinOpcode) opcode, mods);
+            SIG_COM_OBJ.Channel[] channelList = this._parent._pinmap.IndexListToChannelList(pinmapIndex);
+            this._parent._instrument.Dynamic.SetChannelOpcode((SIG_COM_OBJ.PinOpcode) opcode, channelList);
             return this;
         }
 
@@ -630,8 +630,8 @@ namespace Syrario.eDigital
 
         public Syrario.eDigital.PinOpcode FetchPinOpcode(int patternIndex, int pinmapIndex)
         {
-            SIG_COM_OBJ.Channel[] mods = this._parent._pinmap.FetchEntry(pinmapIndex, true);
-            return (Syrario.eDigital.PinOpcode) this._parent._instrument.Dynamic.FetchChannelOpcode(patternIndex, mods[0]);
+            SIG_COM_OBJ.Channel[] channelList = this._parent._pinmap.FetchEntry(pinmapIndex, true);
+            return (Syrario.eDigital.PinOpcode) this._parent._instrument.Dynamic.FetchChannelOpcode(patternIndex, channelList[0]);
         }
 
         public DynamicPatternControl FetchPatternControl(int patternIndex)
