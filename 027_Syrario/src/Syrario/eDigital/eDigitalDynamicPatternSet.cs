@@ -299,22 +299,22 @@ namespace Syrario.eDigital
         public int[] FetchFailingPins(int resultIndex)
         {
             SIG_COM_OBJ.Channel[] channelList = this._parent._instrument.Dynamic.FetchFailingChannels(resultIndex);
-            List<int> list = new List<int>();
+            List<int> failingPins = new List<int>();
             foreach (SIG_COM_OBJ.Channel channel in channelList)
             {
-                int item = Pinmap.Channel(channel.IndexOnInstrument);
+                int channelPinmapIndex = Pinmap.Channel(channel.IndexOnInstrument);
                 // A return of -1 means the channel has no pinmap entry.
-                int num2 = this._parent._pinmap.Find(0, item, false);
-                if (num2 != -1)
+                int pinmapIndex = this._parent._pinmap.Find(0, channelPinmapIndex, false);
+                if (pinmapIndex != -1)
                 {
-                    list.Add(num2);
+                    failingPins.Add(pinmapIndex);
                 }
                 else
                 {
-                    list.Add(item);
+                    failingPins.Add(channelPinmapIndex);
                 }
             }
-            return list.ToArray();
+            return failingPins.ToArray();
         }
 
         public DynamicPatternResult FetchPatternResult(int resultIndex)
