@@ -376,22 +376,22 @@ namespace Syrario.eDigital
             }
             set
             {
-                double num;
+                double totalSeconds;
                 // Only an exact MaxValue becomes -1. Any other span is sent as its seconds, so a
                 // very large but finite span stays finite.
                 if (value == PrecisionTimeSpan.MaxValue)
                 {
-                    num = -1.0;
+                    totalSeconds = -1.0;
                 }
                 else if (value == PrecisionTimeSpan.Zero)
                 {
-                    num = 0.0;
+                    totalSeconds = 0.0;
                 }
                 else
                 {
-                    num = value.TotalSeconds;
+                    totalSeconds = value.TotalSeconds;
                 }
-                this._parent._instrument.Dynamic.Timeout = num;
+                this._parent._instrument.Dynamic.Timeout = totalSeconds;
             }
         }
 
