@@ -48,7 +48,7 @@ namespace Syrario.eDigital
         private IEnumerator<IChannel> EnumerateChannels()
         {
             foreach (IChannel item in this)
-                yield return (IChannel)item;
+                yield return item;
         }
 
         [DriverProperty(SuppressPollInstrumentErrors = true)]

@@ -50,7 +50,7 @@ namespace Syrario.eDigital
         private IEnumerator<IeDigitalDebugSignal> EnumerateDebugSignals()
         {
             foreach (IeDigitalDebugSignal item in this)
-                yield return (IeDigitalDebugSignal)item;
+                yield return item;
         }
 
         [DriverProperty(SuppressPollInstrumentErrors = true)]
