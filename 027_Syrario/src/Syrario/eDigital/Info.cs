@@ -24,8 +24,7 @@ namespace Syrario.eDigital
         public ChannelInfo GetChannelInfo(int channelIndex)
         {
             Channel channel = _parent._channels[channelIndex];
-            ChannelInfo info = new ChannelInfo(channel);
-            return info;
+            return new ChannelInfo(channel);
         }
 
         public int ModuleCount
@@ -51,8 +50,7 @@ namespace Syrario.eDigital
         public ModuleInfo GetModuleInfo(int moduleIndex)
         {
             Module module = _parent._modules[moduleIndex];
-            ModuleInfo info = new ModuleInfo(module);
-            return info;
+            return new ModuleInfo(module);
         }
 
         #region Read-only plug-in info
