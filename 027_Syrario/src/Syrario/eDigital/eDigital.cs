@@ -35,7 +35,7 @@ namespace Syrario.eDigital {
         // Factory.Create. If it were assigned afterwards, the factory would see the field default
         // instead of the caller's choice.
         _resetOnInit = reset;
-        Initialize(resourceName, idQuery, reset, options, LockType.None, string.Empty, 2000, 2000, 5000);
+        Initialize(resourceName, idQuery, reset, options, LockType.None, string.Empty, IOConstants.DefaultTimeout, 2000, 5000);
         // Registered only after Initialize, because _instrument stays null until
         // InitializeIdentification has created it.
         this.AddService(typeof(PlugIn.Instrument), _instrument);
@@ -54,7 +54,7 @@ namespace Syrario.eDigital {
             options,
             lockType,
             accessKey,
-            2000,
+            IOConstants.DefaultTimeout,
             2000,
             5000);
 
