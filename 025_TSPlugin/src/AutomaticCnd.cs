@@ -247,7 +247,7 @@ namespace TSPlugin
             // check if active retest is ongoing
             var cndTest = new Tuple<Step, string>(null, string.Empty); // <retested step,pcode>
 
-            var useSequenceGlobals = false;
+            var retestsDoneForThisStep = false;
             if (clientSequenceContext.Locals.Exists("ResultList", 4096))
             {
                 resultList = clientSequenceContext.Locals.GetPropertyObjectElements("ResultList", 4096);
@@ -295,14 +295,14 @@ namespace TSPlugin
                 GetStepResult(step, measurementIndex, ref stepResult);
                 GetRetestRequirements(step, ref retestRequirements, measurementIndex);
 
-                SetNextTestIndex(ref clientSequenceContext, retestRequirements, stepResult, poResultList.ToArray(), cndTest, ref useSequenceGlobals);
+                SetNextTestIndex(ref clientSequenceContext, retestRequirements, stepResult, poResultList.ToArray(), cndTest, ref retestsDoneForThisStep);
             }
 
             // modify step name to identify it as retest
             AddRetestIndexToStepName(step, retestRequirements);
 
             // update retest index to be used on next iteration
-            UpdateRestestIndex(ref retestRequirements, useSequenceGlobals);
+            UpdateRestestIndex(ref retestRequirements, retestsDoneForThisStep);
 
             // remove the previous entry
             performedCND.Remove(cndTest);
