@@ -1336,7 +1336,7 @@ namespace Torvitec.TSPlugin
 
                 decimal powerCount = startTime;
 
-                decimal milliseconds = 0;
+                decimal elapsedSeconds = 0;
 
                 decimal timeRemaining = 0;
 
@@ -1362,13 +1362,13 @@ namespace Torvitec.TSPlugin
                         //PowerOn time has reached zero (the cancellation token gets set within the conditional that tests PowerOn)
                         //or if PowerOff, the cancellation token gets set too once the stopwatch reaches user-defined PowerOff time (+ minimum recovery time)
                 {
-                    milliseconds = stopWatchTaskObj.Stopwatch.ElapsedMilliseconds / (decimal)millisecsPerSec;
+                    elapsedSeconds = stopWatchTaskObj.Stopwatch.ElapsedMilliseconds / (decimal)millisecsPerSec;
 
                     if (isOffTimer)
                     {
                         // accrue 'time until expired time' for an off timer
                         timeRemaining = startTime +
-                                        milliseconds * (cooldownRateBuyBackTime / (decimal)cooldownRateTimeToPass);  // Buy Back
+                                        elapsedSeconds * (cooldownRateBuyBackTime / (decimal)cooldownRateTimeToPass);  // Buy Back
 
                         // update on-time
                         Socket data = new Socket()
@@ -1388,7 +1388,7 @@ namespace Torvitec.TSPlugin
                     }
                     else if (startTime < 0) // To maintain at least the minimum recovery time, this block counts the remaining recovery time up to zero
                     {
-                        timeRemaining = startTime + milliseconds;
+                        timeRemaining = startTime + elapsedSeconds;
 
                         Socket data = new Socket()
                         {
@@ -1421,9 +1421,9 @@ namespace Torvitec.TSPlugin
                     else
                     {
                         // accrue time remaining
-                        powerCount = startTime - milliseconds;
+                        powerCount = startTime - elapsedSeconds;
 
-                        stopWatchTaskObj.PowerMonitorState.CumulativeRunTime = cumulativeRunTimeOffset + (long)milliseconds;
+                        stopWatchTaskObj.PowerMonitorState.CumulativeRunTime = cumulativeRunTimeOffset + (long)elapsedSeconds;
 
                         Socket data = new Socket()
                         {
