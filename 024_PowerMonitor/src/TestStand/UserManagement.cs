@@ -166,7 +166,7 @@ namespace TestStand
         {
             bool userExists = false;
             added = false;
-            bool saveIfModifed = false;
+            bool promptToSave = false;
             bool groupModified = false;
             PropertyObject[] pObjects = null;
 
@@ -217,7 +217,7 @@ namespace TestStand
                         AddUserToGroup( usersFile, userLoginName, groupName, (int)(PropertyOptions.PropOption_InsertIfMissing | PropertyOptions.PropOption_CaseInsensitiveLookup) );
                 }
 
-                usersFile.AsPropertyObjectFile().SaveFileIfModified( saveIfModifed );
+                usersFile.AsPropertyObjectFile().SaveFileIfModified( promptToSave );
                 usersFile.ReloadFromDisk();
             }
             catch(Exception ex)
@@ -276,7 +276,7 @@ namespace TestStand
         {
             bool groupExists = false;
             added = false;
-            bool saveIfModifed = false;
+            bool promptToSave = false;
 
             try
             {
@@ -291,7 +291,7 @@ namespace TestStand
                     usersFile.UserGroupList.SetPropertyObjectByOffset( 0, (int)PropertyOptions.PropOption_InsertIfMissing, group.AsPropertyObject() );
                     usersFile.AsPropertyObjectFile().IncChangeCount();
 
-                    usersFile.AsPropertyObjectFile().SaveFileIfModified( saveIfModifed );
+                    usersFile.AsPropertyObjectFile().SaveFileIfModified( promptToSave );
                     usersFile.ReloadFromDisk();
 
                     groupExists = true;
@@ -311,7 +311,7 @@ namespace TestStand
 
         internal static bool VerifyPrivileges(UsersFile usersFile, User user, List<string> privilegesList, bool setIfMismatchFound = false )
         {
-            bool saveIfModifed = false;
+            bool promptToSave = false;
             bool hasPrivileges = true;
 
             foreach(string privilege in privilegesList)
@@ -334,7 +334,7 @@ namespace TestStand
                 hasPrivileges &= user.Privileges.GetValBoolean(privilege, (int)PropertyOptions.PropOption_CaseInsensitiveLookup );
             }
 
-            usersFile.AsPropertyObjectFile().SaveFileIfModified( saveIfModifed );
+            usersFile.AsPropertyObjectFile().SaveFileIfModified( promptToSave );
             usersFile.ReloadFromDisk();
 
             return hasPrivileges;
