@@ -171,8 +171,8 @@ namespace COI.ProjectSettings
 
         public string SelectImportFile()
         {
-            string title = "Project File(*." + Defaults.Default.ProjectFileExtension + ")|*." + Defaults.Default.ProjectFileExtension + "|All files (*.*)|*.*";
-            string s = SelectFile("Select Project File to Import", title, Defaults.Default.ProjectFolder);
+            string fileType = "Project File(*." + Defaults.Default.ProjectFileExtension + ")|*." + Defaults.Default.ProjectFileExtension + "|All files (*.*)|*.*";
+            string s = SelectFile("Select Project File to Import", fileType, Defaults.Default.ProjectFolder);
 
             if (!string.IsNullOrEmpty(s))
             {
@@ -187,11 +187,11 @@ namespace COI.ProjectSettings
 
         public string SelectExportFile()
         {
-            string title = "Project File(*." + Defaults.Default.ProjectFileExtension + ")|*." + Defaults.Default.ProjectFileExtension + "|All files (*.*)|*.*";
+            string fileType = "Project File(*." + Defaults.Default.ProjectFileExtension + ")|*." + Defaults.Default.ProjectFileExtension + "|All files (*.*)|*.*";
 
             // Only returns the chosen path, or null on cancel. Writing the file is left to the
             // caller.
-            return SaveFile("Enter Location and Name of Export", (title), Defaults.Default.ProjectFolder);
+            return SaveFile("Enter Location and Name of Export", (fileType), Defaults.Default.ProjectFolder);
 
         }
 
