@@ -128,25 +128,25 @@ namespace COI.ProjectSettings
             // reduced to its folder. GetFullPath resolves relative paths against the current
             // directory, so the default ".\Images\ProgramLogo.png" starts the dialog in "<current
             // dir>\Images".
-            string selectedFilePath = string.IsNullOrEmpty(Path.GetExtension(LogoFilePath)) ? Path.GetFullPath(LogoFilePath) : Path.GetDirectoryName(Path.GetFullPath(LogoFilePath));
+            string initialDirectory = string.IsNullOrEmpty(Path.GetExtension(LogoFilePath)) ? Path.GetFullPath(LogoFilePath) : Path.GetDirectoryName(Path.GetFullPath(LogoFilePath));
 
-            return SelectFile("Select Logo File", "(*.BMP;*.JPG;*.GIF;*.PNG;*.ICO)|*.BMP;*.JPG;*.GIF;*.PNG;*.ICO|All files (*.*)|*.*", selectedFilePath);
+            return SelectFile("Select Logo File", "(*.BMP;*.JPG;*.GIF;*.PNG;*.ICO)|*.BMP;*.JPG;*.GIF;*.PNG;*.ICO|All files (*.*)|*.*", initialDirectory);
         }
 
         public string SelectTestStandEnvironmentFile()
         {
             // Unlike the logo picker, this path is not made absolute, so a relative value is
             // passed to the dialog as it stands.
-            string selectedFilePath = string.IsNullOrEmpty(Path.GetExtension(TestStandEnvironmentFilePath)) ? TestStandEnvironmentFilePath : Path.GetDirectoryName(TestStandEnvironmentFilePath);
+            string initialDirectory = string.IsNullOrEmpty(Path.GetExtension(TestStandEnvironmentFilePath)) ? TestStandEnvironmentFilePath : Path.GetDirectoryName(TestStandEnvironmentFilePath);
 
-            return SelectFile("Select Environment File", "(*.TSENV)|*.TSENV|All files (*.*)|*.*", selectedFilePath);
+            return SelectFile("Select Environment File", "(*.TSENV)|*.TSENV|All files (*.*)|*.*", initialDirectory);
         }
 
         public string SelectProcessModelFile()
         {
-            string selectedFilePath = string.IsNullOrEmpty(Path.GetExtension(ProcessModelPath)) ? ProcessModelPath : Path.GetDirectoryName(ProcessModelPath);
+            string initialDirectory = string.IsNullOrEmpty(Path.GetExtension(ProcessModelPath)) ? ProcessModelPath : Path.GetDirectoryName(ProcessModelPath);
 
-            return SelectFile("Select Process Model File", "TestStand Sequence(*.SEQ)|*.SEQ|All files (*.*)|*.*", selectedFilePath);
+            return SelectFile("Select Process Model File", "TestStand Sequence(*.SEQ)|*.SEQ|All files (*.*)|*.*", initialDirectory);
         }
 
         public string SelectResultsFolder()
@@ -156,16 +156,16 @@ namespace COI.ProjectSettings
 
         public string SelectSequenceFolder()
         {
-            string selectedFilePath = string.IsNullOrEmpty(Path.GetExtension(SequenceFolderPath)) ? SequenceFolderPath : Path.GetDirectoryName(SequenceFolderPath);
+            string initialDirectory = string.IsNullOrEmpty(Path.GetExtension(SequenceFolderPath)) ? SequenceFolderPath : Path.GetDirectoryName(SequenceFolderPath);
 
-            return SelectFolder("Select Project File Folder", selectedFilePath);
+            return SelectFolder("Select Project File Folder", initialDirectory);
         }
 
         public string SelectSequenceFile()
         {
-            string selectedFilePath = string.IsNullOrEmpty(Path.GetExtension(SequenceFolderPath)) ? SequenceFolderPath : Path.GetDirectoryName(SequenceFolderPath);
+            string initialDirectory = string.IsNullOrEmpty(Path.GetExtension(SequenceFolderPath)) ? SequenceFolderPath : Path.GetDirectoryName(SequenceFolderPath);
 
-            return SelectFile("Select .seq file", "seq files (*.seq)|*.seq", selectedFilePath);
+            return SelectFile("Select .seq file", "seq files (*.seq)|*.seq", initialDirectory);
         }
 
         /// <summary>
