@@ -62,9 +62,9 @@ namespace TSPlugin
             }
 
             int sockets = 0;
-            if (modelData.Exists(NumTestSockets, 4096))
+            if (modelData.Exists(NumTestSockets, (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
             {
-                sockets = (int)modelData.GetValNumber(NumTestSockets, 4096);
+                sockets = (int)modelData.GetValNumber(NumTestSockets, (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
             }
 
             sockets = (sockets < 1) ? 1 : sockets;
@@ -116,9 +116,9 @@ namespace TSPlugin
             if (clientSequenceContext != null && _fastRetestPolicy != null)
             {
                 bool globalCndSetting;
-                if (clientSequenceContext.Locals.Exists("UseAutomaticCND", 4096))
+                if (clientSequenceContext.Locals.Exists("UseAutomaticCND", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    globalCndSetting = clientSequenceContext.Locals.GetValBoolean("UseAutomaticCND", 4096);
+                    globalCndSetting = clientSequenceContext.Locals.GetValBoolean("UseAutomaticCND", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                 }
                 else
                 {
@@ -127,9 +127,9 @@ namespace TSPlugin
                 }
 
                 bool useAutomaticCnd;
-                if (step.AsPropertyObject().Attributes.Exists("StepAutoCnd", 4096))
+                if (step.AsPropertyObject().Attributes.Exists("StepAutoCnd", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    useAutomaticCnd = step.AsPropertyObject().Attributes.GetValBoolean("StepAutoCnd", 4096);
+                    useAutomaticCnd = step.AsPropertyObject().Attributes.GetValBoolean("StepAutoCnd", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                 }
                 else
                 {
@@ -248,17 +248,17 @@ namespace TSPlugin
             var cndTest = new Tuple<Step, string>(null, string.Empty); // <retested step,pcode>
 
             var retestsDoneForThisStep = false;
-            if (clientSequenceContext.Locals.Exists("ResultList", 4096))
+            if (clientSequenceContext.Locals.Exists("ResultList", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
             {
-                resultList = clientSequenceContext.Locals.GetPropertyObjectElements("ResultList", 4096);
+                resultList = clientSequenceContext.Locals.GetPropertyObjectElements("ResultList", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
             }
 
             // When the failing step sits in a subsequence, the main sequence's results are
             // appended. This lets the statistics see earlier passes that were recorded at either
             // level.
-            if (!clientSequenceContext.Equals(mainSeqContext) && mainSeqContext.Locals.Exists("ResultList", 4096))
+            if (!clientSequenceContext.Equals(mainSeqContext) && mainSeqContext.Locals.Exists("ResultList", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
             {
-                PropertyObject[] mainResults = mainSeqContext.Locals.GetPropertyObjectElements("ResultList", 4096);
+                PropertyObject[] mainResults = mainSeqContext.Locals.GetPropertyObjectElements("ResultList", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                 resultList = resultList.Concat(mainResults).ToArray();
             }
 
@@ -398,17 +398,17 @@ namespace TSPlugin
             foreach (PropertyObject result in resultList)
             {
                 // Concat Subsequence's ReultLists to local ResultList
-                if (result.Exists("TS.SequenceCall.ResultList", 4096))
+                if (result.Exists("TS.SequenceCall.ResultList", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    this.GetPcodeResultList(result.GetPropertyObjectElements("TS.SequenceCall.ResultList", 4096), ref pCodeNumber, ref poResultList);
+                    this.GetPcodeResultList(result.GetPropertyObjectElements("TS.SequenceCall.ResultList", (int)PropertyOptions.PropOption_CaseInsensitiveLookup), ref pCodeNumber, ref poResultList);
                 }
 
-                if (result.Exists("AdditionalResults", 4096) && result.GetValString("TS.StepType", 4096).ToLower().Contains("NumericLimitTest".ToLower()))
+                if (result.Exists("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Contains("NumericLimitTest".ToLower()))
                 {
-                    PropertyObject[] additionalResults = result.GetPropertyObjectElements("AdditionalResults", 4096);
+                    PropertyObject[] additionalResults = result.GetPropertyObjectElements("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                     foreach (PropertyObject additionalResult in additionalResults)
                     {
-                        if (additionalResult.Exists("Code", 4096) && additionalResult.GetValString("Code", 4096).ToLower().Equals(pCodeNumber.ToLower()))
+                        if (additionalResult.Exists("Code", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && additionalResult.GetValString("Code", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals(pCodeNumber.ToLower()))
                         {
                             poResultList.Add(result);
                         }
@@ -502,11 +502,11 @@ namespace TSPlugin
                     }
 
                     // for TIS & CND Summary Reports
-                    processModelSeqContext.Locals.SetValString("UUT.AdditionalData.DEFINE_HEADER CND_Stats_PCode_" + retestRequirements.PCodeNumber, 1, "CND STATISTICS, S128");
-                    processModelSeqContext.Locals.SetFlags("UUT.AdditionalData.DEFINE_HEADER CND_Stats_PCode_" + retestRequirements.PCodeNumber, 4096, 8192);
+                    processModelSeqContext.Locals.SetValString("UUT.AdditionalData.DEFINE_HEADER CND_Stats_PCode_" + retestRequirements.PCodeNumber, (int)PropertyOptions.PropOption_InsertIfMissing, "CND STATISTICS, S128");
+                    processModelSeqContext.Locals.SetFlags("UUT.AdditionalData.DEFINE_HEADER CND_Stats_PCode_" + retestRequirements.PCodeNumber, (int)PropertyOptions.PropOption_CaseInsensitiveLookup, 8192);
 
-                    processModelSeqContext.Locals.SetValString($"UUT.AdditionalData.CND_Stats_PCode_{retestRequirements.PCodeNumber}", 1, $"mean({mean:F3}) sigma({stdev:F5}) Cpk({cpk:F2})");
-                    processModelSeqContext.Locals.SetFlags($"UUT.AdditionalData.CND_Stats_PCode_{retestRequirements.PCodeNumber}", 4096, 8192);
+                    processModelSeqContext.Locals.SetValString($"UUT.AdditionalData.CND_Stats_PCode_{retestRequirements.PCodeNumber}", (int)PropertyOptions.PropOption_InsertIfMissing, $"mean({mean:F3}) sigma({stdev:F5}) Cpk({cpk:F2})");
+                    processModelSeqContext.Locals.SetFlags($"UUT.AdditionalData.CND_Stats_PCode_{retestRequirements.PCodeNumber}", (int)PropertyOptions.PropOption_CaseInsensitiveLookup, 8192);
                     return;
                 }
             }
@@ -585,17 +585,17 @@ namespace TSPlugin
 
             if (step.StepType.Name.Equals("NI_MultipleNumericLimitTest"))
             {
-                if (step.AsPropertyObject().Exists($"NumericArray[{measurementIndex}]", 4096))
+                if (step.AsPropertyObject().Exists($"NumericArray[{measurementIndex}]", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    stepResult = step.AsPropertyObject().GetValNumber($"NumericArray[{measurementIndex}]", 4096);
+                    stepResult = step.AsPropertyObject().GetValNumber($"NumericArray[{measurementIndex}]", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                     commonMeasurement = true;
                 }
             }
             else if (step.StepType.Name.Equals("NumericLimitTest"))
             {
-                if (step.AsPropertyObject().Exists("Result.Numeric", 4096))
+                if (step.AsPropertyObject().Exists("Result.Numeric", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    stepResult = step.AsPropertyObject().GetValNumber("Result.Numeric", 4096);
+                    stepResult = step.AsPropertyObject().GetValNumber("Result.Numeric", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                     commonMeasurement = true;
                 }
             }
@@ -668,16 +668,16 @@ namespace TSPlugin
                 if (step.AdditionalResults.CustomResults[i].Name.ToLower().Equals("\"pdel\""))
                 {
                     string status = string.Empty;
-                    if (step.AsPropertyObject().Exists("Result.Status", 4096))
+                    if (step.AsPropertyObject().Exists("Result.Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                     {
-                        status = step.AsPropertyObject().GetValString("Result.Status", 4096);
+                        status = step.AsPropertyObject().GetValString("Result.Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                     }
 
                     // TestStand reverses the naming order of CustomResults. The last index is the first defined.
                     int measurementIndex = step.AdditionalResults.CustomResults.Count - i - 1;
-                    if (step.AsPropertyObject().Exists($"Result.Measurement[{measurementIndex}].Status", 4096))
+                    if (step.AsPropertyObject().Exists($"Result.Measurement[{measurementIndex}].Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                     {
-                        status = step.AsPropertyObject().GetValString($"Result.Measurement[{measurementIndex}].Status", 4096);
+                        status = step.AsPropertyObject().GetValString($"Result.Measurement[{measurementIndex}].Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                     }
 
                     if (status.ToLower().Equals("failed"))
@@ -701,9 +701,9 @@ namespace TSPlugin
         private static int GetSocketIndex(SequenceContext processModel)
         {
             int socketIndex = 0;
-            if (processModel.Locals.Exists(TestSocketIndex, 4096))
+            if (processModel.Locals.Exists(TestSocketIndex, (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
             {
-                socketIndex = (int)processModel.Locals.GetValNumber(TestSocketIndex, 4096);
+                socketIndex = (int)processModel.Locals.GetValNumber(TestSocketIndex, (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                 socketIndex = (socketIndex < 0) ? 0 : socketIndex;
             }
 
@@ -859,11 +859,11 @@ namespace TSPlugin
                     }
 
                     // for TIS & CND Summary Reports
-                    processModelSeqContext.Locals.SetValString("UUT.AdditionalData.DEFINE_HEADER CND_Status", 1, "CND STATUS, S128");
-                    processModelSeqContext.Locals.SetFlags("UUT.AdditionalData.DEFINE_HEADER CND_Status", 4096, 8192);
+                    processModelSeqContext.Locals.SetValString("UUT.AdditionalData.DEFINE_HEADER CND_Status", (int)PropertyOptions.PropOption_InsertIfMissing, "CND STATUS, S128");
+                    processModelSeqContext.Locals.SetFlags("UUT.AdditionalData.DEFINE_HEADER CND_Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup, 8192);
 
-                    processModelSeqContext.Locals.SetValString("UUT.AdditionalData.CND_Status", 1, "CND was attempted. Review test results to determine CND outcome.");
-                    processModelSeqContext.Locals.SetFlags("UUT.AdditionalData.CND_Status", 4096, 8192);
+                    processModelSeqContext.Locals.SetValString("UUT.AdditionalData.CND_Status", (int)PropertyOptions.PropOption_InsertIfMissing, "CND was attempted. Review test results to determine CND outcome.");
+                    processModelSeqContext.Locals.SetFlags("UUT.AdditionalData.CND_Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup, 8192);
                 }
                 else
                 {
@@ -895,13 +895,13 @@ namespace TSPlugin
                 string measurementComparison = string.Empty;
                 // The per-measurement comparison is preferred over the step-level one, so a
                 // multi-numeric step is classified per measurement.
-                if (step.AsPropertyObject().Exists(extendedCompMember, 4096))
+                if (step.AsPropertyObject().Exists(extendedCompMember, (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    measurementComparison = step.AsPropertyObject().GetValString(extendedCompMember, 4096).ToUpper();
+                    measurementComparison = step.AsPropertyObject().GetValString(extendedCompMember, (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToUpper();
                 }
-                else if (step.AsPropertyObject().Exists(compMember, 4096))
+                else if (step.AsPropertyObject().Exists(compMember, (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                 {
-                    measurementComparison = step.AsPropertyObject().GetValString(compMember, 4096).ToUpper();
+                    measurementComparison = step.AsPropertyObject().GetValString(compMember, (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToUpper();
                 }
 
                 if (step.StepType.Name.Equals("PassFailTest") || step.StepType.Name.Equals("StringValueTest") || measurementComparison.Equals("EQ") || measurementComparison.Equals("NE"))
@@ -932,7 +932,7 @@ namespace TSPlugin
         /// </summary>
         private static void SetFullTestFlag(PropertyObject stepObject)
         {
-            if (!stepObject.Exists("Result.IsAFullTest", 4096))
+            if (!stepObject.Exists("Result.IsAFullTest", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
             {
                 stepObject.NewSubProperty("Result.IsAFullTest", PropertyValueTypes.PropValType_Boolean, false, string.Empty, 0);
             }
@@ -971,49 +971,49 @@ namespace TSPlugin
             // 1. Sum the passing results.
             foreach (PropertyObject result in resultList)
             {
-                if (result.Exists("AdditionalResults", 4096) && result.GetValString("TS.StepType", 4096).ToLower().Contains("NumericLimitTest".ToLower()))
+                if (result.Exists("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Contains("NumericLimitTest".ToLower()))
                 {
                     indexIncrement = -1;
-                    int additionalResultSize = result.GetPropertyObjectElements("AdditionalResults", 4096).GetLength(0);
-                    foreach (PropertyObject additionalResult in result.GetPropertyObjectElements("AdditionalResults", 4096))
+                    int additionalResultSize = result.GetPropertyObjectElements("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).GetLength(0);
+                    foreach (PropertyObject additionalResult in result.GetPropertyObjectElements("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                     {
                         ++indexIncrement;
-                        if (additionalResult.Exists("Code", 4096) && additionalResult.GetValString("Code", 4096).ToLower().Equals(pcode.ToLower()))
+                        if (additionalResult.Exists("Code", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && additionalResult.GetValString("Code", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals(pcode.ToLower()))
                         {
                             // AdditionalResults are stored in reverse of the measurement order.
                             // Example: with 3 entries, position 0 maps to measurement 2.
                             indexIncrement = additionalResultSize - 1 - indexIncrement;
 
                             string status = string.Empty;
-                            if (result.GetValString("TS.StepType", 4096).ToLower().Equals("NumericLimitTest".ToLower()))
+                            if (result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals("NumericLimitTest".ToLower()))
                             {
-                                measurement = result.GetValNumber("Numeric", 4096);
-                                if (result.Exists("Limits.Low", 4096))
+                                measurement = result.GetValNumber("Numeric", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
+                                if (result.Exists("Limits.Low", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                                 {
-                                    truePcodeLowLimit = result.GetValNumber("Limits.Low", 4096);
+                                    truePcodeLowLimit = result.GetValNumber("Limits.Low", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                                 }
 
-                                if (result.Exists("Limits.High", 4096))
+                                if (result.Exists("Limits.High", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                                 {
-                                    truePcodeLimit = result.GetValNumber("Limits.High", 4096);
+                                    truePcodeLimit = result.GetValNumber("Limits.High", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                                 }
 
-                                status = result.GetValString("Status", 4096);
+                                status = result.GetValString("Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                             }
-                            else if (result.GetValString("TS.StepType", 4096).ToLower().Equals("NI_MultipleNumericLimitTest".ToLower()))
+                            else if (result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals("NI_MultipleNumericLimitTest".ToLower()))
                             {
-                                measurement = result.GetValNumber($"Measurement[{indexIncrement}].Data", 4096);
-                                if (result.Exists($"Measurement[{indexIncrement}].Limits.Low", 4096))
+                                measurement = result.GetValNumber($"Measurement[{indexIncrement}].Data", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
+                                if (result.Exists($"Measurement[{indexIncrement}].Limits.Low", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                                 {
-                                    truePcodeLowLimit = result.GetValNumber($"Measurement[{indexIncrement}].Limits.Low", 4096);
+                                    truePcodeLowLimit = result.GetValNumber($"Measurement[{indexIncrement}].Limits.Low", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                                 }
 
-                                if (result.Exists($"Measurement[{indexIncrement}].Limits.High", 4096))
+                                if (result.Exists($"Measurement[{indexIncrement}].Limits.High", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                                 {
-                                    truePcodeLimit = result.GetValNumber($"Measurement[{indexIncrement}].Limits.High", 4096);
+                                    truePcodeLimit = result.GetValNumber($"Measurement[{indexIncrement}].Limits.High", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                                 }
 
-                                status = result.GetValString($"Measurement[{indexIncrement}].Status", 4096);
+                                status = result.GetValString($"Measurement[{indexIncrement}].Status", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                             }
 
                             if (status.ToLower().Equals("passed"))
@@ -1046,24 +1046,24 @@ namespace TSPlugin
 
             foreach (PropertyObject result in resultList)
             {
-                if (result.Exists("AdditionalResults", 4096) && result.GetValString("TS.StepType", 4096).ToLower().Contains("NumericLimitTest".ToLower()))
+                if (result.Exists("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Contains("NumericLimitTest".ToLower()))
                 {
                     indexIncrement = -1;
-                    int additionalResultSize = result.GetPropertyObjectElements("AdditionalResults", 4096).GetLength(0);
-                    foreach (PropertyObject additionalResult in result.GetPropertyObjectElements("AdditionalResults", 4096))
+                    int additionalResultSize = result.GetPropertyObjectElements("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).GetLength(0);
+                    foreach (PropertyObject additionalResult in result.GetPropertyObjectElements("AdditionalResults", (int)PropertyOptions.PropOption_CaseInsensitiveLookup))
                     {
                         ++indexIncrement;
-                        if (additionalResult.Exists("Code", 4096) && additionalResult.GetValString("Code", 4096).ToLower().Equals(pcode.ToLower()))
+                        if (additionalResult.Exists("Code", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && additionalResult.GetValString("Code", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals(pcode.ToLower()))
                         {
                             indexIncrement = additionalResultSize - 1 - indexIncrement;
 
-                            if (result.GetValString("TS.StepType", 4096).ToLower().Equals("NumericLimitTest".ToLower()))
+                            if (result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals("NumericLimitTest".ToLower()))
                             {
-                                measurement = result.GetValNumber("Numeric", 4096);
+                                measurement = result.GetValNumber("Numeric", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                             }
-                            else if (result.GetValString("TS.StepType", 4096).ToLower().Equals("NI_MultipleNumericLimitTest".ToLower()))
+                            else if (result.GetValString("TS.StepType", (int)PropertyOptions.PropOption_CaseInsensitiveLookup).ToLower().Equals("NI_MultipleNumericLimitTest".ToLower()))
                             {
-                                measurement = result.GetValNumber($"Measurement[{indexIncrement}].Data", 4096);
+                                measurement = result.GetValNumber($"Measurement[{indexIncrement}].Data", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                             }
 
                             // Results equal to the outlier value are skipped, so the outlier is
