@@ -109,8 +109,8 @@ namespace Torvitec.TSPlugin
                 string dataBaseAddress = GetDatabaseAddress(modelPlugin);
 
                 // Don't attempt to save UUT Plugin data unless Part and Serial numbers are non-empty
-                partNumber = uut.GetValString("PartNumber", 4096);
-                serialNumber = uut.GetValString("SerialNumber", 4096);
+                partNumber = uut.GetValString("PartNumber", (int)PropertyOptions.PropOption_CaseInsensitive);
+                serialNumber = uut.GetValString("SerialNumber", (int)PropertyOptions.PropOption_CaseInsensitive);
 
                 // Both numbers form the storage key, so nothing is read or written unless both are
                 // present.
@@ -220,8 +220,8 @@ namespace Torvitec.TSPlugin
                 string dataBaseAddress = GetDatabaseAddress(modelPlugin);
 
                 // Read the UUT's Part Number and Serial Number from the UUT
-                partNumber = uut.GetValString("PartNumber", 4096);
-                serialNumber = uut.GetValString("SerialNumber", 4096);
+                partNumber = uut.GetValString("PartNumber", (int)PropertyOptions.PropOption_CaseInsensitive);
+                serialNumber = uut.GetValString("SerialNumber", (int)PropertyOptions.PropOption_CaseInsensitive);
 
                 // Get the UUT Plugin Data from EP Services.  
                 TALSADEX.Data.Client.EPDataClient EPClient = new TALSADEX.Data.Client.EPDataClient(dataBaseAddress, ".");
@@ -306,8 +306,8 @@ namespace Torvitec.TSPlugin
                 string dataBaseAddress = GetDatabaseAddress(modelPlugin);
 
                 // Read the UUT's Part Number and Serial Number from the UUT
-                partNumber = uut.GetValString("PartNumber", 4096);
-                serialNumber = uut.GetValString("SerialNumber", 4096);
+                partNumber = uut.GetValString("PartNumber", (int)PropertyOptions.PropOption_CaseInsensitive);
+                serialNumber = uut.GetValString("SerialNumber", (int)PropertyOptions.PropOption_CaseInsensitive);
 
                 // Get the UUT Plugin Data from EP Services.  
                 TALSADEX.Data.Client.EPDataClient EPClient = new TALSADEX.Data.Client.EPDataClient(dataBaseAddress, ".");
