@@ -151,11 +151,11 @@ namespace PdelTextReport
         public static void ProcessHeaderListStart(ReportSection reportSection, PropertyObject additionalData, string serialNumber, string partNumber, string stationId, string operatorId, string startTime)
         {
             // Clearly display batch serial number even if empty by setting to "N/A".
-            var batchSerialNumber = additionalData.Parent.GetValString("BatchSerialNumber", 4096);
+            var batchSerialNumber = additionalData.Parent.GetValString("BatchSerialNumber", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
             if (string.IsNullOrEmpty(batchSerialNumber))
                 batchSerialNumber = "N/A";
             // TestSocketIndex from UI is -1 based. Force this to be >= 0.
-            var tss = additionalData.Parent.GetValNumber("TestSocketIndex", 4096);
+            var tss = additionalData.Parent.GetValNumber("TestSocketIndex", (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
             // The socket index read here can be negative; anything below 0 is written as "0".
             var testSocketIndex = tss < 0 ? "0" : tss.ToString();
 
@@ -179,8 +179,8 @@ namespace PdelTextReport
             foreach (var additionalDatum in additionalData.GetSubProperties())
             {
                 var attributes = additionalDatum.GetFlags();
-                var isCustom = additionalDatum.Attributes.Exists(TorvitecPdelHeaderIsCustom, 4096)
-                               && additionalDatum.Attributes.GetValBoolean(TorvitecPdelHeaderIsCustom, 4096);
+                var isCustom = additionalDatum.Attributes.Exists(TorvitecPdelHeaderIsCustom, (int)PropertyOptions.PropOption_CaseInsensitiveLookup)
+                               && additionalDatum.Attributes.GetValBoolean(TorvitecPdelHeaderIsCustom, (int)PropertyOptions.PropOption_CaseInsensitiveLookup);
                 // Only properties with this flag bit set become header lines; the others are
                 // ignored.
                 if ((attributes & HeaderDataItemFlag) == HeaderDataItemFlag)
@@ -893,7 +893,7 @@ namespace PdelTextReport
             // TORVITEC:
             // special handling so that we call each overall step its own test,
             // which we do by making each top level step call a new resultListItem
-            if (result.Exists("IsAFullTest", 4096) && result.GetValBoolean("IsAFullTest", 4096) && ResultListItems[keyToUse].Any())
+            if (result.Exists("IsAFullTest", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && result.GetValBoolean("IsAFullTest", (int)PropertyOptions.PropOption_CaseInsensitiveLookup) && ResultListItems[keyToUse].Any())
             {
                 //create a test for this step
                 keyToUse += 1;
