@@ -1439,7 +1439,7 @@ namespace Torvitec.TSPlugin
                         // execution in the engine is terminated; otherwise only this socket's
                         // execution is terminated. The state then moves to SHUTDOWN with zeroed
                         // counts, so the next TEX_POWER_OFF starts recovery.
-                        if (powerCount <= 0 ||
+                        if (powerCount <= TimeExpired ||
                            (stopWatchTaskObj.PowerMonitorState.CumulativeRunTime >= MaxCumulativeRunTime &&
                             ModelPlugin.GetValBoolean(HasSecondaryTimeLimit_Option, 0)))
                         {
@@ -1453,7 +1453,7 @@ namespace Torvitec.TSPlugin
                             }
                             stopWatchTaskObj.TokenSource?.Cancel();
 
-                            if (powerCount <= 0)
+                            if (powerCount <= TimeExpired)
                             {
                                 Logger.Info($"Timer has expired for socket {socketIndex}, power timer stopped");
                             }
