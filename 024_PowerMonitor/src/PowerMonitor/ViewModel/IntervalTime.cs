@@ -279,7 +279,7 @@ namespace PowerMonitor.ViewModel
             {
                 // Rounds to the nearest whole number, with ties going to even, so 59.5 s shows as
                 // "0:01:00". NaN or out-of-range values throw here and end up at -1.
-                totalSeconds = (int)Convert.ToInt32(_value);
+                totalSeconds = Convert.ToInt32(_value);
             }
             catch
             {
