@@ -1180,8 +1180,7 @@ namespace TextReport
             tsTime += EPOCH_1970_TICKS;
             // The cast truncates any fraction of a tick. The result is marked UTC so that
             // ToLocalTime in TsToLocalTime applies the local offset.
-            var dt = new DateTime((long)tsTime, DateTimeKind.Utc);
-            return dt;
+            return new DateTime((long)tsTime, DateTimeKind.Utc);
         }
 
         /// <summary>
@@ -1223,10 +1222,8 @@ namespace TextReport
         {
             // Each invalid file-name character is replaced in turn, so several bad characters each
             // become '_'.
-            var ret = Path.GetInvalidFileNameChars().
+            return Path.GetInvalidFileNameChars().
                 Aggregate(fileName, (current, invalidChar) => current.Replace(invalidChar, '_'));
-
-            return ret;
         }
 
         /// <summary>
@@ -1237,10 +1234,8 @@ namespace TextReport
         private static string ReplaceInvalidPathChars(string path)
         {
             // The path keeps its separators, because only invalid path characters are replaced.
-            var ret = Path.GetInvalidPathChars().
+            return Path.GetInvalidPathChars().
                 Aggregate(path, (current, invalidChar) => current.Replace(invalidChar, '_'));
-
-            return ret;
         }
 
         /// <summary>
