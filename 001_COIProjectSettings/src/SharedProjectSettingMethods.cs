@@ -33,9 +33,7 @@ namespace COI.ProjectSettings
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     // Get the path of specified file
-                    string filePath = openFileDialog.FileName;
-
-                    return filePath;
+                    return openFileDialog.FileName;
                 }
 
                 return null;
@@ -67,9 +65,7 @@ namespace COI.ProjectSettings
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     // Get the path of specified file
-                    string filePath = saveFileDialog.FileName;
-
-                    return filePath;
+                    return saveFileDialog.FileName;
                 }
 
                 return null;
