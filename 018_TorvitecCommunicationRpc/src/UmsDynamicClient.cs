@@ -17,7 +17,7 @@ namespace Torvitec.Communication.Rpc
 
         private static ILogger GetLogger()
         {
-            FusionLogManager.Changed += _ => _logger = _.GetLogger();
+            FusionLogManager.Changed += fusionLogFactory => _logger = fusionLogFactory.GetLogger();
             return _logger;
         }
 
