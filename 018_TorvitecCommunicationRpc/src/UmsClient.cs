@@ -32,9 +32,9 @@ namespace Torvitec.Communication.Rpc
                 throw new ArgumentNullException("umsInstance");
             }
 
-            FusionLogManager.Changed += _ =>
+            FusionLogManager.Changed += fusionLogFactory =>
                 {
-                    _logger = _.GetLogger(umsInstance.SenderName);
+                    _logger = fusionLogFactory.GetLogger(umsInstance.SenderName);
                 };
 
             _umsInstance = umsInstance;
