@@ -543,27 +543,27 @@ namespace Torvitec.Communication.Ums.Serialization
                 }
                 else if (parameterType == typeof(int) && IntParamSpecified)
                 {
-                    returnValue = (int)IntParam;
+                    returnValue = IntParam;
                 }
                 else if (parameterType == typeof(uint) && UintParamSpecified)
                 {
-                    returnValue = (uint)UintParam;
+                    returnValue = UintParam;
                 }
                 else if (parameterType == typeof(long) && Int64ParamSpecified)
                 {
-                    returnValue = (long)Int64Param;
+                    returnValue = Int64Param;
                 }
                 else if (parameterType == typeof(ulong) && Uint64ParamSpecified)
                 {
-                    returnValue = (ulong)Uint64Param;
+                    returnValue = Uint64Param;
                 }
                 else if (parameterType == typeof(float) && FloatParamSpecified)
                 {
-                    returnValue = (float)FloatParam;
+                    returnValue = FloatParam;
                 }
                 else if (parameterType == typeof(double) && DoubleParamSpecified)
                 {
-                    returnValue = (double)DoubleParam;
+                    returnValue = DoubleParam;
                 }
                 else
                 {
