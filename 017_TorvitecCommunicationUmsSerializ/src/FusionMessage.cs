@@ -313,7 +313,7 @@ namespace Torvitec.Communication.Ums.Serialization
 				if (param != null)
 				{
 					_parameterList.Add(param);
-					_xmlMessage.Add((param as FusionMessageParameter).Xml);
+					_xmlMessage.Add(param.Xml);
 
 					return param;
 				}
