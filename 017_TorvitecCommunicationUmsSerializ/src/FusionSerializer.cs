@@ -126,9 +126,7 @@ namespace Torvitec.Communication.Ums.Serialization
             // ASCII decoding matches the us-ascii declaration written on outgoing XML.
             string messageString = Encoding.ASCII.GetString(messageBytes);
             
-            IUmsMessage message = new FusionMessage(messageString, UmsMessageDirection.Incoming , string.Empty);
-
-            return message;
+            return new FusionMessage(messageString, UmsMessageDirection.Incoming , string.Empty);
         }
 
         /// <summary>
@@ -141,9 +139,7 @@ namespace Torvitec.Communication.Ums.Serialization
 
             string messageString = Encoding.ASCII.GetString(source.ToArray());
 
-            IUmsMessage message = new FusionMessage(messageString, UmsMessageDirection.Incoming, string.Empty);
-
-            return message;
+            return new FusionMessage(messageString, UmsMessageDirection.Incoming, string.Empty);
         }
 
         /// <summary>
