@@ -95,8 +95,7 @@ namespace TALSADEX.Data.Client
                 try
                 {
                     client.Open();
-                    var r = client.AddActionResult(Translate.FromActionResult.ToActionResult(msg));
-                    return r;
+                    return client.AddActionResult(Translate.FromActionResult.ToActionResult(msg));
                 }
                 catch (Exception ex)
                 {
