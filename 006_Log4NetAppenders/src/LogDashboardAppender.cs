@@ -184,8 +184,7 @@ namespace Log4NetAppenders
             // This rebuilds the NLog configuration from the file on every call. Forwarding happens
             // only if a target named "LogDashboard" is defined there.
             LogManager.Configuration = new XmlLoggingConfiguration($@"{_nlogConfigFolder}{Path.DirectorySeparatorChar}NLog.config");
-            bool result = null != LogManager.Configuration?.FindTargetByName("LogDashboard");
-            return result;
+            return null != LogManager.Configuration?.FindTargetByName("LogDashboard");
         }//LoggingTargetExists
 
         private static void AppendToLog(Logger nlog, string msg, Level log4NetLevel)
