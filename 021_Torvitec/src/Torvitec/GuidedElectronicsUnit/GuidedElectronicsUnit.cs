@@ -89,7 +89,7 @@ namespace Torvitec.GuidedElectronicsUnit
                 // The reset flag is assigned before Initialize, so it is already in place if
                 // sessions are opened during initialization.
                 _hardwareSessionReset = reset;
-                Initialize(resourceName, idQuery, reset, options, LockType.None, String.Empty, 2000, 
+                Initialize(resourceName, idQuery, reset, options, LockType.None, String.Empty, IOConstants.DefaultTimeout, 
                     2000, 5000);
             }
             finally
@@ -105,7 +105,7 @@ namespace Torvitec.GuidedElectronicsUnit
             string accessKey, string options)
         {
             _hardwareSessionReset = reset;
-            Initialize(resourceName, idQuery, reset, options, lockType, accessKey, 2000, 2000, 
+            Initialize(resourceName, idQuery, reset, options, lockType, accessKey, IOConstants.DefaultTimeout, 2000, 
                 5000);
         }
 
