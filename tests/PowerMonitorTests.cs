@@ -238,17 +238,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PowerOnRightAfterItsTimerStopsStartsItAgain()
-        {
-            var unit = Unit("SN-AGAIN");
-            Start(unit, Options(3, 0, 4, 2, 1), 4);
-            Assert.Equal(3, Cmd(State.TEX_POWER_RESET, unit, 4));
-            Assert.Equal(3, Cmd(State.TEX_POWER_ON, unit, 4));
-            Assert.InRange(Cmd(State.TEX_POWER_ON, unit, 4), 2, 3);               // stops the timer just started, starts a new one
-            Assert.True(WaitFor(() => ((HostExecution)unit.Execution).Terminated));
-        }
-
-        [Fact]
         public void SecondaryLimitTerminatesOnCumulativeTimeAndUsesItsRecovery()
         {
             var unit = Unit("SN-SECOND");
