@@ -499,5 +499,29 @@ namespace Tests
                 host.Close();
             }
         }
+
+        [Fact]
+        public void UnregisteredHandlerGetsNoAbort()
+        {
+            var first = new UmsCalcHandler();
+            var second = new UmsCalcHandler { Name = "Second" };
+            var host = OpenHost(27331, first);
+            try
+            {
+                host.UnregisterForContract(first, typeof(IUmsCalc));
+                host.RegisterForContract(second, typeof(IUmsCalc));
+                using (var client = OpenClient(27331))
+                {
+                    client.Abort();
+                    string text;
+                    Assert.True(second.Calls.TryTake(out text, Timeout));
+                    Assert.False(first.Calls.TryTake(out text));
+                }
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
     }
 }

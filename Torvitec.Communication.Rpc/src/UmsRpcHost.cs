@@ -888,6 +888,25 @@ namespace Torvitec.Communication.Rpc
         public void UnregisterForContract(Object handler, Type contractType)
         {
             RemoveMethods(handler, contractType);
+
+            // Once none of its operations remain, the handler gets no more aborts or EPOs and its
+            // ETOC, status and EPO events are no longer forwarded.
+            var contractHandler = handler as IUmsContractHandler;
+            if (contractHandler != null && !_operationMap.Values.Any(o => o.Target == handler))
+            {
+                string name = contractHandler.Name ?? handler.GetType().FullName;
+                IUmsContractHandler registered;
+                if (_umsContractHandlers.TryGetValue(name, out registered) && registered == contractHandler)
+                {
+                    _umsContractHandlers.Remove(name);
+                }
+                if (_subscribedHandlers.Remove(contractHandler))
+                {
+                    contractHandler.EtocUpdated -= contractHandler_EtocUpdated;
+                    contractHandler.EpoDetected -= contractHandler_EpoDetected;
+                    contractHandler.NotifyStatus -= contractHandler_NotifyStatus;
+                }
+            }
         }
 
         public void UnregisterForMessage(Object handler, String messageName)
