@@ -135,7 +135,7 @@ namespace Tests
 
                 _board6020a.LB_Write32(0x200010, 600u << 16 | 350);
                 _board6020a.LB_Write32(0x200014, 512u << 16);
-                Assert.Equal(26.15, geu.LowLevel.HSSub6020a.DieTemp, 2);
+                Assert.Equal(22.15, geu.LowLevel.HSSub6020a.DieTemp, 2);
                 Assert.Equal(1.025, geu.LowLevel.HSSub6020a.VccInt, 3);
                 Assert.Equal(1.5, geu.LowLevel.HSSub6020a.VccAux, 3);
 

@@ -124,8 +124,8 @@ namespace Torvitec.GuidedElectronicsUnit
                     }
 
                     // Example with AdcBitCount 10 and a raw field of 600: 600 * 503.975 / 1024 -
-                    // 269.15 ≈ 26.15.
-                    dieTemp = (((ieVccData & dieMask) >> 16) * 503.975 / Math.Pow(2, AdcBitCount)) - 269.15;
+                    // 273.15 ≈ 22.15.
+                    dieTemp = (((ieVccData & dieMask) >> 16) * 503.975 / Math.Pow(2, AdcBitCount)) - 273.15;
                 }
                 finally
                 {
