@@ -72,6 +72,23 @@ namespace Tests
         public override void Stop() { }
     }
 
+    public class UmsSumHandler : IUmsRawHandler
+    {
+        public void Invoke(IUmsMessage message, ref IUmsMessage response)
+        {
+            response.Name = "Complete";
+            response.AddParameter("Result", "", "", message.Parameters.Sum(p => (int)p.Value));
+        }
+
+        public bool IsBusy { get { return false; } }
+        public void Abort() { }
+        public void EmergencyStop(int level, bool state, string senderName) { }
+        public event EventHandler<ServicerBusyChangedEventArgs> BusyChanged { add { } remove { } }
+        public event EventHandler<EtocUpdatedEventArgs> EtocUpdated { add { } remove { } }
+        public event EventHandler<NotifyStatusEventArgs> NotifyStatus { add { } remove { } }
+        public event EventHandler<UmsEmergencyPowerOffEventArgs> EpoDetected { add { } remove { } }
+    }
+
     public class UmsTests
     {
         static readonly CompositionContainer Container;
@@ -471,6 +488,25 @@ namespace Tests
                 Assert.Equal("e2:dyn", (string)client.Echo2(s: "dyn"));
                 FaultException fault = Assert.Throws<FaultException>(() => client.SendMessage("IUmsCalc", "Nope"));
                 Assert.Contains("IUmsCalc.Nope", fault.Message);
+            }
+            finally
+            {
+                client.Close();
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void DynamicClientSendsPositionalArguments()
+        {
+            var host = OpenHost(27332, null);
+            host.RegisterForRawMessage("Sum", new UmsSumHandler());
+            dynamic client = Clients.GetClient("Dynamic", "127.0.0.1", "27332");
+            try
+            {
+                client.SendTimeout = Timeout;
+                client.Open();
+                Assert.Equal(5, (int)client.Sum(2, b: 3));
             }
             finally
             {

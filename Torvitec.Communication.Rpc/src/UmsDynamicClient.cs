@@ -357,9 +357,12 @@ namespace Torvitec.Communication.Rpc
         private IUmsMessage CreateMessage(InvokeMemberBinder binder, object[] args)
         {
             var message = UmsInstance.CreateMessage(binder.Name, UmsMessageType.Command);
+            // ArgumentNames holds the names of the trailing named arguments only; positional
+            // arguments before them go without a name.
+            var unnamed = binder.CallInfo.ArgumentCount - binder.CallInfo.ArgumentNames.Count;
             for (int i = 0; i < binder.CallInfo.ArgumentCount; i++)
             {
-                message.AddParameter(binder.CallInfo.ArgumentNames[i], string.Empty, string.Empty, args[i]);
+                message.AddParameter(i < unnamed ? string.Empty : binder.CallInfo.ArgumentNames[i - unnamed], string.Empty, string.Empty, args[i]);
             }
 
             return message;
