@@ -159,13 +159,20 @@ namespace Torvitec.Communication.Rpc
                         case "complete":
                         case "error":
                         case "aborted":
-                            if (_waiters.TryGetValue(e.Message.MessageId, out waiter))
+                            lock (_waitersLock)
                             {
-                                waiter.MessageReceived(e.Message);
+                                if (_waiters.TryGetValue(e.Message.MessageId, out waiter))
+                                {
+                                    waiter.MessageReceived(e.Message);
+                                }
                             }
                             break;
                         case "busy":
-                            if (_waiters.TryGetValue(e.Message.MessageId, out waiter))
+                            lock (_waitersLock)
+                            {
+                                _waiters.TryGetValue(e.Message.MessageId, out waiter);
+                            }
+                            if (waiter != null)
                             {
                                 if (waiter.RetryCount < RetryCount)
                                 {
