@@ -259,6 +259,19 @@ namespace Tests
         }
 
         [Fact]
+        public void FusionFrameCarriesTheRpcExceptions()
+        {
+            var serializer = Container.GetExportedValue<IUmsSerializerFactory>().Create();
+            var message = serializer.CreateMessage("Sender", UmsMessageType.Response, "1");
+            message.AddParameter("Busy", "", "", new UmsBusyException("busy"));
+            message.AddParameter("Unknown", "", "", new UnknownCommandException("Reset"));
+            var parsed = serializer.Deserialize(serializer.Serialize(message));
+            Assert.Equal("busy", ((UmsBusyException)parsed.ParameterValue("Busy")).Message);
+            Assert.Equal("Reset", ((UnknownCommandException)parsed.ParameterValue("Unknown")).Command);
+            Assert.Equal("Unknown command 'Reset'", ((UnknownCommandException)parsed.ParameterValue("Unknown")).Message);
+        }
+
+        [Fact]
         public void UmsChannelRoutesMessagesAbortAndEpo()
         {
             var server = Ums.GetInstance("Server", "127.0.0.1", "27302", UmsInstanceType.Server, "Tcp", "Fusion");

@@ -4,11 +4,11 @@ using System.Runtime.Serialization;
 namespace Torvitec.Communication.Rpc
 {
     [Serializable]
-    [DataContract]
     public class UmsBusyException : Exception
     {
         /// <summary>
-        /// Marked DataContract as well as Serializable so it can cross the messaging boundary.
+        /// Marked Serializable so it can cross the messaging boundary; the data contract serializer
+        /// takes it through ISerializable.
         /// </summary>
         public UmsBusyException()
         {

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 namespace Torvitec.Communication.Rpc
 {
     [Serializable]
-    [DataContract]
     public class UnknownCommandException : Exception
     {
         [DataMember(Order = 0)]
