@@ -20,7 +20,7 @@ namespace TALSADEX.TRS.Client
     {
         private readonly InstanceContext _context;
 
-        private readonly EventWaitHandle _waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, "TRS");
+        private readonly EventWaitHandle _waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
 
         private TRSClient.OperatorInterfaceClient _operatorInterfaceClient;
