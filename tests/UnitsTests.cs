@@ -49,6 +49,7 @@ namespace Tests
             Assert.Equal("1500 meter", (new UnitizedValue(1, "km") + new UnitizedValue(500, "m")).ToString());
             Assert.Equal("6 meter", (new UnitizedValue(2, "m") * new UnitizedValue(3)).ToString());
             Assert.Equal("6 meter", (new UnitizedValue(3) * new UnitizedValue(2, "m")).ToString());
+            Assert.Equal("2 radian", (new UnitizedValue(1, "rad") + new UnitizedValue(1, "rad")).ToString());
             Assert.Throws<ArgumentException>(() => new UnitizedValue(1, "m") + new UnitizedValue(1, "sec"));
             Assert.Throws<ArgumentException>(() => new UnitizedValue(6, "m") / new UnitizedValue(2, "m"));
             Assert.True(UnitizedValue.ValidateWithLimits(new UnitizedValue(1000, "m"), new UnitizedValue(0, "km"), new UnitizedValue(1, "km")));

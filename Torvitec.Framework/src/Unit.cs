@@ -171,10 +171,7 @@ namespace Torvitec.Framework
                     unitBase = UnitDictionary.Default.LookupUnit("meter");
                     break;
                 case UnitType.Angular:
-                    // Degree's factor is Math.PI / 180, not 1.0, so the base unit named here is
-                    // not the unit whose factor is 1.0. In the other cases shown the named unit
-                    // has factor 1.0.
-                    unitBase = UnitDictionary.Default.LookupUnit("degree");
+                    unitBase = UnitDictionary.Default.LookupUnit("radian");
                     break;
                 case UnitType.Time:
                     unitBase = UnitDictionary.Default.LookupUnit("second");
