@@ -187,6 +187,38 @@ namespace Tests
         }
 
         [Fact]
+        public void TcpClientSendsAndReceivesAfterCloseAndConnect()
+        {
+            var server = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27341", UmsGenderType.ActAsServer);
+            var client = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27341", UmsGenderType.ActAsClient);
+            var atServer = new BlockingCollection<byte[]>();
+            var atClient = new BlockingCollection<byte[]>();
+            server.BytesReceived += (s, e) => atServer.Add(e.Data.ToArray());
+            client.BytesReceived += (s, e) => atClient.Add(e.Data.ToArray());
+            try
+            {
+                server.Connect();
+                client.Connect();
+                byte[] data;
+                client.SendMessage(new byte[] { 1 });
+                Assert.True(atServer.TryTake(out data, Timeout));
+                client.Close();
+                client.Connect();
+                client.SendMessage(new byte[] { 2 });
+                Assert.True(atServer.TryTake(out data, Timeout));
+                Assert.Equal(new byte[] { 2 }, data);
+                server.SendMessage(new byte[] { 3 });
+                Assert.True(atClient.TryTake(out data, Timeout));
+                Assert.Equal(new byte[] { 3 }, data);
+            }
+            finally
+            {
+                client.Dispose();
+                server.Close();
+            }
+        }
+
+        [Fact]
         public void FusionFrameRoundTripsInChunks()
         {
             var serializer = Container.GetExportedValue<IUmsSerializerFactory>().Create();

@@ -142,6 +142,11 @@ namespace Torvitec.Communication.Ums.Media
                 {
                     _readTask.Dispose();
                 }
+                // Close cancels the source; a new read task after it needs a fresh one.
+                if (_cancelSource.IsCancellationRequested)
+                {
+                    _cancelSource = new CancellationTokenSource();
+                }
                 _readTask = Task.Factory.StartNew(() =>
                     {
                         try
@@ -231,8 +236,12 @@ namespace Torvitec.Communication.Ums.Media
                 {
                     // The queue and the writer task are created lazily on the first send. The
                     // writer task resets _writeTask to null when it ends, so a later send creates
-                    // a fresh queue.
+                    // a fresh queue, and a fresh token if Close cancelled the old one.
                     _sendMessageQueue = new BlockingCollection<byte[]>();
+                    if (_sendQueueToken.IsCancellationRequested)
+                    {
+                        _sendQueueToken = new CancellationTokenSource();
+                    }
                     this._writeTask = Task.Factory.StartNew(() => ProcessSendingData());
                 }
 
