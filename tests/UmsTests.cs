@@ -219,6 +219,35 @@ namespace Tests
         }
 
         [Fact]
+        public void TcpClientStopsWritingWhenThePeerCloses()
+        {
+            var server = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27342", UmsGenderType.ActAsServer);
+            var client = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27342", UmsGenderType.ActAsClient);
+            var atServer = new BlockingCollection<byte[]>();
+            var closed = new BlockingCollection<object>();
+            server.BytesReceived += (s, e) => atServer.Add(e.Data.ToArray());
+            client.Closed += (s, e) => closed.Add(s);
+            try
+            {
+                server.Connect();
+                client.Connect();
+                byte[] data;
+                client.SendMessage(new byte[] { 1 });
+                Assert.True(atServer.TryTake(out data, Timeout));
+                server.Close();
+                // The read task and the write task each report Closed when they end.
+                object sender;
+                Assert.True(closed.TryTake(out sender, Timeout));
+                Assert.True(closed.TryTake(out sender, Timeout));
+            }
+            finally
+            {
+                client.Dispose();
+                server.Close();
+            }
+        }
+
+        [Fact]
         public void FusionFrameRoundTripsInChunks()
         {
             var serializer = Container.GetExportedValue<IUmsSerializerFactory>().Create();

@@ -183,6 +183,12 @@ namespace Torvitec.Communication.Ums.Media
                             // cancellation or remote close, and _client is then cleared so
                             // IsConnected returns false.
                             OnClosed(new UmsMediaClosedEventArgs());
+                            // The writer task ends too once it has sent what is queued, also when
+                            // the peer closed and Close is never called.
+                            if (_sendMessageQueue != null)
+                            {
+                                _sendMessageQueue.CompleteAdding();
+                            }
                             _client = null;
                         }
                     }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
