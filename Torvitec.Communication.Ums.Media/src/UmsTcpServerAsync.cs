@@ -73,6 +73,7 @@ namespace Torvitec.Communication.Ums.Media
             OnConnected(new UmsMediaOpenedEventArgs());
         }
 
+        [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
         private void AcceptClient(TcpListener tcpListener)
         {
             // Wraps the APM accept pair in a task; each successful accept queues the next accept.
@@ -84,7 +85,15 @@ namespace Torvitec.Communication.Ums.Media
             // Resubmit call to accept new clients
             acceptTask.ContinueWith((task) =>
             {
-                this.OnAcceptConnection(task.Result);
+                // A connection that cannot be set up is logged and dropped, and accepting goes on.
+                try
+                {
+                    this.OnAcceptConnection(task.Result);
+                }
+                catch (Exception e)
+                {
+                    _logger.ErrorException(e, "Error accepting client.");
+                }
                 // Resubmits only after a success; a failed or cancelled accept ends the loop,
                 // which is what happens after Close stops the listener.
                 this.AcceptClient(tcpListener);
