@@ -187,6 +187,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TcpServerAcceptsAgainAfterCloseAndConnect()
+        {
+            var server = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27343", UmsGenderType.ActAsServer);
+            var client = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27343", UmsGenderType.ActAsClient);
+            var atServer = new BlockingCollection<byte[]>();
+            server.BytesReceived += (s, e) => atServer.Add(e.Data.ToArray());
+            try
+            {
+                server.Connect();
+                server.Close();
+                server.Connect();
+                client.Connect();
+                client.SendMessage(new byte[] { 1 });
+                byte[] data;
+                Assert.True(atServer.TryTake(out data, Timeout));
+            }
+            finally
+            {
+                client.Dispose();
+                server.Close();
+            }
+        }
+
+        [Fact]
         public void TcpClientSendsAndReceivesAfterCloseAndConnect()
         {
             var server = UmsTcpFactory.CreateTcpMedia("127.0.0.1", "27341", UmsGenderType.ActAsServer);

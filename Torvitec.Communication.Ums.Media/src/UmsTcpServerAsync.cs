@@ -53,9 +53,9 @@ namespace Torvitec.Communication.Ums.Media
 
         public override void Connect()
         {
-            // Start and the accept loop run only once per server; a repeat call only raises
-            // Connected again.
-            if (_listener == null)
+            // Start and the accept loop run once per opening; a repeat call only raises
+            // Connected again, while a call after Close (which unbinds the listener) starts anew.
+            if (_listener == null || !_listener.Server.IsBound)
             {
                 _listener = new TcpListener(IPAddress.Parse(HostIdentifier), _iServerPort);
                 try
