@@ -204,8 +204,9 @@ namespace Tests
             log.Debug("details");
             log.Warn("careful");
             log.Error("failed");
+            log.Logger.Log(typeof(LoggingTests), log4net.Core.Level.Trace, "steps", null);
 
-            Assert.Equal(new[] { "[LogLib INFO] INFO hello loglib 100%", "[LogLib DEBUG] DEBUG details", "[LogLib WARN] WARN careful", "[LogLib ERROR] ERROR failed" },
+            Assert.Equal(new[] { "[LogLib INFO] INFO hello loglib 100%", "[LogLib DEBUG] DEBUG details", "[LogLib WARN] WARN careful", "[LogLib ERROR] ERROR failed", "[LogLib DEBUG] TRACE steps" },
                 File.ReadAllLines(output));
         }
 

@@ -73,16 +73,13 @@ namespace TSWrapper.LogLib
 			{
 				return 1;
 			}
-			// Finer and Trace are logged at the same severity as Info.
-			if (level == log4net.Core.Level.Info ||
-				level == log4net.Core.Level.Finer ||
-				level == log4net.Core.Level.Trace)
+			if (level == log4net.Core.Level.Info)
 			{
 				return 2;
 			}
 
 			// Every level not listed above falls through to 3, the debug severity. This includes
-			// Debug, Finest, Verbose and any custom level.
+			// Debug, Trace, Finer, Finest, Verbose and any custom level.
 			return 3;
 		}
 	}
