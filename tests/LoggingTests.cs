@@ -91,6 +91,45 @@ namespace Tests
             Assert.False(File.Exists(other));
         }
 
+        class SlowLayout : log4net.Layout.LayoutSkeleton
+        {
+            public readonly ManualResetEventSlim Rendering = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Rendered = new ManualResetEventSlim();
+            public override void ActivateOptions() { }
+            public override void Format(TextWriter writer, log4net.Core.LoggingEvent loggingEvent)
+            {
+                Rendering.Set();
+                Thread.Sleep(1000);
+                writer.Write(loggingEvent.RenderedMessage);
+                Rendered.Set();
+            }
+        }
+
+        [Fact]
+        public void DashboardAppenderForwardsEachEventOnceWhenAnotherAppenderStartsDuringItsFlush()
+        {
+            string dashboard = Path.Combine(Environment.CurrentDirectory, "dashboard.log");
+            File.Delete(dashboard);
+            File.Copy(Path.Combine(Bin, "NLog.config"), NLogConfigFile, true);
+            ILog log = ConfigureAppender("Tests.DashboardQueue", "Log4NetAppenders.LogDashboardAppender, Log4NetAppenders", "%message");
+            var ready = typeof(Log4NetAppenders.LogDashboardAppender).GetField("_loggerReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            WaitFor(() => (bool)ready.GetValue(null));
+
+            // Each new appender makes all of them queue until its start-up flushes the queue.
+            ready.SetValue(null, false);
+            log.Info("queued");
+            var slow = new SlowLayout();
+            new Log4NetAppenders.LogDashboardAppender { Layout = slow };
+            slow.Rendering.Wait(5000);
+            new Log4NetAppenders.LogDashboardAppender { Layout = new log4net.Layout.PatternLayout("%message") };
+            log.Info("live");
+            slow.Rendered.Wait(5000);
+            WaitFor(() => File.Exists(dashboard) && File.ReadAllText(dashboard).Contains("live"));
+            Thread.Sleep(200);
+
+            Assert.Equal(new[] { "Info|Tests.DashboardQueue|queued", "Info|Tests.DashboardQueue|live" }, File.ReadAllLines(dashboard));
+        }
+
         [Fact]
         public void NLogWrapperManagerAddsTargetsAndRulesThatReachItsLoggersAtOnce()
         {

@@ -109,27 +109,30 @@ namespace Log4NetAppenders
 
         private void LogSavedEvents()
         {
-            // do nothing
-            if (!LoggingTargetExists())
+            lock (_savedLoggedEvents)
             {
-                // Without the target, queued events are dropped rather than kept for later.
-                _savedLoggedEvents.Clear();
-                return;
-            }
-
-            if (_savedLoggedEvents.Count > 0)
-            {
-                foreach (LoggingEvent savedEvent in _savedLoggedEvents)
+                // do nothing
+                if (!LoggingTargetExists())
                 {
-                    // Queued events are rendered with this appender's layout at flush time. They
-                    // are sent through an NLog logger of the same name, at the mapped level.
-                    Logger nlog = LogManager.GetLogger(savedEvent.LoggerName);
-                    string msg = RenderLoggingEvent(savedEvent);
-                    Level loggingLevel = savedEvent.Level;
-                    AppendToLog(nlog, msg, loggingLevel);
+                    // Without the target, queued events are dropped rather than kept for later.
+                    _savedLoggedEvents.Clear();
+                    return;
                 }
 
-                _savedLoggedEvents.Clear();
+                if (_savedLoggedEvents.Count > 0)
+                {
+                    foreach (LoggingEvent savedEvent in _savedLoggedEvents)
+                    {
+                        // Queued events are rendered with this appender's layout at flush time. They
+                        // are sent through an NLog logger of the same name, at the mapped level.
+                        Logger nlog = LogManager.GetLogger(savedEvent.LoggerName);
+                        string msg = RenderLoggingEvent(savedEvent);
+                        Level loggingLevel = savedEvent.Level;
+                        AppendToLog(nlog, msg, loggingLevel);
+                    }
+
+                    _savedLoggedEvents.Clear();
+                }
             }
         }
 
@@ -142,35 +145,38 @@ namespace Log4NetAppenders
             }
 
             // Until startup finishes, events are queued instead of being forwarded.
-            if (!_loggerReady)
+            lock (_savedLoggedEvents)
             {
-                // The cap is checked before adding, so trimming starts once the queue holds 2001
-                // events. Then the 100 oldest are removed and a Warn event is added to record the
-                // loss, followed by the new event. For example, 2001 entries become 1901, then
-                // 1903.
-                if (_savedLoggedEvents.Count > _maxSavedEvents)
+                if (!_loggerReady)
                 {
-                    int removeRatioSize = 100;
-                    _savedLoggedEvents.RemoveRange(0, removeRatioSize);
-                    var data = new log4net.Core.LoggingEventData
+                    // The cap is checked before adding, so trimming starts once the queue holds 2001
+                    // events. Then the 100 oldest are removed and a Warn event is added to record the
+                    // loss, followed by the new event. For example, 2001 entries become 1901, then
+                    // 1903.
+                    if (_savedLoggedEvents.Count > _maxSavedEvents)
                     {
-                        Domain = loggingEvent.Domain,
-                        ExceptionString = loggingEvent.GetExceptionString(),
-                        Identity = loggingEvent.Identity,
-                        Level = Level.Warn,
-                        LocationInfo = loggingEvent.LocationInformation,
-                        LoggerName = loggingEvent.LoggerName,
-                        Message = $"Max saved events reached {_maxSavedEvents}, removed {removeRatioSize} oldest messages",
-                        Properties = loggingEvent.Properties,
-                        ThreadName = loggingEvent.ThreadName,
-                        TimeStampUtc = loggingEvent.TimeStampUtc,
-                        UserName = loggingEvent.UserName
-                    };
-                    LoggingEvent startOverloadEvent = new LoggingEvent(data);
-                    _savedLoggedEvents.Add(startOverloadEvent);
+                        int removeRatioSize = 100;
+                        _savedLoggedEvents.RemoveRange(0, removeRatioSize);
+                        var data = new log4net.Core.LoggingEventData
+                        {
+                            Domain = loggingEvent.Domain,
+                            ExceptionString = loggingEvent.GetExceptionString(),
+                            Identity = loggingEvent.Identity,
+                            Level = Level.Warn,
+                            LocationInfo = loggingEvent.LocationInformation,
+                            LoggerName = loggingEvent.LoggerName,
+                            Message = $"Max saved events reached {_maxSavedEvents}, removed {removeRatioSize} oldest messages",
+                            Properties = loggingEvent.Properties,
+                            ThreadName = loggingEvent.ThreadName,
+                            TimeStampUtc = loggingEvent.TimeStampUtc,
+                            UserName = loggingEvent.UserName
+                        };
+                        LoggingEvent startOverloadEvent = new LoggingEvent(data);
+                        _savedLoggedEvents.Add(startOverloadEvent);
+                    }
+                    _savedLoggedEvents.Add(loggingEvent);
+                    return;
                 }
-                _savedLoggedEvents.Add(loggingEvent);
-                return;
             }
 
             Logger nlog = LogManager.GetLogger(loggingEvent.LoggerName);
