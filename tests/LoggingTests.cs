@@ -178,6 +178,15 @@ namespace Tests
         }
 
         [Fact]
+        public void NLogConfigParserGivesTheRulesOfAWholeNlogConfigurationTheirTargets()
+        {
+            var parseRules = typeof(NLogWrapperManager).Assembly.GetType("Torvitec.Fusion.Logging.NLogConfigParser").GetMethod("ParseRules");
+            var rules = (System.Collections.Generic.IList<LoggingRule>)parseRules.Invoke(null, new object[] {
+                XElement.Parse("<nlog><targets><target name='m' type='Memory'/></targets><rules><logger name='*' minlevel='Info' writeTo='m'/></rules></nlog>") });
+            Assert.Equal("m", Assert.Single(Assert.Single(rules).Targets).Name);
+        }
+
+        [Fact]
         public void UserLogWritesTheDailyFileWithItsBanner()
         {
             string file = Path.Combine(Bin, "user-" + DateTime.Now.ToString("yyyy-MM-dd") + ".log");

@@ -85,6 +85,7 @@ namespace Torvitec.Fusion.Logging
             const string ELEMENT_NAME_NLOG = "nlog";
             const string ELEMENT_NAME_RULES = "rules";
             const string ELEMENT_NAME_LOGGER = "logger";
+            const string ELEMENT_NAME_TARGETS = "targets";
 
             // Accepts a whole configuration, an nlog root, a rules block or a single logger
             // element.
@@ -93,6 +94,9 @@ namespace Torvitec.Fusion.Logging
             string tempFilePath = Path.GetTempFileName();
 
             XElement ruleDoc = CreateRulesDocument();
+
+            // Rules find their targets by name, so any targets given with them go along.
+            ruleDoc.AddBeforeSelf(configuration.Descendants(ELEMENT_NAME_TARGETS));
 
             // An element with no children can only be a single logger; any other childless element
             // fails the second check. Elements() matches names exactly, so only lowercase logger
