@@ -608,7 +608,7 @@ namespace Torvitec.TSPlugin
         /// <param name="pTimeToPass"></param>
         /// <param name="lastTestRunAt"></param>
         /// <returns></returns>
-        private bool GetCoolingRates(ref long pBuyBack, ref long pTimeToPass, string lastTestRunAt = "")
+        private bool GetCoolingRates(StopWatchTaskObject stopWatchTaskObj, PropertyObject uut, ref long pBuyBack, ref long pTimeToPass, string lastTestRunAt = "")
         {
             pTimeToPass = CoolingRateTimeToPass;
             pBuyBack    = CoolingRateTimeToBuyBack;
@@ -623,7 +623,7 @@ namespace Torvitec.TSPlugin
 
                 try
                 {
-                    readFailed = DatabaseInterface.ReadDatabaseFile(Uut, ModelPlugin, out string timeStamp, out lastTestRunAt, out string powerCycle, out string powerOnCount, out string cumulativeRunTime, out errorCode,
+                    readFailed = DatabaseInterface.ReadDatabaseFile(uut, ModelPlugin, out string timeStamp, out lastTestRunAt, out string powerCycle, out string powerOnCount, out string cumulativeRunTime, out errorCode,
                                                                     out errorMessage);
                 }
                 catch (Exception ex)
@@ -654,10 +654,10 @@ namespace Torvitec.TSPlugin
 
             // The next two conditionals determine the cooling rate when the previous run was within the secondary recovery time.
             // This determinant is whether or not cumulative run time has surpassed seconds allowed.
-            if (lastUUTRun > 0 && RecoverTime2 > 0 && (StopWatchTask.PowerMonitorState.LastUpdate - lastUUTRun) <= (ulong)RecoverTime2)
+            if (lastUUTRun > 0 && RecoverTime2 > 0 && (stopWatchTaskObj.PowerMonitorState.LastUpdate - lastUUTRun) <= (ulong)RecoverTime2)
             {
                 if (MaxCumulativeRunTime > 0 && CoolingRateTimeToPass2 > 0 && CoolingRateTimeToBuyBack2 > 0 &&
-                    StopWatchTask.PowerMonitorState.CumulativeRunTime > MaxCumulativeRunTime)
+                    stopWatchTaskObj.PowerMonitorState.CumulativeRunTime > MaxCumulativeRunTime)
                 {
                     pTimeToPass = CoolingRateTimeToPass2;
                     pBuyBack    = CoolingRateTimeToBuyBack2;
@@ -665,7 +665,7 @@ namespace Torvitec.TSPlugin
             }
             else
             {
-                StopWatchTask.PowerMonitorState.CumulativeRunTime = 0;
+                stopWatchTaskObj.PowerMonitorState.CumulativeRunTime = 0;
             }
             return false;
         }
@@ -749,7 +749,7 @@ namespace Torvitec.TSPlugin
                     long.TryParse(PowerOnCountString    ,out StopWatchTask.PowerMonitorState.PowerOnCount)        &&
                     long.TryParse(TimeStampString       ,out LastUUTRun))
                 {
-                    if (GetCoolingRates(ref CoolingRateTimeToBuyBack, ref CoolingRateTimeToPass, LastTestRunAt))
+                    if (GetCoolingRates(StopWatchTask, Uut, ref CoolingRateTimeToBuyBack, ref CoolingRateTimeToPass, LastTestRunAt))
                     {
                         return true;
                     }
@@ -1265,9 +1265,13 @@ namespace Torvitec.TSPlugin
                 {
                     stopWatchTaskObj.TokenSource = new CancellationTokenSource();
 
+                    // The loop reads this socket's unit, not the Uut field, which the next call may
+                    // set to another socket's unit.
+                    PropertyObject uut = Uut;
+
                     stopWatchTaskObj.StopWatchTask = Task.Factory.StartNew(() =>
                         {
-                            MonitorLoop(socketIndex, timeRemaining, isOffTimer);
+                            MonitorLoop(socketIndex, timeRemaining, uut, isOffTimer);
                         },    // execute task on another thread
                         stopWatchTaskObj.TokenSource.Token);  // pass token
                 }
@@ -1320,7 +1324,7 @@ namespace Torvitec.TSPlugin
         /// display, the negative recovery count-up, and the on-time countdown that can terminate
         /// the test.
         /// </summary>
-        private void MonitorLoop(int socketIndex, long startTime, bool isOffTimer = false)
+        private void MonitorLoop(int socketIndex, long startTime, PropertyObject uut, bool isOffTimer = false)
         {
             if (_stopWatchTaskDictionary == null || _stopWatchTaskDictionary.TryGetValue(socketIndex, out StopWatchTaskObject stopWatchTaskObj) == false)
             {
@@ -1346,7 +1350,7 @@ namespace Torvitec.TSPlugin
 
                 long cooldownRateTimeToPass = 1;  // MINIMUM 1 -- USER WON'T LIKE A DIVIDE BY ZERO ERROR, THIS WILL PRODUCE A 1:1 COOLDOWN RATE
 
-                if (GetCoolingRates(ref cooldownRateBuyBackTime, ref cooldownRateTimeToPass))
+                if (GetCoolingRates(stopWatchTaskObj, uut, ref cooldownRateBuyBackTime, ref cooldownRateTimeToPass))
                 {
                     throw new Exception("Error in GetCoolingRates");
                 }
@@ -1643,7 +1647,7 @@ namespace Torvitec.TSPlugin
                 }
                 case MachineState.INTERNAL_POWER_OFF:
                 {
-                    if (GetCoolingRates(ref CoolingRateTimeToBuyBack, ref CoolingRateTimeToPass))
+                    if (GetCoolingRates(StopWatchTask, Uut, ref CoolingRateTimeToBuyBack, ref CoolingRateTimeToPass))
                     {
                         throw new Exception("Error in GetCoolingRates");
                     }
