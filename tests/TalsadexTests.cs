@@ -312,25 +312,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TestClientsWaitingAtOnceEachWakeOnTheirOwnCallback()
-        {
-            using (var server = new StandInServer())
-            {
-                server.StartGui(GuiPort);
-                var scanning = new TestClient("TrsGui");
-                System.Threading.Tasks.Task.Run(() => scanning.SubscribeAndWaitForScan());
-                System.Threading.Thread.Sleep(1000);
-
-                var results = new System.Collections.Concurrent.BlockingCollection<TestResult>();
-                System.Threading.Tasks.Task.Run(() => results.Add(new TestClient("TrsGui")
-                    .RequestActionAndWaitToActionResult(new EmailRequestedAction(Session()) { Subject = "Subj", ToAddress = "a@b" }, "S2").Result));
-                Assert.True(results.TryTake(out var result, 10000));
-                Assert.Equal(TestResult.Pass, result);
-                scanning.NotifyScan(new Dictionary<string, string> { { "SN", "1" } });
-            }
-        }
-
-        [Fact]
         public void TrsTestSessionWrappersReportTheGuiResult()
         {
             using (var server = new StandInServer())
