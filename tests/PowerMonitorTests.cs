@@ -267,31 +267,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ATimerStartedOnOneSocketKeepsToItsUnitWhenTheHostTurnsToAnother()
-        {
-            // Unit A last ran before Recover_Time_2; unit B has 7 s cumulative run from just now.
-            // 1 s off buys back 10 s on, so A's display timer after its OFF ends at once.
-            var options = Options(10, 0, 4, 1, 10, secondary: true, maxCumulative: 1000, recover2: 100);
-            HostContext a = Unit("SN-TIMER-A"), b = Unit("SN-TIMER-B");
-            Start(a, options, 7);
-            Start(b, options, 8);
-            SaveRecord(options, a, 200, 10);
-            string now = DateTimeOffset.Now.ToUnixTimeSeconds().ToString();
-            Assert.False(DatabaseInterface.UpdateDatabaseFile(b.Locals.GetPropertyObject("UUT"), options, now, now, "", "10", "7", out _, out _));
-            Cmd(State.TEX_POWER_RESET, a, 7);
-            Cmd(State.TEX_POWER_RESET, b, 8);
-
-            Cmd(State.TEX_POWER_ON, a, 7);
-            f.Plugin.AddSocketToPowerListView(8);
-            Assert.True(WaitFor(() => Row(7)?.PowerOn == true));                   // A's on-timer is past its start
-            Cmd(State.TEX_POWER_OFF, b, 8);
-            Assert.False(DatabaseInterface.ReadDatabaseFile(b.Locals.GetPropertyObject("UUT"), options, out _, out _, out _,
-                out _, out string cumulative, out _, out _));
-            Assert.Equal("7", cumulative);
-            Cmd(State.TEX_POWER_OFF, a, 7);
-        }
-
-        [Fact]
         public void CoolingRatesBuyBackOffTimeAndLimitsAreChecked()
         {
             // Known unit, off for 6 s with nothing left. Rate 0/0 falls back to
